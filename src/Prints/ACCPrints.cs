@@ -1,9 +1,8 @@
 using Microsoft.JSInterop;
 using swfBlazor;
-using swfBlazor.Controls;
-using swfCommon.Data;
-using swfCommon.Model;
-using swfCommon;
+using valbemexBlazor;
+using valbemexBlazor.Controls;
+using valbemexCommon.Model;
 using System.Data;
 
 namespace belreTec.Prints;
