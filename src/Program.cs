@@ -1,3 +1,30 @@
+using Blazored.Toast;
+using DataAccessLib;
+using belreTec.Model;
+using valbemexBlazor;
+using valbemexCommon.Model;
+
 var builder = WebApplication.CreateBuilder(args);
+Program.AddServices(builder.Services);
+builder.Services.AddRazorComponents().AddInteractiveServerComponents();
+
 var app = builder.Build();
+app.UseStaticFiles();
+app.UseAntiforgery();
+app.MapRazorComponents<belreTec.App>().AddInteractiveServerRenderMode();
 app.Run();
+
+public partial class Program
+{
+    /// <summary>The services the pages inject; the tests register the same.</summary>
+    public static void AddServices(IServiceCollection services)
+    {
+        services.AddScoped<Sql_DB>();
+        services.AddScoped<ISqlDB>(sp => sp.GetRequiredService<Sql_DB>());
+        services.AddScoped<ISqlDataAccess>(sp => sp.GetRequiredService<Sql_DB>());
+        services.AddScoped<ICommon_Service, Common_Service>();
+        services.AddScoped<IAccount_Services, Account_Services>();
+        services.AddBlazoredToast();
+        services.AddLocalization();
+    }
+}
