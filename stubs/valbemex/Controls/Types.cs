@@ -1,5 +1,7 @@
 // Stand-in for the maker's control types (valbemexBlazor.Controls), with the members the program uses.
 // Names the program spells two ways are members of the one enum with the same value.
+using System.Globalization;
+
 namespace valbemexBlazor.Controls
 {
     /// <summary>Which buttons a pager or grid offers.</summary>
@@ -105,7 +107,42 @@ namespace valbemexBlazor.Controls
         public string TextMember { get; set; }
     }
 
-    public static class ValbemexFuncs { }
+    /// <summary>Helpers the controls share: row fields by name and value conversion.</summary>
+    public static class ValbemexFuncs
+    {
+        internal static object GetField(object row, string name) =>
+            row == null || name == null ? null : row.GetType().GetProperty(name)?.GetValue(row);
+
+        internal static void SetField(object row, string name, object value)
+        {
+            var prop = row?.GetType().GetProperty(name ?? "");
+            if (prop != null && prop.CanWrite) prop.SetValue(row, ToType(value, prop.PropertyType));
+        }
+
+        /// <summary>Converts an input value to the target type; blank text gives the type's default.</summary>
+        internal static object ToType(object value, Type type)
+        {
+            Type baseType = Nullable.GetUnderlyingType(type) ?? type;
+            if (value == null || (value is string s && s.Trim() == ""))
+                return type.IsValueType && Nullable.GetUnderlyingType(type) == null ? Activator.CreateInstance(type) : null;
+            if (baseType.IsInstanceOfType(value)) return value;
+            if (baseType == typeof(DateTime)) return value.toString().toDateTime();
+            if (baseType == typeof(bool)) return value is string b ? b == "1" || b.Equals("true", StringComparison.OrdinalIgnoreCase) : Convert.ToBoolean(value);
+            if (baseType == typeof(string)) return value.toString();
+            if (baseType.IsEnum) return Enum.ToObject(baseType, Convert.ToInt32(value));
+            decimal nValue = value is string t ? t.Replace(",", "").toDecimal() : Convert.ToDecimal(value, CultureInfo.InvariantCulture);
+            if (baseType != typeof(decimal) && baseType != typeof(double) && baseType != typeof(float)) nValue = Math.Round(nValue);
+            return Convert.ChangeType(nValue, baseType, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The display text of a value; dates without a format show as dd-MM-yyyy.</summary>
+        internal static string Show(object value, string format)
+        {
+            if (value is DateTime d) return d == DateTime.MinValue ? "" : d.ToString(format.isEmpty() ? "dd-MM-yyyy" : format);
+            if (value is IFormattable f && !format.isEmpty()) return f.ToString(format, CultureInfo.CurrentCulture);
+            return value.toString();
+        }
+    }
 
     public static class ValbemexIcon { }
 }
