@@ -199,6 +199,7 @@ public class DataLayerTests : IAsyncLifetime
 
         // A stored procedure: a set-returning function called with the members as named arguments.
         Assert.Equal([3, 1], await db.GetDataAsync<int>("@YEAR.[StrSplit]", new { p_list = "3, 1", p_delim = ", " }, CommandType.StoredProcedure));
+        Assert.NotNull(await db.GetDataAsync<M_TRL_BAL>("@YEAR.GET_TRIAL_BAL", new { fromDate = "2026-04-01", toDate = "2027-03-31", nCompanyID = (short)1 }, CommandType.StoredProcedure));
     }
 
     [Fact]
