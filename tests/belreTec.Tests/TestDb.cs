@@ -1,7 +1,9 @@
 // Shared test setup: the program's services on a bunit context, against the database of src/appsettings.json.
 using Bunit;
 using Microsoft.Extensions.Configuration;
+using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
+using belreTec.Shared;
 
 namespace belreTec.Tests;
 
@@ -18,5 +20,13 @@ public static class TestDb
         foreach (IConfigurationSection item in Config.GetSection("Session").GetChildren())
             ctx.JSInterop.Setup<string>("getSessionValue", item.Key).SetResult(item.Value);
         return ctx;
+    }
+
+    /// <summary>Renders a page inside the program's layout, which points the services at the session's year first.</summary>
+    public static IRenderedComponent<MainLayout> RenderPage<TPage>(this BunitContext ctx) where TPage : IComponent
+    {
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        ctx.JSInterop.Setup<int[]>("getBrowserDimension").SetResult(new[] { 900, 1600 });
+        return ctx.Render<MainLayout>(p => p.Add(x => x.Body, b => { b.OpenComponent<TPage>(0); b.CloseComponent(); }));
     }
 }
