@@ -9,7 +9,7 @@ namespace belreTec.Tests;
 
 public static class TestDb
 {
-    public static readonly IConfiguration Config = new ConfigurationBuilder().AddJsonFile("appsettings.json").Build();
+    public static readonly IConfiguration Config = new ConfigurationBuilder().AddJsonFile("appsettings.json").AddEnvironmentVariables().Build();
 
     /// <summary>A context with Program.AddServices; getSessionValue answers the Session values of appsettings.json.</summary>
     public static BunitContext NewContext()
