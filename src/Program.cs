@@ -5,11 +5,13 @@ using valbemexBlazor;
 using valbemexCommon.Model;
 
 var builder = WebApplication.CreateBuilder(args);
+// The libraries' static files (the framework script, the toasts' css) are served from the build output in every environment.
+builder.WebHost.UseStaticWebAssets();
 Program.AddServices(builder.Services);
 builder.Services.AddRazorComponents().AddInteractiveServerComponents();
 
 var app = builder.Build();
-app.UseStaticFiles();
+app.MapStaticAssets();
 app.UseAntiforgery();
 app.MapRazorComponents<belreTec.App>().AddInteractiveServerRenderMode();
 app.Run();
