@@ -57,7 +57,43 @@ namespace valbemexBlazor.Controls
 
         public static DGColumn GetColumn(this List<DGColumn> columns, string name) => columns.FirstOrDefault(c => c.Name == name);
 
-        /// <summary>The amount in words of the given culture (gu-IN: Gujarati, Indian grouping).</summary>
-        public static string InWords(this decimal amount, string culture) => throw new NotImplementedException();
+        // Gujarati words for 0..99, each irregular.
+        private static readonly string[] guWords =
+        {
+            "શૂન્ય", "એક", "બે", "ત્રણ", "ચાર", "પાંચ", "છ", "સાત", "આઠ", "નવ",
+            "દસ", "અગિયાર", "બાર", "તેર", "ચૌદ", "પંદર", "સોળ", "સત્તર", "અઢાર", "ઓગણીસ",
+            "વીસ", "એકવીસ", "બાવીસ", "ત્રેવીસ", "ચોવીસ", "પચ્ચીસ", "છવ્વીસ", "સત્તાવીસ", "અઠ્ઠાવીસ", "ઓગણત્રીસ",
+            "ત્રીસ", "એકત્રીસ", "બત્રીસ", "તેત્રીસ", "ચોત્રીસ", "પાંત્રીસ", "છત્રીસ", "સાડત્રીસ", "આડત્રીસ", "ઓગણચાલીસ",
+            "ચાલીસ", "એકતાલીસ", "બેતાલીસ", "તેતાલીસ", "ચુંમાલીસ", "પિસ્તાલીસ", "છેતાલીસ", "સુડતાલીસ", "અડતાલીસ", "ઓગણપચાસ",
+            "પચાસ", "એકાવન", "બાવન", "ત્રેપન", "ચોપન", "પંચાવન", "છપ્પન", "સત્તાવન", "અઠ્ઠાવન", "ઓગણસાઠ",
+            "સાઠ", "એકસઠ", "બાસઠ", "ત્રેસઠ", "ચોસઠ", "પાંસઠ", "છાસઠ", "સડસઠ", "અડસઠ", "ઓગણસિત્તેર",
+            "સિત્તેર", "એકોતેર", "બોતેર", "તોતેર", "ચુમોતેર", "પંચોતેર", "છોતેર", "સિત્યોતેર", "ઇઠ્યોતેર", "ઓગણએંસી",
+            "એંસી", "એક્યાસી", "બ્યાસી", "ત્યાસી", "ચોર્યાસી", "પંચાસી", "છ્યાસી", "સિત્યાસી", "અઠ્ઠયાસી", "નેવ્યાસી",
+            "નેવું", "એકાણું", "બાણું", "ત્રાણું", "ચોરાણું", "પંચાણું", "છન્નું", "સત્તાણું", "અઠ્ઠાણું", "નવ્વાણું"
+        };
+
+        /// <summary>The amount in words, for gu-IN (the one culture the program asks for): Gujarati, Indian grouping,
+        /// "રૂપિયા ... અને ... પૈસા".</summary>
+        public static string InWords(this decimal amount, string culture)
+        {
+            if (culture != "gu-IN") throw new NotSupportedException(culture);
+            amount = Math.Round(Math.Abs(amount), 2);
+            long nRupees = (long)Math.Truncate(amount);
+            int nPaise = (int)((amount - nRupees) * 100);
+            string cWords = "રૂપિયા " + (nRupees == 0 ? guWords[0] : GuWords(nRupees));
+            return nPaise > 0 ? cWords + " અને " + guWords[nPaise] + " પૈસા" : cWords;
+        }
+
+        // Crore, lakh, thousand, hundred, then the last two digits; the crore part may itself be large.
+        private static string GuWords(long n)
+        {
+            var parts = new List<string>();
+            if (n >= 10000000) { parts.Add(GuWords(n / 10000000) + " કરોડ"); n %= 10000000; }
+            if (n >= 100000) { parts.Add(guWords[n / 100000] + " લાખ"); n %= 100000; }
+            if (n >= 1000) { parts.Add(guWords[n / 1000] + " હજાર"); n %= 1000; }
+            if (n >= 100) { parts.Add(guWords[n / 100] + " સો"); n %= 100; }
+            if (n > 0) parts.Add(guWords[n]);
+            return string.Join(" ", parts);
+        }
     }
 }
