@@ -87,3 +87,12 @@ INSERT INTO M_APP_SETTINGS (PAGE_NAME, NAME, VALUE, FROM_VAL, TO_VAL) VALUES
 ('receiptbank', 'REC_LATE_2', '18', '91', '9999');
 
 INSERT INTO M_COUNTER (NAME, LAST_ID) VALUES ('TRANS_ID', 0);
+
+-- Setup of the receipt and payment pages (MENU_NAME = page name; TAX_TYPE 1 = receipt with bill adjustment).
+INSERT INTO M_PRINT_SETUP (MENU_NAME, BOOK_ID, TAX_TYPE, SP_NAME, XLS_FILE_NAME, DIRECT_PRINT, NO_OF_COPY) VALUES
+('receiptcash', 0, 0, 'GET_VOU_PRINT', 'VouPrint.xlsx', true, 1),
+('receiptcash', 0, 1, 'GET_VOU_PRINT', 'VouPrint.xlsx', true, 1),
+('receiptbank', 0, 0, 'GET_VOU_PRINT', 'VouPrint.xlsx', true, 1),
+('receiptbank', 0, 1, 'GET_VOU_PRINT', 'VouPrint.xlsx', true, 1),
+('paymentcash', 0, 0, 'GET_VOU_PRINT', 'VouPrint.xlsx', true, 1),
+('paymentbank', 0, 0, 'GET_VOU_PRINT', 'VouPrint.xlsx', true, 1);
