@@ -10,7 +10,7 @@ namespace valbemexBlazor.Controls
         /// <summary>
         /// Copies template sheet sheetNo once per value of groupColumn, replaces {NAME} with the group's first row and
         /// repeats the row holding {D.NAME} markers for each row of the group, then sends the file to the browser's
-        /// saveFile: opened when options[0] is '1' (preview) and options[3] is not, else saved. Templates are
+        /// saveFile: opened when options[0] (preview before printing) or options[3] (preview only) is '1', else saved. Templates are
         /// looked up in wwwroot/prints of the content root (working folder) or of the program's folder.
         /// </summary>
         public static void PrintExcel<T>(IJSRuntime js, string xlsTemplate, List<T> rows, string groupColumn, string options, int sheetNo)
@@ -40,7 +40,7 @@ namespace valbemexBlazor.Controls
 
             using var ms = new MemoryStream();
             wb.SaveAs(ms);
-            bool lOpen = options.Length > 3 && options[0] == '1' && options[3] != '1';
+            bool lOpen = options.Length > 3 && (options[0] == '1' || options[3] == '1');
             string cName = Path.GetFileNameWithoutExtension(xlsTemplate) + "_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".xlsx";
             // Not awaited: the caller does not wait for the browser.
             _ = js.InvokeVoidAsync("saveFile", cName, Convert.ToBase64String(ms.ToArray()), lOpen).AsTask();
