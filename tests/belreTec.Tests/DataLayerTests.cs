@@ -1,5 +1,5 @@
 // The stub data layer (Sql_DB, SqlRewrite, Common_Service) through the program's services, against the test database.
-// Rows made here have IDs below -9000 (accounts, bills), VOU_CHR 'ZDL' (vouchers) or CODE 'ZDL' and are removed after each test.
+// Rows made here have IDs -9001 to -9099 (accounts, bills), VOU_CHR 'ZDL' (vouchers) or CODE 'ZDL' and are removed after each test.
 using System.Data;
 using belreTec.Model;
 using Bunit;
@@ -36,10 +36,10 @@ public class DataLayerTests : IAsyncLifetime
                      "DELETE @YEAR.[T_VOUCHER_DET] WHERE VOUCHER_ID IN (SELECT ID FROM @YEAR.T_VOUCHER WHERE VOU_CHR = 'ZDL')",
                      "DELETE @YEAR.[T_VOUCHER] WHERE VOU_CHR = 'ZDL'",
                      "DELETE @YEAR.[M_DEPARTMENT] WHERE CODE = 'ZDL'",
-                     "DELETE @YEAR.[T_SAL_BILL] WHERE ID < -9000",
-                     "DELETE @YEAR.[M_MEMBER] WHERE ID < -9000",
-                     "DELETE @YEAR.[M_ACC_TYPE] WHERE ID < -9000",
-                     "DELETE @YEAR.[M_ACCOUNT] WHERE ID < -9000" })
+                     "DELETE @YEAR.[T_SAL_BILL] WHERE ID BETWEEN -9099 AND -9001",
+                     "DELETE @YEAR.[M_MEMBER] WHERE ID BETWEEN -9099 AND -9001",
+                     "DELETE @YEAR.[M_ACC_TYPE] WHERE ID BETWEEN -9099 AND -9001",
+                     "DELETE @YEAR.[M_ACCOUNT] WHERE ID BETWEEN -9099 AND -9001" })
             await db.UpdateSqlAsync(cSql);
         ctx.Dispose();
     }

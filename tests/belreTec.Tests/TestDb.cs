@@ -5,6 +5,9 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using belreTec.Shared;
 
+// The test classes share one database, so they run one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace belreTec.Tests;
 
 public static class TestDb
