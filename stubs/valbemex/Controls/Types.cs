@@ -16,7 +16,7 @@ namespace valbemexBlazor.Controls
         Search = 16,
         Print = 32,
         ReadOnly = 64, Read = ReadOnly,
-        EditDelete = Edit | Delete,
+        EditDelete = Add | Edit | Delete,   // the heads grid adds, edits and deletes through it
         All = Add | Edit | Delete | View | Search | Print
     }
 
