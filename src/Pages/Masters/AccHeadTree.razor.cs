@@ -132,6 +132,7 @@ namespace belreTec.Pages.Masters
                 if (selectedNode == null) selectedNode = node;
                 AddSubNode(node, item.ID);
             }
+            SelectedNode = selectedNode;
             if (selectedNode != null)
                 AfterNodeSelect(selectedNode);
         }

@@ -59,6 +59,7 @@ namespace belreTec.Pages.Masters
                 // lists. This must run after both loads.
                 oprtrList.AddRange(mngrList);
                 dataItems = await _dbAcc.GetDepartmentList(0, "");
+                dataItems.ForEach(d => d.MANAGER = mngrList.Find(m => m.ID == d.MANAGER_ID)?.ACC_NAME);
                 columns.AddRange(new DGColumn[]
                 {
                     new DGColumn { Name = "CODE", Caption = localizer["Code"], Width = "80px", CellAlignment = CellAlignment.Left },
@@ -122,6 +123,7 @@ namespace belreTec.Pages.Masters
             if (err.Count == 0)
             {
                 await _db.UpdateAutoAsync("@YEAR.[M_DEPARTMENT]", EntryStatus, editRow, viewRow);
+                editRow.MANAGER = mngrList.Find(m => m.ID == editRow.MANAGER_ID)?.ACC_NAME;
                 if (EntryStatus == AEDVStatus.Add)
                 {
                     // The new identity is read back so the added grid row carries its key. Later
