@@ -1,0 +1,206 @@
+// The heads, department and process masters as a user works them. Rows made here are named or coded 'I5'/'I6'
+// (fixtures and the manager account have IDs -8501 .. -8525) and are removed after each test.
+using AngleSharp.Dom;
+using belreTec.Pages.Masters;
+using belreTec.Shared;
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.Extensions.DependencyInjection;
+using valbemexBlazor;
+using Xunit;
+
+namespace belreTec.Tests;
+
+public class MasterHeadTests : IAsyncLifetime
+{
+    private readonly BunitContext ctx = TestDb.NewContext();
+    private ISqlDB db;
+
+    public async Task InitializeAsync()
+    {
+        db = ctx.Services.GetRequiredService<ISqlDB>();
+        await db.SetJS(ctx.JSInterop.JSRuntime);
+    }
+
+    public async Task DisposeAsync()
+    {
+        foreach (string cSql in new[] {
+                     "DELETE FROM @YEAR.M_ACC_HEAD WHERE HEAD_NAME LIKE 'I6 %'",
+                     "DELETE FROM @YEAR.M_PROCESS WHERE CODE LIKE 'I5%'",
+                     "DELETE FROM @YEAR.M_DEPARTMENT WHERE CODE LIKE 'I5%'",
+                     "DELETE FROM @YEAR.M_ACC_TYPE WHERE ID = -8501",
+                     "DELETE FROM @YEAR.M_ACCOUNT WHERE ID = -8501" })
+            await db.UpdateSqlAsync(cSql);
+        ctx.Dispose();
+    }
+
+    private static void Wait(IRenderedComponent<MainLayout> cut, Action check) => cut.WaitForAssertion(check, TimeSpan.FromSeconds(10));
+
+    /// <summary>Opens the page and waits for its grid rows.</summary>
+    private IRenderedComponent<MainLayout> Open<TPage>() where TPage : IComponent
+    {
+        var cut = ctx.RenderPage<TPage>();
+        Wait(cut, () => Assert.NotEmpty(cut.FindAll("tr.dg-row")));
+        return cut;
+    }
+
+    // Clicks and typing wait for the page's handler to finish.
+    private static Task Click(IRenderedComponent<MainLayout> cut, string selector) => cut.Find(selector).ClickAsync(new MouseEventArgs());
+
+    private static Task Type(IRenderedComponent<MainLayout> cut, string selector, string text) => cut.Find(selector).ChangeAsync(new ChangeEventArgs { Value = text });
+
+    /// <summary>Walks the pager from page 1 to the grid row whose cell col holds text; null when none.</summary>
+    private static async Task<IElement> Row(IRenderedComponent<MainLayout> cut, string text, int col = 1)
+    {
+        if (!cut.Find(".pg-first").HasAttribute("disabled")) await Click(cut, ".pg-first");
+        while (true)
+        {
+            IElement row = cut.FindAll("tr.dg-row").FirstOrDefault(r => Cell(r, col) == text);
+            if (row != null || cut.Find(".pg-next").HasAttribute("disabled")) return row;
+            await Click(cut, ".pg-next");
+        }
+    }
+
+    private static async Task RowClick(IRenderedComponent<MainLayout> cut, string text, string button, int col = 1) =>
+        await (await Row(cut, text, col)).QuerySelector(button).ClickAsync(new MouseEventArgs());
+
+    private static string Cell(IElement row, int n) => row.QuerySelectorAll("td")[n].TextContent.Trim();
+
+    private static Task Pick(IRenderedComponent<MainLayout> cut, string select, string text) =>
+        Type(cut, select, cut.FindAll(select + " option").First(o => o.TextContent == text).GetAttribute("value"));
+
+    /// <summary>Deletes the row through its dialog; it is gone from the grid then.</summary>
+    private static async Task Delete(IRenderedComponent<MainLayout> cut, string text, int col = 1)
+    {
+        await RowClick(cut, text, ".dg-delete", col);
+        await Click(cut, "#btnSave");
+        Assert.Null(await Row(cut, text, col));
+    }
+
+    [Fact]
+    public async Task ProcessAddsEditsDeletesAndPages()
+    {
+        await db.UpdateSqlAsync("INSERT INTO @YEAR.M_PROCESS (ID, CODE, PROCESS) SELECT -8510 - G, 'I5F' || G, 'I5 Fixture ' || G FROM generate_series(1, 15) G");
+        var cut = Open<ProcessMst>();
+        string first = cut.Find("tr.dg-row").TextContent;
+        await Click(cut, ".pg-next");
+        Assert.Equal("2", cut.Find("input.pg-no").GetAttribute("value"));
+        Assert.NotEqual(first, cut.Find("tr.dg-row").TextContent);
+
+        await Click(cut, ".dg-add");
+        await Type(cut, "#txtCode", "I5P");
+        await Type(cut, "#txtName", "I5 Polishing");
+        await cut.FindAll("input[name=numSortNo]")[0].ChangeAsync(new ChangeEventArgs { Value = "2.50" });
+        await cut.FindAll("input[name=numSortNo]")[1].ChangeAsync(new ChangeEventArgs { Value = "3" });
+        await Click(cut, "#btnSave");
+        Assert.Equal("3", Cell(await Row(cut, "I5 Polishing"), 3));
+        // The new row's ID is read back, so an edit in the same session reaches it.
+        await RowClick(cut, "I5 Polishing", ".dg-edit");
+        await Type(cut, "#txtName", "I5 Buffing");
+        await Click(cut, "#btnSave");
+
+        cut = Open<ProcessMst>();
+        Assert.Equal("I5P", Cell(await Row(cut, "I5 Buffing"), 0));
+        await Delete(cut, "I5 Buffing");
+        Assert.Null(await Row(Open<ProcessMst>(), "I5 Buffing"));
+    }
+
+    [Fact]
+    public async Task DepartmentRefusesEmptyNameAndDuplicateCodeAndKeepsItsRows()
+    {
+        await db.UpdateSqlAsync("INSERT INTO @YEAR.M_DEPARTMENT (ID, CODE, DEPARTMENT) SELECT -8510 - G, 'I5F' || G, 'I5 Fixture ' || G FROM generate_series(1, 15) G");
+        await db.UpdateSqlAsync("INSERT INTO @YEAR.M_ACCOUNT (ID, ACC_CODE, ACC_NAME, ACC_HEAD_ID) VALUES (-8501, -8501, 'I5 Manager', 9)");
+        await db.UpdateSqlAsync("INSERT INTO @YEAR.M_ACC_TYPE (ID, ACC_TYPE_IDs, DESIGNATION_ID) VALUES (-8501, '6', 1)");
+        var cut = Open<DepartmentMst>();
+        await Click(cut, ".pg-last");
+        Assert.NotEqual("1", cut.Find("input.pg-no").GetAttribute("value"));
+
+        await Click(cut, ".dg-add");
+        await Type(cut, "#txtCode", "I5D");
+        await Click(cut, "#btnSave");
+        Wait(cut, () => Assert.Contains("1. Department is required!!", cut.Markup));
+        await Type(cut, "#txtName", "I5 Cutting");
+        await Pick(cut, "#cmbDEPT_TYPE_ID", "Production");
+        await Pick(cut, "#cmbMANAGER_ID", "I5 Manager");
+        await Click(cut, "#btnSave");
+        Wait(cut, () => Assert.Contains("Department Add Successfully...", cut.Markup));
+        Assert.Equal("I5 Manager", Cell(await Row(cut, "I5 Cutting"), 3));
+
+        await Click(cut, ".dg-add");
+        await Type(cut, "#txtCode", "I5D");
+        await Type(cut, "#txtName", "I5 Other");
+        await Click(cut, "#btnSave");
+        Wait(cut, () => Assert.Contains("1. Code 'I5D' already exists!", cut.Markup));
+        await Click(cut, "#btnCancel");
+
+        await RowClick(cut, "I5 Cutting", ".dg-edit");
+        await Type(cut, "#txtName", "I5 Sewing");
+        await Click(cut, "#btnSave");
+
+        cut = Open<DepartmentMst>();
+        IElement row = await Row(cut, "I5 Sewing");
+        // The Manager column shows the manager's name after a reload too.
+        Assert.Equal(("I5D", "Production", "I5 Manager"), (Cell(row, 0), Cell(row, 2), Cell(row, 3)));
+        await Delete(cut, "I5 Sewing");
+        Assert.Null(await Row(Open<DepartmentMst>(), "I5 Sewing"));
+    }
+
+    [Fact]
+    public async Task HeadAddedUnderAParentShowsInTheGridAndUnderItInTheTree()
+    {
+        var cut = Open<AccHeadMst>();
+        await Click(cut, ".dg-add");
+        await Type(cut, "#txtAccHeadName", "I6 Petty Cash");
+        await Pick(cut, "#cmbPHeadID", "Current Assets");
+        await Type(cut, "#ChkAccHeaSortNo", "5");
+        await Click(cut, "#btnSave");
+        Wait(cut, () => Assert.Contains("Account Head Add Successfully...", cut.Markup));
+        await RowClick(cut, "I6 Petty Cash", ".dg-edit", 0);
+        await Type(cut, "#txtAccHeadName", "I6 Cash Box");
+        await Click(cut, "#btnSave");
+
+        cut = Open<AccHeadMst>();
+        Assert.Equal("Current Assets", Cell(await Row(cut, "I6 Cash Box", 0), 1));
+
+        var tree = ctx.RenderPage<AccHeadTree>();
+        Wait(tree, () => Assert.NotEmpty(tree.FindAll("#cmbAC_HEAD_OF option[value='1']")));
+        await Pick(tree, "#cmbAC_HEAD_OF", "Balance Sheet");
+        // The first root is shown selected.
+        Wait(tree, () => Assert.Equal("Liabilities", tree.Find(".tree-sel").TextContent));
+        IElement Node(string text) => tree.FindAll("li.tree-node").First(li => li.QuerySelector(".tree-text").TextContent == text);
+        await Node("Assets").QuerySelector(".tree-toggle").ClickAsync(new MouseEventArgs());
+        await Node("Current Assets").QuerySelector(".tree-toggle").ClickAsync(new MouseEventArgs());
+        Assert.Contains("I6 Cash Box", Node("Current Assets").QuerySelectorAll("li .tree-text").Select(x => x.TextContent));
+
+        await Delete(cut, "I6 Cash Box", 0);
+        Assert.Null(await Row(Open<AccHeadMst>(), "I6 Cash Box", 0));
+    }
+
+    [Fact]
+    public async Task HeadTakingItsChildOrItselfAsParentIsSavedWithoutOne()
+    {
+        IRenderedComponent<MainLayout> cut;
+        foreach ((string name, string parent) in new[] { ("I6 Parent", "Assets"), ("I6 Child", "I6 Parent") })
+        {
+            cut = Open<AccHeadMst>();
+            await Click(cut, ".dg-add");
+            await Type(cut, "#txtAccHeadName", name);
+            await Pick(cut, "#cmbPHeadID", parent);
+            await Click(cut, "#btnSave");
+        }
+
+        cut = Open<AccHeadMst>();
+        await RowClick(cut, "I6 Parent", ".dg-edit", 0);
+        await Pick(cut, "#cmbPHeadID", "I6 Child");
+        await Click(cut, "#btnSave");
+        Wait(cut, () => Assert.Contains("Check : I6 Child &lt;- I6 Parent!", cut.Markup));
+        Wait(cut, () => Assert.Contains("Account Head Edit Successfully...", cut.Markup));
+        await RowClick(cut, "I6 Child", ".dg-edit", 0);
+        await Pick(cut, "#cmbPHeadID", "I6 Child");
+        await Click(cut, "#btnSave");
+
+        cut = Open<AccHeadMst>();
+        Assert.Equal(("", ""), (Cell(await Row(cut, "I6 Parent", 0), 1), Cell(await Row(cut, "I6 Child", 0), 1)));
+    }
+}
