@@ -610,6 +610,7 @@ public class AccMst : ComponentBase, IDisposable
         accountList = allAccountList.FindAll(x => x.P_ACC_ID == 0);
 
         _db.CopyClassValue<M_ACCOUNT>(bindRow, new M_ACCOUNT());
+        aAccType = new();
         int? code = await _db.ExecScalerAsync<int?>("SELECT MAX(A.ACC_CODE) FROM @YEAR.[M_ACCOUNT] A JOIN @YEAR.M_ACC_TYPE AT ON A.ID = AT.ID WHERE ISNULL(RTRIM(AT.ACC_TYPE_IDS),'0') != '6'");
         bindRow.ACC_CODE = code.toInteger() + 1;
         StateHasChanged();
@@ -720,7 +721,7 @@ public class AccMst : ComponentBase, IDisposable
                 {
                     // Keeps the pager's ID list in step with the table. Inserted IDs are added at
                     // the end, and deleted IDs are removed.
-                    if (paging.PageLastStatus == AEDVStatus.Insert) dataItems.Add(bindRow.ID);
+                    if (paging.PageLastStatus == AEDVStatus.Add) dataItems.Add(bindRow.ID);
                     else if (paging.PageLastStatus == AEDVStatus.Delete) dataItems.Remove(bindRow.ID);
                     tSrv.ShowSuccess(@$"{localizer["Account Entry"]} {localizer[$"{paging.PageLastStatus}"]} {localizer["Successfully..."]}");
                     paging.PageStatus = AEDVStatus.View;
@@ -828,7 +829,7 @@ public class AccMst : ComponentBase, IDisposable
         string sql = @"SELECT A.ID, A.ACC_CODE, A.PREFIX, A.ACC_NAME, A.SHORT_NAME, A.ENG_NAME, A.ADDR_1, A.ADDR_2, A.AREA_ID, A.CITY_ID, A.STATE_ID, A.COUNTRY_ID, A.PINCODE, 
  A.PHONE_1, A.PHONE_2, A.FAX, A.EMAIL_ADDR, A.MOBILE_1, A.MOBILE_2, A.ACC_HEAD_ID, A.P_ACC_ID, A.TAX_TYPE, A.PAN_NO, A.TAN_NO, A.GST_NO, 
  A.CST_NO, AT.OPEN_AMT, AT.OPEN_TYPE_ID, ISNULL(AT.ACC_TYPE_IDs,'0') ACC_TYPE_IDs, AT.DESIGNATION_ID, A.BANK_ACC_NAME, A.BANK_ACC_NO, A.BANK_IFSC, 
- A.BANK_SWIFT, A.BANK_NAME, A.BANK_BRANCH, A.IS_BLACKLIST, A.IS_ACTIVE 
+ A.BANK_SWIFT, A.BANK_NAME, A.BANK_BRANCH, A.IS_BLACKLIST, A.IS_ACTIVE, A.DEPT_ID, A.SALARY, A.ADHAR_CARD, A.REF_NAME, A.REF_MOBILE_1 
  FROM @YEAR.M_ACCOUNT A
  LEFT JOIN @YEAR.M_ACC_TYPE AT ON A.ID = AT.ID ";
         sql += $" WHERE A.ID = {nId}";

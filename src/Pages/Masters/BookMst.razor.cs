@@ -60,6 +60,7 @@ public partial class BookMst : ComponentBase, IDisposable
   {
     accTypes = await _dbCom.GetStdList("ACC_AS", "", " AND GROUP_OF = 'BOOK'");
     accHeads = await _dbAcc.GetAccHeadList();
+    accAmtTypes = await _dbCom.GetStdList("AMT_TYPE");
     var aTypes = accTypes.Select(x => x.STD_ID).ToArray();
     // Only accounts whose comma-separated ACC_TYPE_IDs share at least one value with the BOOK
     // usage types are paged; other accounts in M_ACCOUNT stay out of this screen.
@@ -104,6 +105,7 @@ public partial class BookMst : ComponentBase, IDisposable
     // still has the prior values.
     _db.CopyClassValue(currRow, bindRow);
     _db.CopyClassValue(bindRow, new M_ACCOUNT());
+    aAccType = new();
     var aTypes = accTypes.Select(x => x.STD_ID).ToArray();
     // The next code is one above the highest code among book accounts only; with no matching rows
     // MAX yields null, so the first code becomes 1 if toInteger maps null to 0.
@@ -221,8 +223,8 @@ public partial class BookMst : ComponentBase, IDisposable
     if (aPage[0] == 0 && aPage.Length>2) nId = aPage[2];
     else nId= dataItems[aPage[0] - 1];
 
-    var sql = "SELECT A.ID, A.ACC_CODE, A.PREFIX, A.ACC_NAME, A.ENG_NAME, A.ACC_HEAD_ID, A.P_ACC_ID, "
-            + " AT.OPEN_AMT, AT.OPEN_TYPE_ID, AT.ACC_TYPE_IDs, A.IS_ACTIVE "
+    var sql = "SELECT A.*, "
+            + " AT.OPEN_AMT, AT.OPEN_TYPE_ID, AT.ACC_TYPE_IDs, AT.DESIGNATION_ID "
             + " FROM @YEAR.M_ACCOUNT A "
             + " LEFT JOIN @YEAR.M_ACC_TYPE AT ON A.ID = AT.ID "
             + $" WHERE A.ID = {nId}";
