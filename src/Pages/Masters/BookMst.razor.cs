@@ -223,8 +223,8 @@ public partial class BookMst : ComponentBase, IDisposable
     if (aPage[0] == 0 && aPage.Length>2) nId = aPage[2];
     else nId= dataItems[aPage[0] - 1];
 
-    var sql = "SELECT A.*, "
-            + " AT.OPEN_AMT, AT.OPEN_TYPE_ID, AT.ACC_TYPE_IDs, AT.DESIGNATION_ID "
+    var sql = "SELECT A.ID, A.ACC_CODE, A.PREFIX, A.ACC_NAME, A.ENG_NAME, A.ACC_HEAD_ID, A.P_ACC_ID, "
+            + " AT.OPEN_AMT, AT.OPEN_TYPE_ID, AT.ACC_TYPE_IDs, A.IS_ACTIVE "
             + " FROM @YEAR.M_ACCOUNT A "
             + " LEFT JOIN @YEAR.M_ACC_TYPE AT ON A.ID = AT.ID "
             + $" WHERE A.ID = {nId}";

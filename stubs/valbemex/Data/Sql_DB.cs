@@ -136,7 +136,13 @@ namespace valbemexBlazor
                 var aCols = keys.Except(cols).Where(k => Convert.ToInt64(k.GetValue(row)) > 0).Concat(cols).ToList();
                 return $"INSERT INTO {cTable} ({string.Join(", ", aCols.Select(c => c.Name))}) VALUES ({string.Join(", ", aCols.Select(c => Val(c, row)))})";
             }
-            string Update(T row) => $"UPDATE {cTable} SET {string.Join(", ", cols.Except(keys).Select(c => c.Name + " = " + Val(c, row)))} WHERE {Where(row)}";
+            // An edit writes the columns that differ from the row's snapshot, so columns a page does not load stay as stored.
+            string Update(T row, T old)
+            {
+                var aCols = cols.Except(keys).Where(c => old == null || ReferenceEquals(row, old) || KeyOf(row) != KeyOf(old)
+                                                        || !Equals(c.GetValue(row), c.GetValue(old))).ToList();
+                return aCols.Count == 0 ? "" : $"UPDATE {cTable} SET {string.Join(", ", aCols.Select(c => c.Name + " = " + Val(c, row)))} WHERE {Where(row)}";
+            }
             string Delete(T row) => $"DELETE FROM {cTable} WHERE {Where(row)}";
             string KeyOf(T row) => string.Join("|", keys.Select(k => Convert.ToString(k.GetValue(row), CultureInfo.InvariantCulture)));
 
@@ -146,7 +152,7 @@ namespace valbemexBlazor
             else if (status is not (AEDVStatus.Add or AEDVStatus.Insert or AEDVStatus.Edit))
                 return "";
             else if (!lIsList)
-                lSql.Add(status == AEDVStatus.Edit ? Update(rows[0]) : Insert(rows[0]));
+                lSql.Add(status == AEDVStatus.Edit ? Update(rows[0], oldRows[0]) : Insert(rows[0]));
             else
             {
                 lSql.AddRange(oldRows.Where(o => !rows.Any(r => KeyOf(r) == KeyOf(o))).Select(Delete));
@@ -154,10 +160,10 @@ namespace valbemexBlazor
                 {
                     T old = oldRows.Find(o => KeyOf(o) == KeyOf(row));
                     if (old == null) lSql.Add(Insert(row));
-                    else if (cols.Any(c => !Equals(c.GetValue(row), c.GetValue(old)))) lSql.Add(Update(row));
+                    else lSql.Add(Update(row, old));
                 }
             }
-            return string.Join(";\n", lSql);
+            return string.Join(";\n", lSql.Where(x => x != ""));
         }
         #endregion
 
