@@ -481,9 +481,11 @@ CREATE TYPE PNL_ROW AS
 
 -- The sides of a statement, one after the other in p_types order, in display order and numbered (SR skips 999).
 -- Each side walks its heads depth-first by SORT_NO: a head row ('H', LVL_SPACE = depth, P_HEAD_ID = parent head,
--- 0 at the top, EXPANDED as stored) with its total, then, when the head is EXPANDED, its sub-heads and then its
--- accounts ('A', P_HEAD_ID = the head, EXPANDED true). Sub-heads and accounts at nil are left out. An optional lead
--- row (p_lead_*, e.g. the gross result brought into the profit and loss account) opens its side.
+-- its own ID at the top, EXPANDED as stored) with its total, then, when the head is EXPANDED, its sub-heads and then
+-- its accounts ('A', P_HEAD_ID = the head, EXPANDED true). Sub-heads and accounts at nil are left out. The pages put a
+-- row with P_HEAD_ID 0 in both amount columns, so only the lead and result rows have it: a top head with 0 would count
+-- twice in the Amount column, with its accounts. An optional lead row (p_lead_*, e.g. the gross result brought into
+-- the profit and loss account) opens its side.
 CREATE FUNCTION RPT_STATEMENT(p_comp_id integer, p_view_of text, p_types text[], p_from date, p_to date,
                               p_with_open boolean, p_lead_name text DEFAULT NULL, p_lead_type text DEFAULT NULL,
                               p_lead_amt numeric DEFAULT 0)
@@ -504,8 +506,8 @@ $$
                'H', 0, 0
         WHERE p_lead_name IS NOT NULL AND p_lead_amt <> 0
         UNION ALL
-        SELECT ARRAY_POSITION(p_types, HT.HEAD_TYPE), HT.PATH, HT.LVL, HT.HEAD_NAME, HT.AMOUNT, HT.TOP_P_ID, HT.HEAD_TYPE,
-               HT.ID, HT.EXPANDED, 0, 'H', HT.SORT_NO, 0
+        SELECT ARRAY_POSITION(p_types, HT.HEAD_TYPE), HT.PATH, HT.LVL, HT.HEAD_NAME, HT.AMOUNT,
+               COALESCE(NULLIF(HT.TOP_P_ID, 0), HT.ID), HT.HEAD_TYPE, HT.ID, HT.EXPANDED, 0, 'H', HT.SORT_NO, 0
         FROM HT WHERE HT.LVL = 0 OR HT.USED
         UNION ALL
         SELECT ARRAY_POSITION(p_types, HT.HEAD_TYPE),
