@@ -268,9 +268,6 @@ public class RptCashDayBook : ComponentBase, IDisposable
                 if (!leftGrp)  nL++;
                 if (aL.Count > nL && newDate.Year < 2000) newDate = aL[nL].VOU_DATE;
             }
-            // newDate tracks the earliest date still pending on either side. It tells whether the
-            // current day ends after this row and which day's opening line follows.
-            if (aR.Count > nR && (newDate.Year < 2000 || newDate > aR[nR].VOU_DATE)) newDate = aR[nR].VOU_DATE;
 			// The right side fills this row only when its next entry falls on the current date and
 			// the left did not print an opening line. This keeps the opening line alone in its
 			// row.
@@ -302,8 +299,12 @@ public class RptCashDayBook : ComponentBase, IDisposable
                     row.CR_VOU_LINK = aR[nR].VOU_LINK  ;
                 }
                 if (!rightGrp) nR++;
-                if (aR.Count > nR && (newDate.Year<2000 || newDate > aR[nR].VOU_DATE)) newDate = aR[nR].VOU_DATE;
             }
+            // newDate tracks the earliest date still pending on either side once this row is
+            // filled. It tells whether the current day ends after this row and which day's opening
+            // line follows.
+            if (aL.Count > nL && (newDate.Year < 2000 || newDate > aL[nL].VOU_DATE)) newDate = aL[nL].VOU_DATE;
+            if (aR.Count > nR && (newDate.Year < 2000 || newDate > aR[nR].VOU_DATE)) newDate = aR[nR].VOU_DATE;
             detailRows.Add(row);
             // A day is closed when this row opened no group and the next pending date differs from
             // the current one, or when every left and right entry has been consumed. A row that
