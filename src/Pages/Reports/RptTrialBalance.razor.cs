@@ -282,6 +282,7 @@ public partial class RptTrialBalance : ComponentBase, IDisposable
         // Changing the view resets grouping to the first option, since the radio is disabled in
         // format 2.
         grpBy = 1;
+        aGroup.Clear();
         if (rowItems != null)
         {
             UpdateData();
