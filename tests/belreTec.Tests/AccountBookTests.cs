@@ -6,12 +6,20 @@ using Xunit;
 
 namespace belreTec.Tests;
 
-public class AccountBookTests : IDisposable
+public class AccountBookTests : IAsyncLifetime
 {
     private readonly List<BunitContext> ctxs = new();
     private readonly string cStamp = DateTime.Now.ToString("HHmmssfff");
 
-    public void Dispose() => ctxs.ForEach(c => c.Dispose());
+    public Task InitializeAsync() => Task.CompletedTask;
+
+    // The accounts made here go again, so the openings of the shared database stay balanced.
+    public async Task DisposeAsync()
+    {
+        ctxs.ForEach(c => c.Dispose());
+        await TestDb.RunSql("DELETE FROM @YEAR.M_ACC_TYPE WHERE ID IN (SELECT ID FROM @YEAR.M_ACCOUNT WHERE ACC_NAME LIKE 'Zab %')",
+                            "DELETE FROM @YEAR.M_ACCOUNT WHERE ACC_NAME LIKE 'Zab %'");
+    }
 
     /// <summary>A fresh browser session on the page, once its first record is shown.</summary>
     private IRenderedComponent<MainLayout> Open<TPage>() where TPage : Microsoft.AspNetCore.Components.IComponent

@@ -32,4 +32,13 @@ public static class TestDb
         ctx.JSInterop.Setup<int[]>("getBrowserDimension").SetResult(new[] { 900, 1600 });
         return ctx.Render<MainLayout>(p => p.Add(x => x.Body, b => { b.OpenComponent<TPage>(0); b.CloseComponent(); }));
     }
+
+    /// <summary>Runs statements on the session's year through the program's ISqlDB (the tests' clean-up).</summary>
+    public static async Task RunSql(params string[] statements)
+    {
+        using var ctx = NewContext();
+        var db = ctx.Services.GetRequiredService<valbemexBlazor.ISqlDB>();
+        await db.SetJS(ctx.JSInterop.JSRuntime);
+        foreach (string cSql in statements) await db.UpdateSqlAsync(cSql);
+    }
 }
