@@ -266,7 +266,7 @@ namespace belreTec.Model
         public Task<List<V_BILL_VIEW>> GetPendingBill(int nPartyId, string cBillOf, int nDeliveryId = 0)
         {
             string cSql;
-            if (cBillOf.StartsWith("PAYC"))
+            if (cBillOf.StartsWith("PAY"))
             {
                 cSql = "SELECT B.ID, B.TRANS_DATE BILL_DATE, (ISNULL(B.TRANS_CHR + '/','') + RTRIM(B.TRANS_NO)) BILL_NO, DATEDIFF(DAY,B.TRANS_DATE,GETDATE()) TOT_DAYS, A.ACC_NAME PARTY, " +
                         " B.TOT_NET_AMT BILL_AMT, B.RCVD_AMOUNT, (B.TOT_NET_AMT - ISNULL(B.RCVD_AMOUNT,0)) OS_AMT " +

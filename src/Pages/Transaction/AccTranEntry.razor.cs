@@ -297,7 +297,7 @@ public class AccTranEntry : ComponentBase, IDisposable
                     ef.AddComponentParameter(233, "ItemChanged", EventCallback.Factory.Create<byte>(this, recPayValueChanged));
                     ef.AddComponentParameter(234, "Style", "width:60px|width:220px");
                     ef.AddComponentParameter(235, "Paging", paging);
-                    ef.AddComponentParameter(236, "Value", payType);
+                    ef.AddComponentParameter(236, "Value", (byte)(bindRow.PAY_TYPE ? 1 : 2));
                     ef.AddComponentParameter(237, "ValueChanged", EventCallback.Factory.Create<byte>(this, v => payType = v));
                     ef.CloseComponent();
                 }
@@ -726,7 +726,9 @@ public class AccTranEntry : ComponentBase, IDisposable
                             InputType=inputType.Number, Format="N2", FooterText="SUM"
                     }
             });
-            // Bank types start on the second (bank) option, all others on the first.
+            // Bank types start on the second (bank) option, all others on the first; loading is
+            // cleared first, as recPayValueChanged skips its work while loading.
+            loading = false;
             if (curTransType.Equals("RECB") || curTransType.Equals("PAYB")) recPayValueChanged(2);
             else recPayValueChanged(1);
             if (EntryID > 0)
@@ -784,7 +786,7 @@ public class AccTranEntry : ComponentBase, IDisposable
                 titleForAcc = bindRow.PAY_TYPE ? "Cash" : "Bank";
             }
             titleForAcc = localizer[titleForAcc] + " " + localizer["A/c."];
-            detColumns.GetColumn("DET_ACC_ID").Caption = localizer[bindRow.PAY_TYPE ? "Debit" : "Credit"] + " " + localizer["A/c."];
+            detColumns.GetColumn("DET_ACC_ID").Caption = localizer[(curTransType.Equals("JRN") ? bindRow.PAY_TYPE : curTransType.StartsWith("PAY")) ? "Debit" : "Credit"] + " " + localizer["A/c."];
             if (curTransType.Equals("RECC") || curTransType.Equals("PAYC"))
             {
             }
@@ -815,11 +817,13 @@ public class AccTranEntry : ComponentBase, IDisposable
     }
     private void AddClick()
     {
-        // Resets the bound row and keeps copies of the previous detail and adjustment lists as the
-        // baseline for building the update SQL.
+        // Resets the bound row (the shown one is kept for Cancel); a new voucher has no old lines or
+        // adjustments to compare against, and no line chosen yet.
+        this._db.CopyClassValue<T_VOUCHER>(currRow, bindRow);
         this._db.CopyClassValue<T_VOUCHER>(bindRow, new T_VOUCHER());
-        curr_vou_dets = this._db.CopyClass<T_VOUCHER_DET>(detailRows);
-        curr_AllAdjBillDet = this._db.CopyClass<T_VOUCHER_BILL_ADJ>(adjBillDet);
+        currDetRow = new T_VOUCHER_DET();
+        curr_vou_dets = new List<T_VOUCHER_DET>();
+        curr_AllAdjBillDet = new List<T_VOUCHER_BILL_ADJ>();
         detailRows.Clear(); adjBillDet.Clear();
         bindRow.TRANS_TYPE = curTransType;
         bindRow.PAY_TYPE = true;
@@ -877,6 +881,8 @@ public class AccTranEntry : ComponentBase, IDisposable
     private void vouDetAddClick(sRowEventArg? e)
     {
         currDetRow = e.Row as T_VOUCHER_DET;
+        // A new line takes a temporary id below the others, so its adjustments stay its own until saved.
+        currDetRow.ID = Math.Min(0, detailRows.Min(x => (int?)x.ID) ?? 0) - 1;
         adjBillDet = allAdjBillDet.FindAll(x => x.VOU_DET_ID == currDetRow.ID);
         StateHasChanged();
     }
@@ -967,9 +973,8 @@ public class AccTranEntry : ComponentBase, IDisposable
             // When nothing is loaded yet, the visible list becomes the master list by reference,
             // so later changes to either affect both.
             if (allAdjBillDet.Count < 1) allAdjBillDet = adjBillDet;
-            // Only rows whose VOUCHER_ID matches the current voucher are summed; for a new voucher
-            // this is the ID held before saving.
-            currDetRow.AMOUNT = allAdjBillDet.Where(x => x.VOUCHER_ID == bindRow.ID).Sum(x => x.ADJ_AMT);
+            // The line's amount is the sum of its own adjustments, as in onOkClicked.
+            currDetRow.AMOUNT = allAdjBillDet.Where(x => x.VOU_DET_ID == currDetRow.ID).Sum(x => x.ADJ_AMT);
             StateHasChanged();
         }
     }
@@ -989,7 +994,7 @@ public class AccTranEntry : ComponentBase, IDisposable
     {
         _db.CopyClassValue<T_VOUCHER>(currRow, bindRow);
         curr_vou_dets = _db.CopyClass<T_VOUCHER_DET>(detailRows);
-        curr_AllAdjBillDet = _db.CopyClass<T_VOUCHER_BILL_ADJ>(adjBillDet);
+        curr_AllAdjBillDet = _db.CopyClass<T_VOUCHER_BILL_ADJ>(allAdjBillDet);
     }
     private void PrintClick()
     {
@@ -1046,9 +1051,6 @@ public class AccTranEntry : ComponentBase, IDisposable
             loading = true;
             Dictionary<string, string> error = new Dictionary<string, string>();
             bindRow.TRANS_TYPE = curTransType;
-            // The radio index is 1 for the first option (Cash / Credit) and 2 for the second; only
-            // 1 maps to PAY_TYPE true.
-            bindRow.PAY_TYPE = payType == 1 ? true : false;
             if (paging.PageLastStatus != AEDVStatus.Delete)
             {
                 // The date must lie within the S_DATE..E_DATE range read from browser storage on
@@ -1162,6 +1164,8 @@ public class AccTranEntry : ComponentBase, IDisposable
                     if (paging.PageLastStatus == AEDVStatus.Delete) tSrv.ShowWarning(localizer["Entry {0} Successfully.", paging.PageLastStatus.ToString()]);
                     else tSrv.ShowSuccess(localizer["Entry {0} Successfully.", paging.PageLastStatus.ToString()]);
                     paging.PageStatus = AEDVStatus.View;
+                    // Reloaded as saved: the adjustments take their table ids and the pager reaches the voucher.
+                    if (paging.PageLastStatus != AEDVStatus.Delete) PageChange(new int[] { 0, 0, bindRow.ID });
                 }
                 else
                 {
@@ -1201,6 +1205,8 @@ public class AccTranEntry : ComponentBase, IDisposable
         {
             _db.CopyClassValue<T_VOUCHER>(bindRow, currRow);
         }
+        // The voucher shown before is reloaded with its own lines and adjustments.
+        PageChange(new int[] { 0, 0, paging.PageStatus == AEDVStatus.Add ? currRow.ID : bindRow.ID });
         paging.PageStatus = AEDVStatus.View;
         StateHasChanged();
     }
@@ -1260,7 +1266,7 @@ public class AccTranEntry : ComponentBase, IDisposable
     {
         try
         {
-            detailRows.Clear();
+            detailRows.Clear(); allAdjBillDet.Clear(); adjBillDet.Clear();
             if (dataItems == null) return;
             int nId = 0;
             // The page array is either [pageNo, ...], with pageNo 1-based into dataItems, or [0,
@@ -1294,6 +1300,8 @@ public class AccTranEntry : ComponentBase, IDisposable
             }
             // Maps the stored flag back to radio index 1 or 2.
             payType = (byte)(bindRow.PAY_TYPE ? 1 : 2);
+            // A journal's captions follow its stored Credit/Debit choice.
+            if (curTransType.Equals("JRN")) recPayValueChanged(payType);
         }
         catch (Exception ex)
         {
