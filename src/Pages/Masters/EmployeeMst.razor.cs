@@ -498,6 +498,7 @@ namespace belreTec.Pages.Masters
             areas = await _dbCom.GetAreaList();
             cities = await _dbCom.GetCityList();
             states = await _dbCom.GetStateList();
+            countries = await _dbCom.GetCountryList();
 
             accTypeList = await _dbCom.GetStdList("ACC_AS", "", "");
             dsgnList = await _dbCom.GetStdList("DESIGNATION", "", "");
@@ -584,7 +585,7 @@ namespace belreTec.Pages.Masters
                     // dataItems[4]. The second element is not read when the array has only two
                     // items.
                     int[] aC = [dataItems.Count, dataItems[dataItems.Count - 1]];
-                    PageChange(aC);
+                    await PageChange(aC);
                 }
                 loading = false;
                 StateHasChanged();
@@ -603,11 +604,10 @@ namespace belreTec.Pages.Masters
             // A new employee starts with the opening type whose STD_ID is 2.
             bindRow.OPEN_TYPE_ID = 2;
 
-            // These are snapshots of the detail rows as they stand before editing. The save
-            // compares the edited lists against them to build the detail SQL.
-            last_procDet = _db.CopyClass<M_ACC_PROC>(procDet);
-            last_addrDet = _db.CopyClass<M_ACC_ADDR>(addrDet);
-            last_familyDet = _db.CopyClass<M_ACC_FAMILY>(familyDet);
+            // A new employee starts with empty detail grids and empty snapshots, so the save
+            // inserts every row entered.
+            procDet = new(); addrDet = new(); familyDet = new();
+            last_procDet = new(); last_addrDet = new(); last_familyDet = new();
 
             // The next code is the highest existing code under the same type filter as the pager
             // list, plus one. For example, if the highest is 57, the form proposes 58. When no
@@ -735,6 +735,8 @@ namespace belreTec.Pages.Masters
                         // new ID and a delete removes it. An edit does not change the list.
                         if (paging.PageLastStatus == AEDVStatus.Add) dataItems.Add(bindRow.ID);
                         else if (paging.PageLastStatus == AEDVStatus.Delete) dataItems.Remove(bindRow.ID);
+                        // Read back, so new detail rows carry the IDs the tables gave them.
+                        if (paging.PageLastStatus != AEDVStatus.Delete) await PageChange([0, 0, bindRow.ID]);
                     }
                     else
                     {
@@ -771,8 +773,9 @@ namespace belreTec.Pages.Masters
             else if (paging.PageStatus == AEDVStatus.Edit)
             {
                 // On cancel of an edit, the values loaded before editing are copied back from
-                // currRow.
+                // currRow, and the detail rows from their snapshots.
                 _db.CopyClassValue<M_ACCOUNT>(bindRow, currRow);
+                procDet = last_procDet; addrDet = last_addrDet; familyDet = last_familyDet;
             }
             paging.PageStatus = AEDVStatus.None;
             StateHasChanged();
@@ -804,15 +807,15 @@ namespace belreTec.Pages.Masters
             }
         }
 
-        private void onSearchRowClick(sRowEventArg e)
+        private async Task onSearchRowClick(sRowEventArg e)
         {
             if (e.Row == null) return;
             // A leading 0 with a third element makes PageChange load that ID directly instead of a
             // pager position. Clicking a search row does not move the pager itself.
-            PageChange([0, 0, ((AccList)e.Row).ID]);
+            await PageChange([0, 0, ((AccList)e.Row).ID]);
         }
 
-        private async void PageChange(int[] aPage)
+        private async Task PageChange(int[] aPage)
         {
             int nId = 0;
             // The rule is: [0, x, id] loads the given ID, and otherwise the first value is a

@@ -78,6 +78,7 @@ namespace belreTec.Pages.Masters
             areas = await _dbCom.GetAreaList();
             cities = await _dbCom.GetCityList();
             states = await _dbCom.GetStateList();
+            countries = await _dbCom.GetCountryList();
             accTypes = await _dbCom.GetStdList("ACC_AS", "", " AND GROUP_OF = 'PARTY'");
             accAmtTypes = await _dbCom.GetStdList("AMT_TYPE", "", "");
             accHeads = await _dbAcc.GetAccHeadList();
@@ -172,7 +173,7 @@ namespace belreTec.Pages.Masters
                     // The count is passed as the page number, so the last ID in dataItems is the
                     // record shown first.
                     int[] aC = { dataItems.Count, dataItems[dataItems.Count - 1] };
-                    PageChange(aC);
+                    await PageChange(aC);
                 }
                 loading = false;
                 StateHasChanged();
@@ -184,10 +185,9 @@ namespace belreTec.Pages.Masters
             // before bindRow is blanked, so this order must stay.
             _db.CopyClassValue(currRow, bindRow);
             _db.CopyClassValue(bindRow, new M_ACCOUNT());
-            // Detail snapshots are taken here so the save can compare the edited grids against
-            // them.
-            last_procDet = _db.CopyClass(procDet);
-            last_addrDet = _db.CopyClass(addrDet);
+            // A new party starts with no Use As, empty detail grids and empty snapshots, so the
+            // save inserts every row entered.
+            aAccType = new(); procDet = new(); addrDet = new(); last_procDet = new(); last_addrDet = new();
 
             byte[] aTypes = accTypes.Select(x => x.STD_ID).ToArray();
             int? code = await _db.ExecScalerAsync<int?>(@"SELECT MAX(A.ACC_CODE) FROM @YEAR.[M_ACCOUNT] A JOIN @YEAR.M_ACC_TYPE AT ON A.ID = AT.ID WHERE EXISTS
@@ -304,6 +304,10 @@ namespace belreTec.Pages.Masters
                         // Only a successful save returns to View. On failure the form stays in its
                         // edit state so the user can retry.
                         paging.PageStatus = AEDVStatus.View;
+                        if (paging.PageLastStatus == AEDVStatus.Add) dataItems.Add(bindRow.ID);
+                        else if (paging.PageLastStatus == AEDVStatus.Delete) dataItems.Remove(bindRow.ID);
+                        // Read back, so new detail rows carry the IDs the tables gave them.
+                        if (paging.PageLastStatus != AEDVStatus.Delete) await PageChange(new int[] { 0, 0, bindRow.ID });
                     }
                     else
                     {
@@ -343,6 +347,7 @@ namespace belreTec.Pages.Masters
             else if (paging.PageStatus == AEDVStatus.Edit)
             {
                 _db.CopyClassValue(bindRow, currRow);
+                procDet = last_procDet; addrDet = last_addrDet;
             }
             paging.PageStatus = AEDVStatus.View;
             StateHasChanged();
@@ -371,14 +376,14 @@ namespace belreTec.Pages.Masters
                 else accViewRows = allAccViewRows.FindAll(x => x.ACC_NAME.StartsWith(cFltrVal));
             }
         }
-        private void onSearchRowClick(sRowEventArg e)
+        private async Task onSearchRowClick(sRowEventArg e)
         {
             // A click with no row does nothing.
             if (e.Row == null) return;
             int[] aP = { 0, 0, (e.Row as AccList).ID };
-            PageChange(aP);
+            await PageChange(aP);
         }
-        private async void PageChange(int[] aPage)
+        private async Task PageChange(int[] aPage)
         {
             int nId = 0;
             // Two call shapes are handled here. {0, 0, id} from a search row click loads that ID
@@ -389,20 +394,18 @@ namespace belreTec.Pages.Masters
 
             string sql = @"SELECT A.ID, A.ACC_CODE, A.PREFIX, A.ACC_NAME, A.ENG_NAME, A.ADDR_1, A.ADDR_2, A.AREA_ID, A.CITY_ID, A.STATE_ID, A.COUNTRY_ID, A.PINCODE, 
                 A.PHONE_1, A.PHONE_2, A.FAX, A.EMAIL_ADDR, A.MOBILE_1, A.MOBILE_2, A.ACC_HEAD_ID, A.P_ACC_ID, A.REF_NAME, A.REF_MOBILE_1, 
-                AT.OPEN_AMT, AT.OPEN_TYPE_ID, A.PAN_NO, A.TAN_NO, A.GST_NO, A.CST_NO, A.ADHAR_CARD, AT.ACC_TYPE_IDs, AT.DESIGNATION_ID, A.IS_ACTIVE 
+                AT.OPEN_AMT, AT.OPEN_TYPE_ID, A.PAN_NO, A.TAN_NO, A.GST_NO, A.CST_NO, A.ADHAR_CARD, AT.ACC_TYPE_IDs, AT.DESIGNATION_ID, A.IS_BLACKLIST, A.IS_ACTIVE 
                 FROM @YEAR.M_ACCOUNT A 
                 LEFT JOIN @YEAR.M_ACC_TYPE AT ON A.ID = AT.ID 
                 " + $" WHERE A.ID = {nId}";
             var aRows = await _db.GetDataAsync<M_ACCOUNT>(sql);
             _db.CopyClassValue(bindRow, aRows != null && aRows.Count > 0 ? aRows[0] : new M_ACCOUNT());
-            // Sign becomes the type: an amount below 1 gives type 1, otherwise 2. The absolute
-            // value is then shown, so -500 loads as type 1 with 500, and 0 loads as type 1 with 0.
-            bindRow.OPEN_TYPE_ID = (byte)(bindRow.OPEN_AMT < 1 ? 1 : 2);
+            // The stored side (OPEN_TYPE_ID) stays; the amount is shown without its sign.
             bindRow.OPEN_AMT = Math.Abs(bindRow.OPEN_AMT);
 
             // Every comma-separated entry must parse as a byte, because byte.Parse throws on
-            // anything else.
-            string[] aType = bindRow.ACC_TYPE_IDs.Split(',');
+            // anything else. A party no longer there (blank row above) has none.
+            string[] aType = bindRow.ACC_TYPE_IDs?.Split(',') ?? [];
             aAccType = Array.ConvertAll(aType, s => byte.Parse(s)).ToList();
             procDet = await _db.GetDataAsync<M_ACC_PROC>($"SELECT AP.* FROM @YEAR.M_ACC_PROC AP WHERE AP.ACC_ID = {nId}");
             addrDet = await _db.GetDataAsync<M_ACC_ADDR>($"SELECT AA.* FROM @YEAR.M_ACC_ADDR AA WHERE AA.ACC_ID = {nId}");
