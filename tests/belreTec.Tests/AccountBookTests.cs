@@ -31,7 +31,7 @@ public class AccountBookTests : IAsyncLifetime
         return cut;
     }
 
-    private static void Click(IRenderedComponent<MainLayout> cut, string css) => cut.Find(css).Click();
+    private static void Click(IRenderedComponent<MainLayout> cut, string css) => TestDb.Fire(() => cut.Find(css).Click());
 
     /// <summary>Add, once the proposed code (above every code of the page's kind) is shown; returns it.</summary>
     private static string Add(IRenderedComponent<MainLayout> cut)
@@ -42,7 +42,7 @@ public class AccountBookTests : IAsyncLifetime
         return Val(cut, "numACC_CODE");
     }
 
-    private static void Set(IRenderedComponent<MainLayout> cut, string id, object value) => cut.Find("#" + id).Change(value);
+    private static void Set(IRenderedComponent<MainLayout> cut, string id, object value) => TestDb.Fire(() => cut.Find("#" + id).Change(value));
 
     private static string Val(IRenderedComponent<MainLayout> cut, string id) => cut.Find("#" + id).GetAttribute("value");
 
@@ -67,7 +67,7 @@ public class AccountBookTests : IAsyncLifetime
         int nCount = int.Parse(cut.Find(".pg-count").TextContent.Trim('/', ' '));
         Add(cut);
         Set(cut, "txtACC_NAME", cName);
-        cut.Find("#cmbACC_TYPE_ID_4").Change(true);
+        TestDb.Fire(() => cut.Find("#cmbACC_TYPE_ID_4").Change(true));
         Set(cut, "cmbACC_HEAD_ID", "8");
         Set(cut, "cmbAREA_ID", "4");
         Set(cut, "txtPINCODE", "999999");
@@ -97,6 +97,7 @@ public class AccountBookTests : IAsyncLifetime
         cut = Open<BookMst>();
         Search(cut, cName);
         Click(cut, ".pg-edit");
+        cut.WaitForElement(".pg-save");
         Set(cut, "numOPEN_AMT", "1600");
         Set(cut, "cmbOPEN_TYPE_ID", "1");
         Click(cut, ".pg-save");
@@ -120,7 +121,7 @@ public class AccountBookTests : IAsyncLifetime
         Set(cut, "cmbOPEN_TYPE_ID", "2");
         Click(cut, ".pg-save");
         Toast(cut, "1. Use As is compulsory!");
-        cut.Find("#cmbACC_TYPE_ID_3").Change(true);
+        TestDb.Fire(() => cut.Find("#cmbACC_TYPE_ID_3").Change(true));
         Click(cut, ".pg-save");
         Toast(cut, "Book Entry Add Successfully...");
 

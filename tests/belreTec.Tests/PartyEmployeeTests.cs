@@ -46,7 +46,7 @@ public class PartyEmployeeTests : IAsyncLifetime
     /// <summary>Saves and waits until the page is back in view mode, done loading, with the toast shown.</summary>
     private static void Save(IRenderedComponent<MainLayout> cut, string cToast)
     {
-        cut.Find(".pg-save").Click();
+        TestDb.Fire(() => cut.Find(".pg-save").Click());
         cut.WaitForAssertion(() => { Assert.False(cut.Find(".pg-search").HasAttribute("disabled")); Assert.Contains(cToast, cut.Markup); }, wait);
     }
 
@@ -55,7 +55,7 @@ public class PartyEmployeeTests : IAsyncLifetime
     {
         if (cut.Find("#txtACC_NAME").GetAttribute("value") != cName)
         {
-            cut.Find(".pg-search").Click();
+            TestDb.Fire(() => cut.Find(".pg-search").Click());
             cut.WaitForAssertion(() => cut.FindAll(".vb-form-search tr.dg-row").First(r => r.TextContent.Contains(cName)).Click(), wait);
         }
         cut.WaitForAssertion(() => { Assert.Equal(cName, cut.Find("#txtACC_NAME").GetAttribute("value")); shown(); }, wait);
@@ -63,9 +63,9 @@ public class PartyEmployeeTests : IAsyncLifetime
 
     private static void AddGridRow(IRenderedComponent<MainLayout> cut, string cGrid, params (string, string)[] aCells)
     {
-        cut.Find($"#{cGrid} .dg-add").Click();
+        TestDb.Fire(() => cut.Find($"#{cGrid} .dg-add").Click());
         foreach (var (cName, cValue) in aCells) cut.WaitForElement($"#{cGrid} tr.dg-editing [name={cName}]", wait).Change(cValue);
-        cut.Find($"#{cGrid} .dg-ok").Click();
+        TestDb.Fire(() => cut.Find($"#{cGrid} .dg-ok").Click());
     }
 
     [Fact]
@@ -74,17 +74,17 @@ public class PartyEmployeeTests : IAsyncLifetime
         string cName = cRun + " Shah Traders";
         var cut = Open<PartyMst>();
         string cCount = cut.Find(".pg-count").TextContent.Trim();
-        cut.Find(".pg-add").Click();
+        TestDb.Fire(() => cut.Find(".pg-add").Click());
         cut.WaitForAssertion(() => Assert.NotEqual("0", cut.Find("#numACC_CODE").GetAttribute("value")), wait);
-        cut.Find("#txtACC_NAME").Change(cName);
+        TestDb.Fire(() => cut.Find("#txtACC_NAME").Change(cName));
         // No Use As ticked yet.
-        cut.Find(".pg-save").Click();
+        TestDb.Fire(() => cut.Find(".pg-save").Click());
         cut.WaitForAssertion(() => Assert.Contains("Use As is compulsory!", cut.Markup), wait);
-        cut.Find("#cmbACC_TYPE_ID_1").Change(true);
-        cut.Find("#numOPEN_AMT").Change("5000");
-        cut.Find("#cmbOPEN_TYPE_ID").Change("1");
-        cut.Find("#chkIS_BLACKLIST").Change(true);
-        cut.Find("#cmbSTATE_ID").Change("1");
+        TestDb.Fire(() => cut.Find("#cmbACC_TYPE_ID_1").Change(true));
+        TestDb.Fire(() => cut.Find("#numOPEN_AMT").Change("5000"));
+        TestDb.Fire(() => cut.Find("#cmbOPEN_TYPE_ID").Change("1"));
+        TestDb.Fire(() => cut.Find("#chkIS_BLACKLIST").Change(true));
+        TestDb.Fire(() => cut.Find("#cmbSTATE_ID").Change("1"));
         cut.WaitForAssertion(() => Assert.Equal("1", cut.Find("#cmbCOUNTRY_ID").GetAttribute("value")), wait);
         Assert.Contains("India", cut.Find("#cmbCOUNTRY_ID").TextContent);
         AddGridRow(cut, "detGridAddr", ("ADDR_TYPE_ID", "2"), ("ADDR_1", "12, Ring Road"), ("ADDR_2", "Near Bridge"), ("CITY_ID", "1"));
@@ -93,10 +93,10 @@ public class PartyEmployeeTests : IAsyncLifetime
         Assert.Equal("/ " + (int.Parse(cCount[2..]) + 1), cut.Find(".pg-count").TextContent.Trim());
 
         // Edited at once: the address row just added moves to Surat.
-        cut.Find(".pg-edit").Click();
-        cut.WaitForElement("#detGridAddr .dg-edit", wait).Click();
-        cut.WaitForElement("#detGridAddr tr.dg-editing [name=CITY_ID]", wait).Change("2");
-        cut.Find("#detGridAddr .dg-ok").Click();
+        TestDb.Fire(() => cut.Find(".pg-edit").Click());
+        TestDb.Fire(() => cut.WaitForElement("#detGridAddr .dg-edit", wait).Click());
+        TestDb.Fire(() => cut.WaitForElement("#detGridAddr tr.dg-editing [name=CITY_ID]", wait).Change("2"));
+        TestDb.Fire(() => cut.Find("#detGridAddr .dg-ok").Click());
         Save(cut, "Party Entry Edit Successfully...");
 
         // Reloaded: the page opens afresh and the party is picked from the search list (unless it opens on it).
@@ -113,14 +113,14 @@ public class PartyEmployeeTests : IAsyncLifetime
         });
 
         // Cancel of an edit puts back the detail rows.
-        cut.Find(".pg-edit").Click();
-        cut.WaitForElement("#detGridAddr .dg-delete", wait).Click();
+        TestDb.Fire(() => cut.Find(".pg-edit").Click());
+        TestDb.Fire(() => cut.WaitForElement("#detGridAddr .dg-delete", wait).Click());
         cut.WaitForAssertion(() => Assert.Empty(cut.FindAll("#detGridAddr tr.dg-row")), wait);
-        cut.Find(".pg-cancel").Click();
+        TestDb.Fire(() => cut.Find(".pg-cancel").Click());
         cut.WaitForAssertion(() => Assert.Single(cut.FindAll("#detGridAddr tr.dg-row")), wait);
 
         // Add starts with no Use As and empty detail grids.
-        cut.Find(".pg-add").Click();
+        TestDb.Fire(() => cut.Find(".pg-add").Click());
         cut.WaitForAssertion(() => Assert.Empty(cut.FindAll("#detGridAddr tr.dg-row")), wait);
         Assert.False(cut.Find("#cmbACC_TYPE_ID_1").HasAttribute("checked"));
     }
@@ -134,12 +134,12 @@ public class PartyEmployeeTests : IAsyncLifetime
 
         var cut = Open<EmployeeMst>();
         Assert.Contains("India", cut.Find("#cmbCOUNTRY_ID").TextContent);
-        cut.Find(".pg-add").Click();
+        TestDb.Fire(() => cut.Find(".pg-add").Click());
         cut.WaitForAssertion(() => Assert.NotEqual("0", cut.Find("#numACC_CODE").GetAttribute("value")), wait);
-        cut.Find("#txtACC_NAME").Change(cName);
-        cut.Find("#cmbDEPT_ID").Change(nDept.ToString());
-        cut.Find("#cmbDESIGNATION_ID").Change("5");
-        cut.Find("#numSALARY").Change("15000");
+        TestDb.Fire(() => cut.Find("#txtACC_NAME").Change(cName));
+        TestDb.Fire(() => cut.Find("#cmbDEPT_ID").Change(nDept.ToString()));
+        TestDb.Fire(() => cut.Find("#cmbDESIGNATION_ID").Change("5"));
+        TestDb.Fire(() => cut.Find("#numSALARY").Change("15000"));
         AddGridRow(cut, "detGridFamily", ("REL_TYPE_ID", "3"), ("REL_NAME", "Sita"));
         Save(cut, "Employee Entry Add Successfully...");
 
@@ -153,14 +153,14 @@ public class PartyEmployeeTests : IAsyncLifetime
         var acc = ctx.Services.GetRequiredService<IAccount_Services>();
         Assert.Contains(await acc.GetAccList(AccTypes.Operator, ""), x => x.ACC_NAME == cName);
 
-        cut.Find(".pg-add").Click();
+        TestDb.Fire(() => cut.Find(".pg-add").Click());
         cut.WaitForAssertion(() => Assert.Empty(cut.FindAll("#detGridFamily tr.dg-row")), wait);
         Assert.Empty(cut.FindAll("#detGridProc tr.dg-row"));
         Assert.Empty(cut.FindAll("#detGridAddr tr.dg-row"));
         // Saving the next one leaves the first one's family row alone.
-        cut.Find("#txtACC_NAME").Change(cRun + " Suresh Shah");
-        cut.Find("#cmbDEPT_ID").Change(nDept.ToString());
-        cut.Find("#cmbDESIGNATION_ID").Change("4");
+        TestDb.Fire(() => cut.Find("#txtACC_NAME").Change(cRun + " Suresh Shah"));
+        TestDb.Fire(() => cut.Find("#cmbDEPT_ID").Change(nDept.ToString()));
+        TestDb.Fire(() => cut.Find("#cmbDESIGNATION_ID").Change("4"));
         Save(cut, "Employee Entry Add Successfully...");
         Assert.Equal(1, await db.ExecScalerAsync<int>("SELECT COUNT(1) FROM @YEAR.M_ACC_RELATIVE R JOIN @YEAR.M_ACCOUNT A ON R.ACC_ID = A.ID WHERE A.ACC_NAME LIKE 'I8-%'"));
     }

@@ -61,18 +61,18 @@ public class ReportData : IAsyncLifetime
     {
         using var ctx = TestDb.NewContext();
         var cut = ctx.RenderPage<TPage>();
-        cut.WaitForElement(".pg-add:not([disabled])").Click();
-        cut.Find("#cmbMAIN_ACC_ID").Change(Acc["Cash"].ToString());
-        cut.Find("#txt_VOU_CHR").Change("ZRP");
-        cut.Find("#txtVOU_DATE").Change(cDate);
+        TestDb.Fire(() => cut.WaitForElement(".pg-add:not([disabled])").Click());
+        TestDb.Fire(() => cut.Find("#cmbMAIN_ACC_ID").Change(Acc["Cash"].ToString()));
+        TestDb.Fire(() => cut.Find("#txt_VOU_CHR").Change("ZRP"));
+        TestDb.Fire(() => cut.Find("#txtVOU_DATE").Change(cDate));
         foreach ((string cAcc, decimal nAmt) in lines)
         {
-            cut.WaitForElement("#detGrid .dg-add").Click();
-            cut.WaitForElement("input[name=DET_ACC_ID]").Change("Zrp " + cAcc);
-            cut.Find("input[name=AMOUNT]").Change(nAmt.ToString());
-            cut.Find("#detGrid .dg-ok").Click();
+            TestDb.Fire(() => cut.WaitForElement("#detGrid .dg-add").Click());
+            TestDb.Fire(() => cut.WaitForElement("input[name=DET_ACC_ID]").Change("Zrp " + cAcc));
+            TestDb.Fire(() => cut.Find("input[name=AMOUNT]").Change(nAmt.ToString()));
+            TestDb.Fire(() => cut.Find("#detGrid .dg-ok").Click());
         }
-        cut.Find(".pg-save").Click();
+        TestDb.Fire(() => cut.Find(".pg-save").Click());
         cut.WaitForAssertion(() => Assert.Contains("Entry Add Successfully.", cut.Markup));
     }
 
@@ -114,16 +114,16 @@ public class ReportTests(ReportData data) : IDisposable
         string[] foot = Rows(cut, "tr.dg-foot")[0].Split('|');
         Assert.Equal(foot[1], foot[3]);
 
-        cut.Find("#cmbFORMAT_TYPE").Change("1");
+        TestDb.Fire(() => cut.Find("#cmbFORMAT_TYPE").Change("1"));
         cut.WaitForAssertion(() => Assert.Contains("|Zrp Party|0.00|500.00|700.00|0.00|200.00|0.00", Rows(cut)));
         foot = Rows(cut, "tr.dg-foot")[0].Split('|');
         Assert.Equal((foot[2], foot[4], foot[6]), (foot[3], foot[5], foot[7]));
-        cut.Find("#radVIEW_2").Change(true);
+        TestDb.Fire(() => cut.Find("#radVIEW_2").Change(true));
         cut.WaitForAssertion(() => Assert.Contains("Current Assets", cut.FindAll(".rpt-area tr.dg-group").Select(x => x.TextContent)));
         // A new view starts ungrouped, as its radio shows.
-        cut.Find("#cmbFORMAT_TYPE").Change("2");
+        TestDb.Fire(() => cut.Find("#cmbFORMAT_TYPE").Change("2"));
         cut.WaitForAssertion(() => Assert.Contains(Rows(cut), x => x.StartsWith("Zrp Party|200.00|")));
-        cut.Find("#cmbFORMAT_TYPE").Change("1");
+        TestDb.Fire(() => cut.Find("#cmbFORMAT_TYPE").Change("1"));
         cut.WaitForAssertion(() => Assert.Contains("|Zrp Party|0.00|500.00|700.00|0.00|200.00|0.00", Rows(cut)));
         Assert.Empty(cut.FindAll(".rpt-area tr.dg-group"));
     }
@@ -134,11 +134,11 @@ public class ReportTests(ReportData data) : IDisposable
         var cut = ctx.RenderPage<RptTarij>();
         cut.WaitForElement("#cmbACC_HEAD_ID option[value='8']");
         Assert.Empty(Rows(cut));
-        cut.Find("#cmbACC_HEAD_ID").Change("8");
-        cut.Find(".rpt-load").Click();
+        TestDb.Fire(() => cut.Find("#cmbACC_HEAD_ID").Change("8"));
+        TestDb.Fire(() => cut.Find(".rpt-load").Click());
         cut.WaitForAssertion(() => Assert.Contains("0|Zrp Party|0.00|500.00|700.00|0.00|200.00|0.00", Rows(cut)));
         Assert.DoesNotContain(Rows(cut), x => x.Contains("Zrp Capital"));
-        cut.Find("#radVIEW_2").Change(true);
+        TestDb.Fire(() => cut.Find("#radVIEW_2").Change(true));
         cut.WaitForAssertion(() => Assert.Contains("Cash-in-Hand", cut.FindAll(".rpt-area tr.dg-group").Select(x => x.TextContent)));
     }
 
@@ -148,14 +148,14 @@ public class ReportTests(ReportData data) : IDisposable
         var cut = ctx.RenderPage<RptLedger>();
         cut.WaitForElement("#cmbACC input");
         Pick(cut, "#cmbACC", "Zrp Cash");
-        cut.Find(".rpt-load").Click();
+        TestDb.Fire(() => cut.Find(".rpt-load").Click());
         // Credits 800 less debits 2650 (the opening 1000 with them): 1850 Dr.
         cut.WaitForAssertion(() => Assert.Equal("||||||800.00|2,650.00|1,850.00|Dr.", Rows(cut, "tr.dg-foot")[0]));
         Assert.Equal("10-05-26|Zrp Party|Cash Receipt|ZRP|1||0.00|700.00|1,700.00|Dr.", Rows(cut)[1]);
         Assert.Equal($"/receiptcash?EntryID={data.RecId}", cut.FindAll("tr.dg-row")[1].QuerySelector("a.dg-link").GetAttribute("href"));
         // Only the lines against the chosen book.
         Pick(cut, "#cmbBOOK", "Zrp Sales");
-        cut.Find(".rpt-load").Click();
+        TestDb.Fire(() => cut.Find(".rpt-load").Click());
         cut.WaitForAssertion(() => Assert.Equal(2, Rows(cut).Count));
         Assert.EndsWith("|900.00|1,900.00|Dr.", Rows(cut)[1]);
     }
@@ -166,16 +166,16 @@ public class ReportTests(ReportData data) : IDisposable
         var cut = ctx.RenderPage<RptCashDayBook>();
         // The first render loads today's book of the default cash account; the rows of a Load would join it.
         cut.WaitForAssertion(() => Assert.Contains(Rows(cut), x => x.StartsWith("||||Closing Amount|")));
-        cut.Find("#cmbCOMPANY").Change(data.Acc["Cash"].ToString());
-        cut.Find("#txtInftDate").Change("2026-05-10");
-        cut.Find("#txtInftDate_to").Change("2026-05-11");
-        cut.Find(".rpt-load").Click();
+        TestDb.Fire(() => cut.Find("#cmbCOMPANY").Change(data.Acc["Cash"].ToString()));
+        TestDb.Fire(() => cut.Find("#txtInftDate").Change("2026-05-10"));
+        TestDb.Fire(() => cut.Find("#txtInftDate_to").Change("2026-05-11"));
+        TestDb.Fire(() => cut.Find(".rpt-load").Click());
         // Summary: receipts beside payments, the day's totals (with the opening), its closing and the next day's opening.
         cut.WaitForAssertion(() => Assert.Equal(["Opening Amount|1,000.00||1,000.00||||", "Zrp Party|700.00||700.00|Zrp Purchase|600.00||600.00",
             "Zrp Sales|900.00||900.00|Zrp Rent|200.00||200.00", "|2,600.00||2,600.00||800.00||800.00", "||||Closing Amount|1,800.00||",
             "Opening Amount|1,800.00||1,800.00||||", "Zrp Interest|50.00||50.00||||", "|1,850.00||1,850.00||||", "||||Closing Amount|1,850.00||"], Rows(cut)));
 
-        cut.Find("#radRptType_2").Change(true);
+        TestDb.Fire(() => cut.Find("#radRptType_2").Change(true));
         cut.WaitForAssertion(() => Assert.Contains("ZRP/1|Zrp Party|700.00||700.00|ZRP/1|Zrp Purchase|600.00||600.00", Rows(cut)));
         Assert.Equal("||||||Closing Amount|1,850.00||", Rows(cut)[^1]);
     }
@@ -185,12 +185,12 @@ public class ReportTests(ReportData data) : IDisposable
     {
         var cut = ctx.RenderPage<RptRegister>();
         cut.WaitForElement("#cmbEntryTypeList option[value='RECC']");
-        cut.Find("#cmbEntryTypeList").Change("RECC");
-        cut.Find("#txtSrchFrom").Change("ZRP");
-        cut.Find(".rpt-load").Click();
+        TestDb.Fire(() => cut.Find("#cmbEntryTypeList").Change("RECC"));
+        TestDb.Fire(() => cut.Find("#txtSrchFrom").Change("ZRP"));
+        TestDb.Fire(() => cut.Find(".rpt-load").Click());
         // The first render's own load (of the first type) may end after this one: Load again once it has.
         cut.WaitForAssertion(() => Assert.Contains("Zrp Interest", cut.Find(".rpt-area").TextContent));
-        cut.Find(".rpt-load").Click();
+        TestDb.Fire(() => cut.Find(".rpt-load").Click());
         cut.WaitForAssertion(() => Assert.Equal(["10-05-2026|ZRP|1|Zrp Party|Zrp Cash|700.00", "|||Zrp Sales|Zrp Cash|900.00", "11-05-2026|ZRP|2|Zrp Interest|Zrp Cash|50.00"],
             cut.FindAll(".rpt-area tr.dg-row").Select(tr => string.Join("|", tr.Children.Where((_, i) => i is < 3 or 4 or 5 or 7).Select(td => td.TextContent.Trim())))));
         Assert.Equal("Cash Receipt Register", cut.Find(".rpt-title").TextContent);

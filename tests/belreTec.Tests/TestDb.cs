@@ -41,4 +41,12 @@ public static class TestDb
         await db.SetJS(ctx.JSInterop.JSRuntime);
         foreach (string cSql in statements) await db.UpdateSqlAsync(cSql);
     }
+
+    /// <summary>Fires a click or change again when a render in between replaced the element's handler.</summary>
+    public static void Fire(Action act)
+    {
+        for (int i = 0; ; i++)
+            try { act(); return; }
+            catch (Bunit.Rendering.UnknownEventHandlerIdException) when (i < 40) { Thread.Sleep(50); }
+    }
 }

@@ -17,9 +17,12 @@ namespace valbemexBlazor
     {
         private readonly string cConnStr;
         private string yearDB;
-        // The statements of Beging .. End, and the parameter values of the SQL that GetUpdateSql returned.
-        private readonly List<string> batch = new();
+        // The statements of Beging .. End, and the parameter values of the SQL that GetUpdateSql returned. An INSERT
+        // that leaves the key to the table's identity carries the setter that hands the new key back to its row.
+        private readonly List<(string, Action<object>)> batch = new();
         private DynamicParameters batchArgs = new();
+        // The statements behind each text GetUpdateSql returned, until AddSql queues them.
+        private readonly Dictionary<string, List<(string, Action<object>)>> made = new();
 
         public Sql_DB(IConfiguration config)
         {
@@ -96,8 +99,8 @@ namespace valbemexBlazor
             var args = new DynamicParameters();
             string cSql = UpdateSql(table, status, [row], [oldRow], false, args);
             if (cSql == "") return;
-            using var con = new NpgsqlConnection(cConnStr);
-            await con.ExecuteAsync(cSql, args);
+            made.Remove(cSql, out var parts);
+            await Run(parts, args);
         }
 
         /// <summary>The row's statement for AddSql; its values are kept here and bound in End.</summary>
@@ -131,10 +134,14 @@ namespace valbemexBlazor
                 return "@" + n;
             }
             string Where(T row) => string.Join(" AND ", keys.Select(k => k.Name + " = " + Val(k, row)));
-            string Insert(T row)
+            (string, Action<object>) Insert(T row)
             {
                 var aCols = keys.Except(cols).Where(k => Convert.ToInt64(k.GetValue(row)) > 0).Concat(cols).ToList();
-                return $"INSERT INTO {cTable} ({string.Join(", ", aCols.Select(c => c.Name))}) VALUES ({string.Join(", ", aCols.Select(c => Val(c, row)))})";
+                string cSql = $"INSERT INTO {cTable} ({string.Join(", ", aCols.Select(c => c.Name))}) VALUES ({string.Join(", ", aCols.Select(c => Val(c, row)))})";
+                // The identity the table gives is handed back to the row, so a later edit or delete finds it.
+                var id = keys.Except(aCols).FirstOrDefault();
+                if (id == null) return (cSql, null);
+                return (cSql + " RETURNING " + id.Name, v => id.SetValue(row, Convert.ChangeType(v, id.PropertyType, CultureInfo.InvariantCulture)));
             }
             // An edit writes the columns that differ from the row's snapshot, so columns a page does not load stay as stored.
             string Update(T row, T old)
@@ -146,24 +153,27 @@ namespace valbemexBlazor
             string Delete(T row) => $"DELETE FROM {cTable} WHERE {Where(row)}";
             string KeyOf(T row) => string.Join("|", keys.Select(k => Convert.ToString(k.GetValue(row), CultureInfo.InvariantCulture)));
 
-            var lSql = new List<string>();
+            var lSql = new List<(string, Action<object>)>();
             if (status == AEDVStatus.Delete)
-                lSql.AddRange(rows.Select(r => Delete(r ?? oldRows[0])));
+                lSql.AddRange(rows.Select(r => (Delete(r ?? oldRows[0]), (Action<object>)null)));
             else if (status is not (AEDVStatus.Add or AEDVStatus.Insert or AEDVStatus.Edit))
                 return "";
             else if (!lIsList)
-                lSql.Add(status == AEDVStatus.Edit ? Update(rows[0], oldRows[0]) : Insert(rows[0]));
+                lSql.Add(status == AEDVStatus.Edit ? (Update(rows[0], oldRows[0]), null) : Insert(rows[0]));
             else
             {
-                lSql.AddRange(oldRows.Where(o => !rows.Any(r => KeyOf(r) == KeyOf(o))).Select(Delete));
+                lSql.AddRange(oldRows.Where(o => !rows.Any(r => KeyOf(r) == KeyOf(o))).Select(o => (Delete(o), (Action<object>)null)));
                 foreach (T row in rows)
                 {
                     T old = oldRows.Find(o => KeyOf(o) == KeyOf(row));
                     if (old == null) lSql.Add(Insert(row));
-                    else lSql.Add(Update(row, old));
+                    else lSql.Add((Update(row, old), null));
                 }
             }
-            return string.Join(";\n", lSql.Where(x => x != ""));
+            lSql.RemoveAll(x => x.Item1 == "");
+            string cText = string.Join(";\n", lSql.Select(x => x.Item1));
+            if (cText != "") made[cText] = lSql;
+            return cText;
         }
         #endregion
 
@@ -172,12 +182,14 @@ namespace valbemexBlazor
         public void Beging()
         {
             batch.Clear();
+            made.Clear();
             batchArgs = new DynamicParameters();
         }
 
         public void AddSql(string sql)
         {
-            if (!string.IsNullOrWhiteSpace(sql)) batch.Add(sql);
+            if (made.Remove(sql ?? "", out var parts)) batch.AddRange(parts);
+            else if (!string.IsNullOrWhiteSpace(sql)) batch.Add((sql, null));
         }
 
         /// <summary>Runs the batch in one transaction: "" on success, else the error text (and nothing is kept).</summary>
@@ -185,11 +197,7 @@ namespace valbemexBlazor
         {
             try
             {
-                using var con = new NpgsqlConnection(cConnStr);
-                await con.OpenAsync();
-                using var tran = await con.BeginTransactionAsync();
-                foreach (string cSql in batch) await con.ExecuteAsync(SqlRewrite.ToPg(cSql, yearDB), batchArgs, tran);
-                await tran.CommitAsync();
+                await Run(batch, batchArgs);
                 return "";
             }
             catch (Exception ex)
@@ -201,6 +209,22 @@ namespace valbemexBlazor
             {
                 Beging();
             }
+        }
+        // Runs the statements in one transaction; the new identities reach their rows once it is committed.
+        private async Task Run(List<(string, Action<object>)> statements, DynamicParameters args)
+        {
+            using var con = new NpgsqlConnection(cConnStr);
+            await con.OpenAsync();
+            using var tran = await con.BeginTransactionAsync();
+            var keys = new List<(Action<object>, object)>();
+            foreach (var (cSql, setKey) in statements)
+            {
+                string cPg = SqlRewrite.ToPg(cSql, yearDB);
+                if (setKey == null) await con.ExecuteAsync(cPg, args, tran);
+                else keys.Add((setKey, await con.ExecuteScalarAsync(cPg, args, tran)));
+            }
+            await tran.CommitAsync();
+            keys.ForEach(k => k.Item1(k.Item2));
         }
         #endregion
 
