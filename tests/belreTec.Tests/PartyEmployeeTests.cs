@@ -155,6 +155,7 @@ public class PartyEmployeeTests : IAsyncLifetime
 
         TestDb.Fire(() => cut.Find(".pg-add").Click());
         cut.WaitForAssertion(() => Assert.Empty(cut.FindAll("#detGridFamily tr.dg-row")), wait);
+        cut.WaitForAssertion(() => Assert.NotEqual("0", cut.Find("#numACC_CODE").GetAttribute("value")), wait);
         Assert.Empty(cut.FindAll("#detGridProc tr.dg-row"));
         Assert.Empty(cut.FindAll("#detGridAddr tr.dg-row"));
         // Saving the next one leaves the first one's family row alone.

@@ -735,8 +735,6 @@ namespace belreTec.Pages.Masters
                         // new ID and a delete removes it. An edit does not change the list.
                         if (paging.PageLastStatus == AEDVStatus.Add) dataItems.Add(bindRow.ID);
                         else if (paging.PageLastStatus == AEDVStatus.Delete) dataItems.Remove(bindRow.ID);
-                        // Read back, so new detail rows carry the IDs the tables gave them.
-                        if (paging.PageLastStatus != AEDVStatus.Delete) await PageChange([0, 0, bindRow.ID]);
                     }
                     else
                     {

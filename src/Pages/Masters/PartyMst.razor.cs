@@ -306,8 +306,6 @@ namespace belreTec.Pages.Masters
                         paging.PageStatus = AEDVStatus.View;
                         if (paging.PageLastStatus == AEDVStatus.Add) dataItems.Add(bindRow.ID);
                         else if (paging.PageLastStatus == AEDVStatus.Delete) dataItems.Remove(bindRow.ID);
-                        // Read back, so new detail rows carry the IDs the tables gave them.
-                        if (paging.PageLastStatus != AEDVStatus.Delete) await PageChange(new int[] { 0, 0, bindRow.ID });
                     }
                     else
                     {
@@ -404,8 +402,8 @@ namespace belreTec.Pages.Masters
             bindRow.OPEN_AMT = Math.Abs(bindRow.OPEN_AMT);
 
             // Every comma-separated entry must parse as a byte, because byte.Parse throws on
-            // anything else. A party no longer there (blank row above) has none.
-            string[] aType = bindRow.ACC_TYPE_IDs?.Split(',') ?? [];
+            // anything else.
+            string[] aType = bindRow.ACC_TYPE_IDs.Split(',');
             aAccType = Array.ConvertAll(aType, s => byte.Parse(s)).ToList();
             procDet = await _db.GetDataAsync<M_ACC_PROC>($"SELECT AP.* FROM @YEAR.M_ACC_PROC AP WHERE AP.ACC_ID = {nId}");
             addrDet = await _db.GetDataAsync<M_ACC_ADDR>($"SELECT AA.* FROM @YEAR.M_ACC_ADDR AA WHERE AA.ACC_ID = {nId}");
