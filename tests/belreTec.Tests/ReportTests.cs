@@ -56,14 +56,20 @@ public class ReportData : IAsyncLifetime
         RecId = await db.ExecScalerAsync<int>("SELECT ID FROM @YEAR.T_VOUCHER WHERE VOU_CHR = 'ZRP' AND TRANS_TYPE = 'RECC' AND VOU_NO = 1");
     }
 
+    private readonly Dictionary<Type, int> count = new();
+
     /// <summary>Adds a voucher on its entry page as a user does: cash account, prefix, date, then each line.</summary>
     private void Voucher<TPage>(string cDate, params (string cAcc, decimal nAmt)[] lines) where TPage : IComponent
     {
         using var ctx = TestDb.NewContext();
         var cut = ctx.RenderPage<TPage>();
         TestDb.Fire(() => cut.WaitForElement(".pg-add:not([disabled])").Click());
+        // The number proposed on Add comes first; then the one of the prefix, the next of its type.
+        cut.WaitForAssertion(() => Assert.NotEqual("0", cut.Find("#txt_VOU_CHR_no").GetAttribute("value")));
         TestDb.Fire(() => cut.Find("#cmbMAIN_ACC_ID").Change(Acc["Cash"].ToString()));
         TestDb.Fire(() => cut.Find("#txt_VOU_CHR").Change("ZRP"));
+        string cNo = (count[typeof(TPage)] = count.GetValueOrDefault(typeof(TPage)) + 1).ToString();
+        cut.WaitForAssertion(() => Assert.Equal(cNo, cut.Find("#txt_VOU_CHR_no").GetAttribute("value")));
         TestDb.Fire(() => cut.Find("#txtVOU_DATE").Change(cDate));
         foreach ((string cAcc, decimal nAmt) in lines)
         {
