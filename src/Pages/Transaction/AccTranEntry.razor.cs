@@ -1164,7 +1164,7 @@ public class AccTranEntry : ComponentBase, IDisposable
                     if (paging.PageLastStatus == AEDVStatus.Delete) tSrv.ShowWarning(localizer["Entry {0} Successfully.", paging.PageLastStatus.ToString()]);
                     else tSrv.ShowSuccess(localizer["Entry {0} Successfully.", paging.PageLastStatus.ToString()]);
                     paging.PageStatus = AEDVStatus.View;
-                    // Reloaded as saved: the adjustments take their table ids and the pager reaches the voucher.
+                    // Reloaded as saved, so the pager reaches the voucher.
                     if (paging.PageLastStatus != AEDVStatus.Delete) PageChange(new int[] { 0, 0, bindRow.ID });
                 }
                 else
