@@ -82,19 +82,12 @@ public class ReportData : IAsyncLifetime
         cut.WaitForAssertion(() => Assert.Contains("Entry Add Successfully.", cut.Markup));
     }
 
-    public async Task DisposeAsync()
-    {
-        using var ctx = TestDb.NewContext();
-        ISqlDB db = ctx.Services.GetRequiredService<ISqlDB>();
-        await db.SetJS(ctx.JSInterop.JSRuntime);
-        foreach (string cSql in new[] {
-                     "DELETE @YEAR.[T_JOURNAL] WHERE VOU_CHR = 'ZRP'",
-                     "DELETE @YEAR.[T_VOUCHER_DET] WHERE VOUCHER_ID IN (SELECT ID FROM @YEAR.T_VOUCHER WHERE VOU_CHR = 'ZRP')",
-                     "DELETE @YEAR.[T_VOUCHER] WHERE VOU_CHR = 'ZRP'",
-                     "DELETE @YEAR.[M_ACC_TYPE] WHERE ID IN (SELECT ID FROM @YEAR.M_ACCOUNT WHERE ACC_NAME LIKE 'Zrp %')",
-                     "DELETE @YEAR.[M_ACCOUNT] WHERE ACC_NAME LIKE 'Zrp %'" })
-            await db.UpdateSqlAsync(cSql);
-    }
+    public Task DisposeAsync() => TestDb.RunSql(
+        "DELETE @YEAR.[T_JOURNAL] WHERE VOU_CHR = 'ZRP'",
+        "DELETE @YEAR.[T_VOUCHER_DET] WHERE VOUCHER_ID IN (SELECT ID FROM @YEAR.T_VOUCHER WHERE VOU_CHR = 'ZRP')",
+        "DELETE @YEAR.[T_VOUCHER] WHERE VOU_CHR = 'ZRP'",
+        "DELETE @YEAR.[M_ACC_TYPE] WHERE ID IN (SELECT ID FROM @YEAR.M_ACCOUNT WHERE ACC_NAME LIKE 'Zrp %')",
+        "DELETE @YEAR.[M_ACCOUNT] WHERE ACC_NAME LIKE 'Zrp %'");
 }
 
 [Collection("Reports")]

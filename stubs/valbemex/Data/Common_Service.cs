@@ -54,8 +54,7 @@ namespace valbemexBlazor
 
         /// <summary>The page's setting of that name, null when there is none.</summary>
         public async Task<M_APP_SETTINGS> GetDefValue(string pageName, string name) =>
-            (await Load<M_APP_SETTINGS>("SELECT NAME, VALUE, FROM_VAL, TO_VAL FROM @YEAR.M_APP_SETTINGS WHERE PAGE_NAME = @pageName AND NAME = @name ORDER BY ID",
-                new { pageName, name })).FirstOrDefault();
+            (await GetDefValues(pageName)).Find(x => x.NAME == name);
 
         /// <summary>The IDs of the table's rows matching where (given SQL, without WHERE), in the given order.</summary>
         public Task<List<int>> GetIDList(string table, string orderBy, string where) =>
