@@ -14,6 +14,8 @@ var app = builder.Build();
 app.MapStaticAssets();
 app.UseAntiforgery();
 app.MapRazorComponents<belreTec.App>().AddInteractiveServerRenderMode();
+// The program has no page at its root: the root address opens the first page of the menu.
+app.MapGet("/", () => Results.Redirect("accheadmst"));
 app.Run();
 
 public partial class Program
