@@ -77,6 +77,7 @@ public class AccountBookTests : IAsyncLifetime
         Click(cut, ".pg-save");
         Toast(cut, "Account Entry Add Successfully...");
         cut.WaitForAssertion(() => Assert.Equal("/ " + (nCount + 1), cut.Find(".pg-count").TextContent));
+        Assert.Equal((nCount + 1).ToString(), cut.Find(".pg-no").GetAttribute("value"));
 
         Click(cut, ".pg-first");
         cut.WaitForAssertion(() => Assert.NotEqual(cName, Val(cut, "txtACC_NAME")));

@@ -178,6 +178,17 @@ public class MasterHeadTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task TreeSelectsTheClickedNode()
+    {
+        var tree = ctx.RenderPage<AccHeadTree>();
+        Wait(tree, () => Assert.NotEmpty(tree.FindAll("#cmbAC_HEAD_OF option[value='1']")));
+        await Pick(tree, "#cmbAC_HEAD_OF", "Balance Sheet");
+        Wait(tree, () => Assert.Equal("Liabilities", tree.Find(".tree-sel").TextContent));
+        await tree.FindAll(".tree-text").First(x => x.TextContent == "Assets").ClickAsync(new MouseEventArgs());
+        Assert.Equal("Assets", tree.Find(".tree-sel").TextContent);
+    }
+
+    [Fact]
     public async Task HeadTakingItsChildOrItselfAsParentIsSavedWithoutOne()
     {
         IRenderedComponent<MainLayout> cut;

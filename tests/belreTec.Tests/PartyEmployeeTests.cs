@@ -126,6 +126,18 @@ public class PartyEmployeeTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task PartySearchListIsInNameOrder()
+    {
+        await db.UpdateSqlAsync("INSERT INTO @YEAR.M_ACCOUNT (ID, ACC_CODE, ACC_NAME, ACC_HEAD_ID, MOBILE_1) VALUES (-8801, -8801, @cB, 0, '1'), (-8802, -8802, @cA, 0, '9')",
+            new { cB = cRun + " Beta", cA = cRun + " Alpha" }, System.Data.CommandType.Text);
+        await db.UpdateSqlAsync("INSERT INTO @YEAR.M_ACC_TYPE (ID, ACC_TYPE_IDs) VALUES (-8801, '1'), (-8802, '1')");
+        var cut = Open<PartyMst>();
+        TestDb.Fire(() => cut.Find(".pg-search").Click());
+        cut.WaitForAssertion(() => Assert.Equal(new[] { " Alpha", " Beta" },
+            cut.FindAll(".vb-form-search tr.dg-row td:nth-child(2)").Select(x => x.TextContent.Trim()).Where(x => x.StartsWith(cRun)).Select(x => x[cRun.Length..])), wait);
+    }
+
+    [Fact]
     public async Task EmployeeWithFamilySavedThenNewOneStartsWithEmptyGrids()
     {
         string cName = cRun + " Ramesh Patel";

@@ -3,7 +3,7 @@ using Microsoft.JSInterop;
 
 namespace valbemexCommon.Resources
 {
-    /// <summary>Marker type of the localizer; there is no resx, so each key shows as written.</summary>
+    /// <summary>Marker type of the localizer: Resource.resx holds the one key that is no readable text; every other key shows as written.</summary>
     public class Resource { }
 }
 
