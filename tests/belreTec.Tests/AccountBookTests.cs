@@ -91,6 +91,7 @@ public class AccountBookTests : IAsyncLifetime
         Set(cut, "txtACC_NAME", cName);
         Set(cut, "cmbAREA_ID", "4");
         Assert.Equal(("3", "999999"), (Val(cut, "cmbCITY_ID"), Val(cut, "txtPINCODE")));
+        Assert.Contains(cut.FindAll("#cmbP_ACC_ID option"), o => o.TextContent.Contains(cName));
         Click(cut, ".pg-save");
         Toast(cut, $"1. Name '{cName}' already exist!");
 
@@ -114,6 +115,7 @@ public class AccountBookTests : IAsyncLifetime
     {
         string cName = "Zab Sales " + cStamp;
         var cut = Open<BookMst>();
+        int nCount = int.Parse(cut.Find(".pg-count").TextContent.Trim('/', ' '));
         string cCode = Add(cut);
         // The Use As of the book shown before Add is not carried into the new one.
         Assert.Empty(cut.FindAll("#cmbACC_TYPE_ID input[checked]"));
@@ -125,6 +127,14 @@ public class AccountBookTests : IAsyncLifetime
         TestDb.Fire(() => cut.Find("#cmbACC_TYPE_ID_3").Change(true));
         Click(cut, ".pg-save");
         Toast(cut, "Book Entry Add Successfully...");
+        // A second new book joins the pager too, and Previous from it reaches the first.
+        Add(cut);
+        Set(cut, "txtACC_NAME", cName + " 2");
+        TestDb.Fire(() => cut.Find("#cmbACC_TYPE_ID_3").Change(true));
+        Click(cut, ".pg-save");
+        cut.WaitForAssertion(() => Assert.Equal("/ " + (nCount + 2), cut.Find(".pg-count").TextContent));
+        Click(cut, ".pg-prev");
+        cut.WaitForAssertion(() => Assert.Equal(cName, Val(cut, "txtACC_NAME")));
 
         cut = Open<BookMst>();
         Search(cut, cName);

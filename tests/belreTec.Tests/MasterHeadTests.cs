@@ -27,6 +27,7 @@ public class MasterHeadTests : IAsyncLifetime
     {
         foreach (string cSql in new[] {
                      "DELETE FROM @YEAR.M_ACC_HEAD WHERE HEAD_NAME LIKE 'I6 %'",
+                     "DELETE FROM @YEAR.M_STD_LIST WHERE LIST_NAME = 'AC_HEAD_OF' AND STD_CODE = 'I6'",
                      "DELETE FROM @YEAR.M_PROCESS WHERE CODE LIKE 'I5%'",
                      "DELETE FROM @YEAR.M_DEPARTMENT WHERE CODE LIKE 'I5%'",
                      "DELETE FROM @YEAR.M_ACC_TYPE WHERE ID = -8501",
@@ -91,12 +92,14 @@ public class MasterHeadTests : IAsyncLifetime
         await Click(cut, ".dg-add");
         await Type(cut, "#txtCode", "I5P");
         await Type(cut, "#txtName", "I5 Polishing");
+        await Pick(cut, "#cmbParent", "I5 Fixture 1");
         await cut.FindAll("input[name=numSortNo]")[0].ChangeAsync(new ChangeEventArgs { Value = "2.50" });
         await cut.FindAll("input[name=numSortNo]")[1].ChangeAsync(new ChangeEventArgs { Value = "3" });
         await Click(cut, "#btnSave");
-        Assert.Equal("3", Cell(await Row(cut, "I5 Polishing"), 3));
-        // The new row's ID is read back, so an edit in the same session reaches it.
+        Assert.Equal(("3", "I5 Fixture 1"), (Cell(await Row(cut, "I5 Polishing"), 3), Cell(await Row(cut, "I5 Polishing"), 4)));
+        // The new row's ID is read back, so an edit in the same session reaches it; the Parent list offers it.
         await RowClick(cut, "I5 Polishing", ".dg-edit");
+        Assert.Contains(cut.FindAll("#cmbParent option"), o => o.TextContent == "I5 Polishing");
         await Type(cut, "#txtName", "I5 Buffing");
         await Click(cut, "#btnSave");
 
@@ -125,7 +128,7 @@ public class MasterHeadTests : IAsyncLifetime
         await Pick(cut, "#cmbMANAGER_ID", "I5 Manager");
         await Click(cut, "#btnSave");
         Wait(cut, () => Assert.Contains("Department Add Successfully...", cut.Markup));
-        Assert.Equal("I5 Manager", Cell(await Row(cut, "I5 Cutting"), 3));
+        Assert.Equal(("Production", "I5 Manager"), (Cell(await Row(cut, "I5 Cutting"), 2), Cell(await Row(cut, "I5 Cutting"), 3)));
 
         await Click(cut, ".dg-add");
         await Type(cut, "#txtCode", "I5D");
@@ -156,7 +159,9 @@ public class MasterHeadTests : IAsyncLifetime
         await Type(cut, "#ChkAccHeaSortNo", "5");
         await Click(cut, "#btnSave");
         Wait(cut, () => Assert.Contains("Account Head Add Successfully...", cut.Markup));
+        Assert.Equal("Current Assets", Cell(await Row(cut, "I6 Petty Cash", 0), 1));
         await RowClick(cut, "I6 Petty Cash", ".dg-edit", 0);
+        Assert.Contains(cut.FindAll("#cmbPHeadID option"), o => o.TextContent == "I6 Petty Cash");
         await Type(cut, "#txtAccHeadName", "I6 Cash Box");
         await Click(cut, "#btnSave");
 
@@ -178,14 +183,17 @@ public class MasterHeadTests : IAsyncLifetime
     }
 
     [Fact]
-    public async Task TreeSelectsTheClickedNode()
+    public async Task TreeSelectsTheClickedNodeAndShowsAGroupWithNoActiveHeadEmpty()
     {
+        await db.UpdateSqlAsync("INSERT INTO @YEAR.M_STD_LIST (LIST_NAME, STD_ID, STD_CODE, STD_VALUE, COMMON_USE) VALUES ('AC_HEAD_OF', 99, 'I6', 'I6 Empty', 'I6')");
         var tree = ctx.RenderPage<AccHeadTree>();
         Wait(tree, () => Assert.NotEmpty(tree.FindAll("#cmbAC_HEAD_OF option[value='1']")));
         await Pick(tree, "#cmbAC_HEAD_OF", "Balance Sheet");
         Wait(tree, () => Assert.Equal("Liabilities", tree.Find(".tree-sel").TextContent));
         await tree.FindAll(".tree-text").First(x => x.TextContent == "Assets").ClickAsync(new MouseEventArgs());
         Assert.Equal("Assets", tree.Find(".tree-sel").TextContent);
+        await Pick(tree, "#cmbAC_HEAD_OF", "I6 Empty");
+        Assert.Empty(tree.FindAll(".tree-text"));
     }
 
     [Fact]

@@ -126,15 +126,22 @@ public class PartyEmployeeTests : IAsyncLifetime
     }
 
     [Fact]
-    public async Task PartySearchListIsInNameOrder()
+    public async Task PartySearchListIsInNameOrderAndLosesADeletedParty()
     {
-        await db.UpdateSqlAsync("INSERT INTO @YEAR.M_ACCOUNT (ID, ACC_CODE, ACC_NAME, ACC_HEAD_ID, MOBILE_1) VALUES (-8801, -8801, @cB, 0, '1'), (-8802, -8802, @cA, 0, '9')",
-            new { cB = cRun + " Beta", cA = cRun + " Alpha" }, System.Data.CommandType.Text);
-        await db.UpdateSqlAsync("INSERT INTO @YEAR.M_ACC_TYPE (ID, ACC_TYPE_IDs) VALUES (-8801, '1'), (-8802, '1')");
+        // Beta comes first by ID and by mobile; the page saves only parties with an ID above 0.
+        foreach ((string cName, string cMobile) in new[] { (" Beta", "1"), (" Alpha", "9") })
+            await db.UpdateSqlAsync("INSERT INTO @YEAR.M_ACCOUNT (ID, ACC_CODE, ACC_NAME, ACC_HEAD_ID, MOBILE_1) SELECT MAX(ID) + 1, MAX(ID) + 1, @cName, 0, @cMobile FROM @YEAR.M_ACCOUNT",
+                new { cName = cRun + cName, cMobile }, System.Data.CommandType.Text);
+        await db.UpdateSqlAsync("INSERT INTO @YEAR.M_ACC_TYPE (ID, ACC_TYPE_IDs) SELECT ID, '1' FROM @YEAR.M_ACCOUNT WHERE ACC_NAME LIKE 'I8-%'");
         var cut = Open<PartyMst>();
         TestDb.Fire(() => cut.Find(".pg-search").Click());
-        cut.WaitForAssertion(() => Assert.Equal(new[] { " Alpha", " Beta" },
-            cut.FindAll(".vb-form-search tr.dg-row td:nth-child(2)").Select(x => x.TextContent.Trim()).Where(x => x.StartsWith(cRun)).Select(x => x[cRun.Length..])), wait);
+        IEnumerable<string> Mine() => cut.FindAll(".vb-form-search tr.dg-row td:nth-child(2)").Select(x => x.TextContent.Trim()).Where(x => x.StartsWith(cRun)).Select(x => x[cRun.Length..]);
+        cut.WaitForAssertion(() => Assert.Equal(new[] { " Alpha", " Beta" }, Mine()), wait);
+        // A deleted party leaves the search list.
+        Load(cut, cRun + " Alpha", () => { });
+        TestDb.Fire(() => cut.Find(".pg-delete").Click());
+        Save(cut, "Party Entry Delete Successfully...");
+        cut.WaitForAssertion(() => Assert.Equal(new[] { " Beta" }, Mine()), wait);
     }
 
     [Fact]

@@ -372,9 +372,11 @@ namespace belreTec.Pages.Masters
                 // catch below shows the error, the grid keeps its old rows and the dialog stays
                 // open.
                 await _db.UpdateAutoAsync<M_ACC_HEAD>("@YEAR.[M_ACC_HEAD]", EntryStatus, editRow, accHeadRow);
-                // The grid list is patched in place instead of being reloaded. A new head
-                // therefore shows with no P_HEAD text until the next full load, because only the
-                // query fills that joined column.
+                // The grid list is patched in place instead of being reloaded, so the row's
+                // P_HEAD text is taken from the parent list, which is then read again to offer
+                // the saved head.
+                editRow.P_HEAD = accMainHeads.Find(x => x.ID == editRow.P_HEAD_ID)?.HEAD_NAME;
+                accMainHeads = await _dbAcc.GetAccHeadList();
                 if (EntryStatus == AEDVStatus.Add)
                     dataItems.Add(editRow);
                 else if (EntryStatus == AEDVStatus.Edit) {

@@ -69,7 +69,7 @@ namespace belreTec.Pages.Masters
                 b.AddComponentParameter(12, "FieldValue", "STD_ID");
                 b.AddComponentParameter(13, "FieldText", localizer["STD_VALUE"].Value);
                 b.AddComponentParameter(14, "Caption", localizer["Head Of"].Value);
-                b.AddComponentParameter(15, "ItemChanged", EventCallback.Factory.Create<object>(this, new Action<object>(HeadTypeChanged)));
+                b.AddComponentParameter(15, "ItemChanged", EventCallback.Factory.Create<object>(this, new Func<object, Task>(HeadTypeChanged)));
                 b.AddComponentParameter(16, "Style", "width:100px|width:280px");
                 b.AddComponentParameter(17, "Value", acHeadOf);
                 // Keeps acHeadOf in step with the combo so the next render passes back the current
@@ -101,7 +101,7 @@ namespace belreTec.Pages.Masters
             paging.PageName = "accheadmst";
             base.OnInitialized();
         }
-        private async void LoadData()
+        private async Task LoadData()
         {
             // HEAD_TYPE CTE ব্যবহার করে হায়ার্কি কোয়েরি
             string sql = @"WITH HD_TYPE (ID, HEAD_NAME, P_HEAD_ID, HEAD_TYPE, SORT_NO, LINK_ID) 
@@ -135,6 +135,8 @@ namespace belreTec.Pages.Masters
             SelectedNode = selectedNode;
             if (selectedNode != null)
                 AfterNodeSelect(selectedNode);
+            // A group with no active head shows an empty tree.
+            StateHasChanged();
         }
         protected async override Task OnAfterRenderAsync(bool firstRender)
         {
@@ -153,8 +155,7 @@ namespace belreTec.Pages.Masters
                 accMainHeads = await _dbAcc.GetAccHeadList();
                 // The combo list must be loaded before the user can raise HeadTypeChanged.
                 aAcHeadOf = await _dbCom.GetStdList("AC_HEAD_OF", "", ""); // Head Of
-                LoadData();
-                StateHasChanged();
+                await LoadData();
             }
 
         }
@@ -179,12 +180,12 @@ namespace belreTec.Pages.Masters
             EntryStatus = AEDVStatus.None;
             StateHasChanged();
         }
-        private void HeadTypeChanged(object val)
+        private async Task HeadTypeChanged(object val)
         {
             // Turns the group's comma-separated COMMON_USE into a quoted SQL list, so "A,B"
             // becomes "'A','B'". Doubling single quotes first keeps each value inside its literal.
             hdType = "'" + ((M_STD_LIST)val).COMMON_USE.Replace("'", "''").Replace(",", "','") + "'";
-            LoadData();
+            await LoadData();
         }
         private void AddClick()
         {

@@ -410,7 +410,7 @@ public class AccMst : ComponentBase, IDisposable
         b.OpenElement(382, "td");
         b.AddAttribute(383, "class", "pe-5");
         b.OpenComponent<ValbemexChkB>(384);
-        b.AddComponentParameter(385, "Name", "chkIsActive");
+        b.AddComponentParameter(385, "Name", "chkIS_BLACKLIST");
         b.AddComponentParameter(386, "Caption", (string)localizer["Black List"]);
         b.AddComponentParameter(387, "Style", "width:100px|width:35px; height:38px;margin:0");
         b.AddComponentParameter(388, "Paging", paging);
@@ -723,6 +723,8 @@ public class AccMst : ComponentBase, IDisposable
                     // the end, and deleted IDs are removed.
                     if (paging.PageLastStatus == AEDVStatus.Add) dataItems.Add(bindRow.ID);
                     else if (paging.PageLastStatus == AEDVStatus.Delete) dataItems.Remove(bindRow.ID);
+                    // The Main A/c. list offers what was saved.
+                    allAccountList = await _dbAcc.GetAccList(AccTypes.Account, "", true);
                     tSrv.ShowSuccess(@$"{localizer["Account Entry"]} {localizer[$"{paging.PageLastStatus}"]} {localizer["Successfully..."]}");
                     paging.PageStatus = AEDVStatus.View;
                 }

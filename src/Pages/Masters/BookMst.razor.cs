@@ -153,7 +153,13 @@ public partial class BookMst : ComponentBase, IDisposable
         _db.AddSql(_db.GetUpdateSql("@YEAR.[M_ACCOUNT]", paging.PageLastStatus, bindRow, currRow));
         _db.AddSql(_db.GetUpdateSql("@YEAR.[M_ACC_TYPE]", paging.PageLastStatus, bindRow, currRow));
         var cErr = await _db.End();
-        if (cErr.isEmpty()) { tSrv.ShowSuccess(localizer["Book Entry"] + " " + localizer[$"{paging.PageLastStatus}"] + " " + localizer["Successfully..."]); paging.PageStatus = AEDVStatus.View; }
+        if (cErr.isEmpty())
+        {
+          // Keeps the pager's ID list in step with the table, as AccMst does.
+          if (paging.PageLastStatus == AEDVStatus.Add) dataItems.Add(bindRow.ID);
+          else if (paging.PageLastStatus == AEDVStatus.Delete) dataItems.Remove(bindRow.ID);
+          tSrv.ShowSuccess(localizer["Book Entry"] + " " + localizer[$"{paging.PageLastStatus}"] + " " + localizer["Successfully..."]); paging.PageStatus = AEDVStatus.View;
+        }
         else { tSrv.ShowError("Book: "+ cErr); }
       }
       else

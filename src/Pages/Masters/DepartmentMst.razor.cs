@@ -124,6 +124,7 @@ namespace belreTec.Pages.Masters
             {
                 await _db.UpdateAutoAsync("@YEAR.[M_DEPARTMENT]", EntryStatus, editRow, viewRow);
                 editRow.MANAGER = mngrList.Find(m => m.ID == editRow.MANAGER_ID)?.ACC_NAME;
+                editRow.DEPT_TYPE = deptTypes.Find(t => t.STD_ID == editRow.DEPT_TYPE_ID)?.STD_VALUE;
                 if (EntryStatus == AEDVStatus.Add)
                 {
                     // The new identity is read back so the added grid row carries its key. Later

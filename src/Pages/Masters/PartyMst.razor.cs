@@ -305,7 +305,13 @@ namespace belreTec.Pages.Masters
                         // edit state so the user can retry.
                         paging.PageStatus = AEDVStatus.View;
                         if (paging.PageLastStatus == AEDVStatus.Add) dataItems.Add(bindRow.ID);
-                        else if (paging.PageLastStatus == AEDVStatus.Delete) dataItems.Remove(bindRow.ID);
+                        else if (paging.PageLastStatus == AEDVStatus.Delete)
+                        {
+                            dataItems.Remove(bindRow.ID);
+                            // The deleted party leaves the search list too.
+                            allAccViewRows.RemoveAll(x => x.ID == bindRow.ID);
+                            accViewRows.RemoveAll(x => x.ID == bindRow.ID);
+                        }
                     }
                     else
                     {

@@ -127,6 +127,8 @@ namespace belreTec.Pages.Masters
             // Writes the row first; in Add mode the new identity is read back from the table just
             // after, so this call must come before that read.
             await _db.UpdateAutoAsync<M_PROCESS>("@YEAR.[M_PROCESS]", EntryStatus, editRow, viewRow);
+            // The grid's Parent column and the Parent list show what was saved.
+            editRow.PARENT_PROCESS = processList.Find(x => x.ID == editRow.PARENT_ID)?.PROCESS;
 
             if (EntryStatus == AEDVStatus.Add)
             {
@@ -154,6 +156,7 @@ namespace belreTec.Pages.Masters
                 if (viewRow != null) dataItems.Remove(viewRow);
             }
 
+            processList = await _dbAcc.GetProcesseList();
             CloseModel();
             StateHasChanged();
         }
