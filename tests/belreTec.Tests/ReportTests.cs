@@ -163,7 +163,7 @@ public class ReportTests(ReportData data) : IDisposable
     public void CashDayBookClosesEachDayAndOpensTheNext()
     {
         var cut = ctx.RenderPage<RptCashDayBook>();
-        // The first render loads today's book of the default cash account; the rows of a Load would join it.
+        // The first render loads today's book of the default cash account; ending after a Load, it would replace its rows.
         cut.WaitForAssertion(() => Assert.Contains(Rows(cut), x => x.StartsWith("||||Closing Amount|")));
         TestDb.Fire(() => cut.Find("#cmbCOMPANY").Change(data.Acc["Cash"].ToString()));
         TestDb.Fire(() => cut.Find("#txtInftDate").Change("2026-05-10"));

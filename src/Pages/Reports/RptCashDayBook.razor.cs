@@ -195,10 +195,10 @@ public class RptCashDayBook : ComponentBase, IDisposable
         if (nAccID < 1) return;
         loading = true;
         StateHasChanged();
-        detailRows.Clear();
         // SUMMARY is true only for the first view option. Dates go to the stored procedure as
         // yyyy-MM-dd text, so the time part is dropped.
         List<V_DAY_BOOK> dayBook = await _db.GetDataAsync<V_DAY_BOOK>("@YEAR.GET_DAY_BOOK", new{ ACC_ID=nAccID, FROM_DATE=fromDate.ToString("yyyy-MM-dd"),TO_DATE=toDate.ToString("yyyy-MM-dd"),SUMMARY=(rptType==1),LEDGER_TYPE=1}, CommandType.StoredProcedure);
+        detailRows.Clear();
         var cLeftAcc = "";
         var cRightAcc = "";
         // Left entries are receipts and right entries are payments. Each side is sorted by date,
