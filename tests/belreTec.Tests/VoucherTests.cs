@@ -127,6 +127,7 @@ public class VoucherTests : IAsyncLifetime
         Do(cut, ".pg-delete", e => e.Click());
         Save(cut, "Entry Delete Successfully.");
         Assert.Equal([250m], (await Journal()).Select(j => j.AMOUNT));
+        cut.WaitForAssertion(() => Assert.Equal("/ 1", cut.Find(".pg-count").TextContent), Wait);
     }
 
     [Fact]

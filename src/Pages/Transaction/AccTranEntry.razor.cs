@@ -1164,8 +1164,9 @@ public class AccTranEntry : ComponentBase, IDisposable
                     if (paging.PageLastStatus == AEDVStatus.Delete) tSrv.ShowWarning(localizer["Entry {0} Successfully.", paging.PageLastStatus.ToString()]);
                     else tSrv.ShowSuccess(localizer["Entry {0} Successfully.", paging.PageLastStatus.ToString()]);
                     paging.PageStatus = AEDVStatus.View;
-                    // Reloaded as saved, so the pager reaches the voucher.
+                    // Reloaded as saved, so the pager reaches the voucher; a deleted one leaves the pager's list.
                     if (paging.PageLastStatus != AEDVStatus.Delete) PageChange(new int[] { 0, 0, bindRow.ID });
+                    else dataItems.Remove(bindRow.ID);
                 }
                 else
                 {
