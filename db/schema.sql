@@ -721,16 +721,34 @@ $$;
 -- WITH_OPEN). Each statement closes with a bold SR 999 row on the side it balances.
 
 -- /balancesheet: liabilities (BL), then assets (BA); SR 999 the net result of the PI, PE, TS and TP accounts, a
--- profit on the liabilities side, a loss on the assets side.
+-- profit on the liabilities side, a loss on the assets side. The accounts without a head (as /partymst and
+-- /employeemst save them) follow, numbered on: a credit balance under 'Sundry Creditors' with the liabilities, a debit
+-- balance under 'Sundry Debtors' with the assets; P_HEAD_ID -1, as 0 would put a row in both amount columns.
 CREATE FUNCTION GET_BS(SDATE text, EDATE text, CMPID integer DEFAULT 0, MODE integer DEFAULT 1)
 RETURNS SETOF PNL_ROW
 LANGUAGE sql STABLE SET search_path FROM CURRENT AS
 $$
     WITH P AS (SELECT GET_BS.SDATE::date AS F, GET_BS.EDATE::date AS T, COALESCE(GET_BS.CMPID, 0) AS CMP),
     N AS (SELECT RPT_TYPE_TOTAL('PI', F, T, true) + RPT_TYPE_TOTAL('TS', F, T, true)
-               - RPT_TYPE_TOTAL('PE', F, T, true) - RPT_TYPE_TOTAL('TP', F, T, true) AS NET FROM P)
+               - RPT_TYPE_TOTAL('PE', F, T, true) - RPT_TYPE_TOTAL('TP', F, T, true) AS NET FROM P),
+    S AS (SELECT S.* FROM P, RPT_STATEMENT(P.CMP, 'BS', ARRAY['BL', 'BA'], P.F, P.T, true) S),
+    U AS (SELECT CASE WHEN L.BAL > 0 THEN 'BL' ELSE 'BA' END AS HEAD_TYPE, A.ID, A.ACC_NAME::text AS ACC_NAME, ABS(L.BAL) AS AMOUNT
+          FROM P, RPT_ACC_AMT(P.F, P.T) B JOIN M_ACCOUNT A ON A.ID = B.ACC_ID
+          CROSS JOIN LATERAL (SELECT B.OP_CR_AMT + B.CR_AMT - B.OP_DR_AMT - B.DR_AMT AS BAL) L
+          WHERE NOT EXISTS (SELECT 1 FROM M_ACC_HEAD H WHERE H.ID = A.ACC_HEAD_ID) AND L.BAL <> 0),
+    X AS (SELECT HEAD_TYPE, 'H' AS H_A, 0 AS LVL, 0 AS ID,
+                 CASE WHEN HEAD_TYPE = 'BL' THEN 'Sundry Creditors' ELSE 'Sundry Debtors' END AS ACC_NAME, SUM(AMOUNT) AS AMOUNT
+          FROM U GROUP BY HEAD_TYPE
+          UNION ALL
+          SELECT HEAD_TYPE, 'A', 1, ID, ACC_NAME, AMOUNT FROM U),
+    XN AS (SELECT X.*, (SELECT COUNT(*) FROM S) + ROW_NUMBER() OVER (ORDER BY HEAD_TYPE DESC, H_A DESC, ACC_NAME, ID) AS N FROM X)
     SELECT * FROM (
-        SELECT S.* FROM P, RPT_STATEMENT(P.CMP, 'BS', ARRAY['BL', 'BA'], P.F, P.T, true) S
+        SELECT * FROM S
+        UNION ALL
+        SELECT P.CMP::smallint, 'BS', (CASE WHEN XN.N >= 999 THEN XN.N + 1 ELSE XN.N END)::smallint, XN.LVL::smallint,
+               XN.ACC_NAME, XN.AMOUNT, -1::smallint, XN.HEAD_TYPE, 0::smallint, true, XN.ID::smallint, XN.H_A::char(1),
+               0::smallint, 0::smallint
+        FROM P, XN
         UNION ALL
         SELECT P.CMP::smallint, 'BS', 999::smallint, 0::smallint,
                CASE WHEN N.NET >= 0 THEN 'Net Profit' ELSE 'Net Loss' END, ABS(N.NET), 0::smallint,

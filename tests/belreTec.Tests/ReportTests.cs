@@ -17,8 +17,9 @@ namespace belreTec.Tests;
 [CollectionDefinition("Reports", DisableParallelization = true)]
 public class ReportCollection : ICollectionFixture<ReportData> { }
 
-/// <summary>Openings Cash 1000 Dr, Party 500 Dr, Capital 1500 Cr; on 10-05 a receipt ZRP/1 (Party 700, Sales 900)
-/// and a payment ZRP/1 (Purchase 600, Rent 200), on 11-05 a receipt ZRP/2 (Interest 50), all in Zrp Cash.</summary>
+/// <summary>Openings Cash 1000 Dr, Party 500 Dr, Debtor 300 Dr (no head, as /partymst saves it), Capital 1800 Cr;
+/// on 10-05 a receipt ZRP/1 (Party 700, Sales 900) and a payment ZRP/1 (Purchase 600, Rent 200), on 11-05 a receipt
+/// ZRP/2 (Interest 50), all in Zrp Cash.</summary>
 public class ReportData : IAsyncLifetime
 {
     public readonly Dictionary<string, short> Acc = new();
@@ -39,8 +40,8 @@ public class ReportData : IAsyncLifetime
                                                         $"FROM @YEAR.{aFn[i]}('2026-04-01', '2027-03-31') WHERE SR = 999");
         // Accounts as AccMst saves them: a new ID, then the M_ACCOUNT and M_ACC_TYPE rows in one batch.
         foreach ((string cName, short nHead, string cTypes, decimal nOpen, byte nSide) in new (string, short, string, decimal, byte)[] {
-                     ("Cash", 9, "3", 1000, 2), ("Party", 8, "1", 500, 2), ("Capital", 7, "0", 1500, 1), ("Sales", 5, "7", 0, 1),
-                     ("Purchase", 6, "8", 0, 2), ("Rent", 4, "0", 0, 2), ("Interest", 3, "0", 0, 1) })
+                     ("Cash", 9, "3", 1000, 2), ("Party", 8, "1", 500, 2), ("Debtor", 0, "1", 300, 2), ("Capital", 7, "0", 1800, 1),
+                     ("Sales", 5, "7", 0, 1), ("Purchase", 6, "8", 0, 2), ("Rent", 4, "0", 0, 2), ("Interest", 3, "0", 0, 1) })
         {
             var row = new M_ACCOUNT { ID = (short)await db.GetNewIDAsync("@YEAR.M_ACCOUNT", "ID", 1), ACC_NAME = "Zrp " + cName, ACC_HEAD_ID = nHead,
                                       ACC_TYPE_IDs = cTypes, OPEN_AMT = nOpen, OPEN_TYPE_ID = nSide };
@@ -217,7 +218,7 @@ public class ReportTests(ReportData data) : IDisposable
         if (lTotals) Assert.Equal(foot[2], foot[6]);
     }
 
-    // Assets 1850 cash - 200 party = capital 1500 + profit 150.
+    // Assets 1850 cash - 200 party + 300 debtor = capital 1800 + profit 150.
     [Fact]
     public void BalanceSheetBalancesWithTheNetProfit() => Statement<RptBalanceSheet>(0, 150, "Net Profit", "Net Loss", false);
 
