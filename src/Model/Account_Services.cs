@@ -295,7 +295,7 @@ namespace belreTec.Model
             if (vouType.Equals("JRN") || vouType.Equals("REC") || vouType.Equals("PAY"))
             {
                 cSql = "INSERT INTO T_JOURNAL (ID, VOU_TYPE, VOU_CHR, VOU_NO, VOU_DATE, VOU_REF_NO, SR_NO, CR_ID, DR_ID, AMOUNT, " +
-                        " AMOUNT_FOREX, CURRENCY, NARRATION, NARRATION, CHQ_NO, CHQ_DATE, CHQ_BANK, LINK_ID, REF_ACC_ID, REF_BILL_ID) " +
+                        " AMOUNT_FOREX, CURRENCY, REMARKS, NARRATION, CHQ_NO, CHQ_DATE, CHQ_BANK, LINK_ID, REF_ACC_ID, REF_BILL_ID) " +
                         " SELECT VD.ID, V.TRANS_TYPE, V.VOU_CHR, V.VOU_NO, V.VOU_DATE, V.VOU_REF_NO, VD.SR_NO, VD.CR_ID, VD.DR_ID, " +
                         " VD.AMOUNT, VD.AMOUNT_FOREX, VD.CURRENCY, V.NARRATION, VD.NARRATION, VD.CHQ_NO, VD.CHQ_DATE, VD.CHQ_BANK, " +
                         " VD.VOUCHER_ID, V.REF_ACC_ID, VD.REF_BILL_ID " +
@@ -307,13 +307,6 @@ namespace belreTec.Model
             }
             else if (vouType.Equals("PUR"))
             {
-                cSql = "INSERT INTO T_JOURNAL (ID, VOU_TYPE, VOU_CHR, VOU_NO, VOU_DATE, VOU_REF_NO, SR_NO, CR_ID, DR_ID, AMOUNT, " +
-                        " AMOUNT_FOREX, CURRENCY, NARRATION, LINK_ID) " +
-                        " SELECT V.ID, 'PUR', V.TRANS_CHR, V.TRANS_NO, V.TRANS_DATE, V.PUR_REF_NO, 1, V.SUPPLIER_ID, V.BOOK_ID, " +
-                        " V.GROSS_AMT, NULL, NULL, V.NARRATION, V.ID " +
-                        " FROM @YEAR.T_PUR V " +
-                        " WHERE V.ID = @VOU_ID;";
-                lSql.Add(cSql);
                 cSql = "INSERT INTO T_JOURNAL (ID, VOU_TYPE, VOU_CHR, VOU_NO, VOU_DATE, VOU_REF_NO, SR_NO, CR_ID, DR_ID, AMOUNT, " +
                         " AMOUNT_FOREX, CURRENCY, NARRATION, LINK_ID) " +
                         " SELECT V.ID, 'PUR', V.TRANS_CHR, V.TRANS_NO, V.TRANS_DATE, V.PUR_REF_NO, 1, V.SUPPLIER_ID, V.BOOK_ID, " +
