@@ -83,6 +83,8 @@ public class MasterHeadTests : IAsyncLifetime
     public async Task ProcessAddsEditsDeletesAndPages()
     {
         await db.UpdateSqlAsync("INSERT INTO @YEAR.M_PROCESS (ID, CODE, PROCESS) SELECT -8510 - G, 'I5F' || G, 'I5 Fixture ' || G FROM generate_series(1, 15) G");
+        // The new process takes an ID above 255.
+        await db.UpdateSqlAsync("ALTER TABLE @YEAR.M_PROCESS ALTER COLUMN ID RESTART WITH 300");
         var cut = Open<ProcessMst>();
         string first = cut.Find("tr.dg-row").TextContent;
         await Click(cut, ".pg-next");
@@ -97,7 +99,7 @@ public class MasterHeadTests : IAsyncLifetime
         await cut.FindAll("input[name=numSortNo]")[1].ChangeAsync(new ChangeEventArgs { Value = "3" });
         await Click(cut, "#btnSave");
         Assert.Equal(("3", "I5 Fixture 1"), (Cell(await Row(cut, "I5 Polishing"), 3), Cell(await Row(cut, "I5 Polishing"), 4)));
-        // The new row's ID is read back, so an edit in the same session reaches it; the Parent list offers it.
+        // The new row carries its own ID, so an edit in the same session reaches it; the Parent list offers it.
         await RowClick(cut, "I5 Polishing", ".dg-edit");
         Assert.Contains(cut.FindAll("#cmbParent option"), o => o.TextContent == "I5 Polishing");
         await Type(cut, "#txtName", "I5 Buffing");

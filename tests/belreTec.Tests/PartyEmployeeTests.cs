@@ -168,6 +168,12 @@ public class PartyEmployeeTests : IAsyncLifetime
             Assert.Contains("Sita", Assert.Single(cut.FindAll("#detGridFamily tr.dg-row")).TextContent);
             Assert.Equal("5", cut.Find("#cmbDESIGNATION_ID").GetAttribute("value"));
         });
+        // Cancel of an edit puts back the family rows.
+        TestDb.Fire(() => cut.Find(".pg-edit").Click());
+        TestDb.Fire(() => cut.WaitForElement("#detGridFamily .dg-delete", wait).Click());
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll("#detGridFamily tr.dg-row")), wait);
+        TestDb.Fire(() => cut.Find(".pg-cancel").Click());
+        cut.WaitForAssertion(() => Assert.Single(cut.FindAll("#detGridFamily tr.dg-row")), wait);
         // /departmentmst offers him as an operator.
         var acc = ctx.Services.GetRequiredService<IAccount_Services>();
         Assert.Contains(await acc.GetAccList(AccTypes.Operator, ""), x => x.ACC_NAME == cName);

@@ -118,7 +118,13 @@ namespace belreTec.Pages.Masters
             )
             SELECT * FROM HD_TYPE
             ORDER BY LINK_ID, SORT_NO";
-            dataItems = await _db.GetDataAsync<M_ACC_HEAD>(sql);
+            try { dataItems = await _db.GetDataAsync<M_ACC_HEAD>(sql); }
+            catch (Exception ex)
+            {
+                // A failed read keeps the tree as it stands and shows why.
+                tSrv.ShowError("Acc.Head: " + ex.Message);
+                return;
+            }
             // Parent/Child information, TreeView control গঠন
             Source.Clear();
             Source.Expand = true;

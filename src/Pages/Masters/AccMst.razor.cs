@@ -609,6 +609,8 @@ public class AccMst : ComponentBase, IDisposable
     {
         accountList = allAccountList.FindAll(x => x.P_ACC_ID == 0);
 
+        // The shown record is kept in currRow for Cancel.
+        _db.CopyClassValue<M_ACCOUNT>(currRow, bindRow);
         _db.CopyClassValue<M_ACCOUNT>(bindRow, new M_ACCOUNT());
         aAccType = new();
         int? code = await _db.ExecScalerAsync<int?>("SELECT MAX(A.ACC_CODE) FROM @YEAR.[M_ACCOUNT] A JOIN @YEAR.M_ACC_TYPE AT ON A.ID = AT.ID WHERE ISNULL(RTRIM(AT.ACC_TYPE_IDS),'0') != '6'");
@@ -645,7 +647,7 @@ public class AccMst : ComponentBase, IDisposable
             var area = areas.Find(x => x.ID == bindRow.AREA_ID);
             if (area != null) bindRow.CITY_ID = area.CITY_ID;
             // ORDER BY 1 DESC picks the highest PIN code already stored for this area.
-            bindRow.PINCODE = _db.ExecScaler<string>($"SELECT TOP 1 PINCODE FROM @YEAR.M_ACCOUNT WHERE AREA_ID = {bindRow.AREA_ID} AND PINCODE IS NOT NULL ORDER BY 1 DESC");
+            bindRow.PINCODE = _db.ExecScaler<string>($"SELECT TOP 1 PINCODE FROM @YEAR.M_ACCOUNT WHERE AREA_ID = {bindRow.AREA_ID} AND PINCODE IS NOT NULL ORDER BY 1 DESC") ?? bindRow.PINCODE;
             StateHasChanged();
         }
     }
@@ -687,7 +689,7 @@ public class AccMst : ComponentBase, IDisposable
             if (!bindRow.ACC_CODE.isEmpty() && paging.PageLastStatus != AEDVStatus.Delete)
             {
                 int nFind = await _db.ExecScalerAsync<int>($"SELECT A.ID FROM @YEAR.M_ACCOUNT A JOIN @YEAR.M_ACC_TYPE AT ON A.ID = AT.ID WHERE A.ID != {bindRow.ID} AND ISNULL(AT.ACC_TYPE_IDS,'0') NOT IN ('1','2','6') AND A.ACC_CODE = {bindRow.ACC_CODE.toSql()}");
-                if (nFind > 0) error.Add("txtACC_CODE", ((string)localizer["{0} {1} already exist!", localizer["Code"], "'" + bindRow.ACC_CODE + "'"]));
+                if (nFind > 0) error.Add("numACC_CODE", ((string)localizer["{0} {1} already exist!", localizer["Code"], "'" + bindRow.ACC_CODE + "'"]));
             }
             if (!bindRow.ACC_NAME.isEmpty() && paging.PageLastStatus != AEDVStatus.Delete)
             {
@@ -755,15 +757,16 @@ public class AccMst : ComponentBase, IDisposable
             // through toSql before it goes into the insert.
             await _db.UpdateSqlAsync($"INSERT INTO @YEAR.Z_ERROR_INFO(PAGE_INFO, ERR_INFO, USER_ID) VALUES('AccountMst', {ex.Message.toSql()}, 0)");
             loading = false;
+            StateHasChanged();
         }
     }
     /// <summary>
-    /// Only an edit is rolled back to the snapshot. After an add, the form keeps whatever was typed
-    /// until another record is loaded.
+    /// An edit is rolled back to the snapshot; an add reads the record shown before it again.
     /// </summary>
     private void CancelClick()
     {
-        if (paging.PageStatus == AEDVStatus.Edit)
+        if (paging.PageStatus == AEDVStatus.Add) PageChange([0, 0, currRow.ID]);
+        else if (paging.PageStatus == AEDVStatus.Edit)
         {
             _db.CopyClassValue<M_ACCOUNT>(bindRow, currRow);
         }
@@ -842,7 +845,7 @@ public class AccMst : ComponentBase, IDisposable
         bindRow.OPEN_AMT = Math.Abs(bindRow.OPEN_AMT);
         // A stored "0" becomes a single 0 entry, and SaveClick strips it out again. Any entry that
         // is not a byte makes byte.Parse throw.
-        string[] aType = bindRow.ACC_TYPE_IDs.Split(',');
+        string[] aType = (bindRow.ACC_TYPE_IDs ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries);
         aAccType = Array.ConvertAll(aType, s => byte.Parse(s)).ToList();
 
         StateHasChanged();

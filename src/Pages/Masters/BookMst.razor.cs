@@ -176,15 +176,17 @@ public partial class BookMst : ComponentBase, IDisposable
     catch (Exception ex)
     {
       tSrv.ShowError("Book: " + ex.Message);
-      await _db.UpdateSqlAsync($"INSERT INTO @YEAR.Z_ERROR_INFO (PAGE_INFO, ERR_INFO, USER_ID) VALUES('PartyMst', {ex.Message.toSql("C", true)}, 0);");
+      await _db.UpdateSqlAsync($"INSERT INTO @YEAR.Z_ERROR_INFO (PAGE_INFO, ERR_INFO, USER_ID) VALUES('BookMst', {ex.Message.toSql("C", true)}, 0);");
       loading = false;
+      StateHasChanged();
       return;
     }
   }
   private void CancelClick()
   {
-    // An insert has nothing to restore, while an edit copies currRow back into bindRow.
-    if (paging.PageStatus == AEDVStatus.Insert) { }
+    // An add reads the record shown before it (kept in currRow) again, with its Use As, while an
+    // edit copies currRow back into bindRow.
+    if (paging.PageStatus == AEDVStatus.Add) { PageChange(new int[] { 0, 0, currRow.ID }); }
     else if (paging.PageStatus == AEDVStatus.Edit) { _db.CopyClassValue(bindRow, currRow); }
     paging.PageStatus = AEDVStatus.View;
     StateHasChanged();
@@ -237,8 +239,9 @@ public partial class BookMst : ComponentBase, IDisposable
     var aRows = await _db.GetDataAsync<M_ACCOUNT>(sql);
     _db.CopyClassValue(bindRow,(aRows != null && aRows.Count > 0) ? aRows[0] : new M_ACCOUNT());
     // ACC_TYPE_IDs is stored as comma-separated byte IDs, e.g. "1,3" becomes [1, 3] for the
-    // multiselect combo; byte.Parse throws on any part that is not a number from 0 to 255.
-    var aType = bindRow.ACC_TYPE_IDs.Split(',');
+    // multiselect combo; byte.Parse throws on any part that is not a number from 0 to 255. A
+    // record with no type row, or none found, has an empty list.
+    var aType = (bindRow.ACC_TYPE_IDs ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries);
     aAccType = Array.ConvertAll(aType, s => byte.Parse(s)).ToList();
 
     StateHasChanged();

@@ -127,9 +127,8 @@ namespace belreTec.Pages.Masters
                 editRow.DEPT_TYPE = deptTypes.Find(t => t.STD_ID == editRow.DEPT_TYPE_ID)?.STD_VALUE;
                 if (EntryStatus == AEDVStatus.Add)
                 {
-                    // The new identity is read back so the added grid row carries its key. Later
-                    // edits and deletes find the row by ID.
-                    editRow.ID = await _db.ExecScalerAsync<short>("SELECT IDENT_CURRENT('@YEAR.[M_DEPARTMENT]')", null, CommandType.Text);
+                    // UpdateAutoAsync handed this insert's own identity back to editRow, so the added
+                    // grid row carries its key. Later edits and deletes find the row by ID.
                     dataItems.Add (editRow);
                 }
                 if (EntryStatus == AEDVStatus.Edit)

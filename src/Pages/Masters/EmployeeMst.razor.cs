@@ -641,7 +641,7 @@ namespace belreTec.Pages.Masters
                 // same area; ORDER BY 1 DESC picks the highest non-null pin code. This query runs
                 // synchronously inside the change handler.
                 if (bindRow.PINCODE.isEmpty())
-                bindRow.PINCODE = _db.ExecScaler<string>($"SELECT TOP 1 PINCODE FROM @YEAR.M_ACCOUNT WHERE AREA_ID = {bindRow.AREA_ID} AND PINCODE IS NOT NULL ORDER BY 1 DESC", null, CommandType.Text);
+                bindRow.PINCODE = _db.ExecScaler<string>($"SELECT TOP 1 PINCODE FROM @YEAR.M_ACCOUNT WHERE AREA_ID = {bindRow.AREA_ID} AND PINCODE IS NOT NULL ORDER BY 1 DESC", null, CommandType.Text) ?? bindRow.PINCODE;
                 StateHasChanged();
             }
         }
@@ -762,12 +762,13 @@ namespace belreTec.Pages.Masters
                 // shown. If this insert fails, its exception is not caught here.
                 await _db.UpdateSqlAsync("INSERT INTO @YEAR.Z_ERROR_INFO(PAGE_INFO, ERR_INFO, USER_ID) VALUES('EmployeeMst', " + ex.Message.toSql() + ", 0)", null, CommandType.Text);
                 loading = false;
+                StateHasChanged();
             }
         }
-        private void CancelClick()
+        private async Task CancelClick()
         {
-            // Nothing is restored on cancel of an add, so bindRow keeps whatever was typed.
-            if (paging.PageStatus == AEDVStatus.Add) { }
+            // An add reads the record shown before it (kept in currRow) again, with its details.
+            if (paging.PageStatus == AEDVStatus.Add) await PageChange([0, 0, currRow.ID]);
             else if (paging.PageStatus == AEDVStatus.Edit)
             {
                 // On cancel of an edit, the values loaded before editing are copied back from

@@ -218,8 +218,8 @@ namespace belreTec.Pages.Masters
                     M_AREA? aF = areas.Find(x => x.ID == bindRow.AREA_ID);
                     if(aF != null) bindRow.CITY_ID = aF.CITY_ID;
                     // The pincode is taken from an existing account in the same area. When none
-                    // has one, the result is whatever ExecScaler returns for no row.
-                    bindRow.PINCODE = _db.ExecScaler<string?>($"SELECT TOP 1 PINCODE FROM @YEAR.M_ACCOUNT WHERE AREA_ID = {bindRow.AREA_ID} AND PINCODE IS NOT NULL ORDER BY 1 DESC");
+                    // has one, the pincode typed stays.
+                    bindRow.PINCODE = _db.ExecScaler<string?>($"SELECT TOP 1 PINCODE FROM @YEAR.M_ACCOUNT WHERE AREA_ID = {bindRow.AREA_ID} AND PINCODE IS NOT NULL ORDER BY 1 DESC") ?? bindRow.PINCODE;
                     StateHasChanged(); 
                 }
             }
@@ -335,18 +335,19 @@ namespace belreTec.Pages.Masters
             catch (Exception ex)
             {
                 tSrv?.ShowError("Party: " + ex.Message);
-                // The failure is logged with user 0. loading is reset so the form does not stay
-                // busy.
+                // The failure is logged with user 0. loading is reset and the form drawn again so
+                // it does not stay busy.
                 await _db.UpdateSqlAsync("INSERT INTO @YEAR.Z_ERROR_INFO (PAGE_INFO, ERR_INFO, USER_ID) VALUES('PartyMst', " + ex.Message.toSql("C", true) + ", 0);");
                 loading = false;
+                StateHasChanged();
             }
         }
-        private void CancelClick()
+        private async Task CancelClick()
         {
-            // Add needs no restore here. bindRow keeps the blank values until another record is
-            // loaded.
+            // An add reads the record shown before it (kept in currRow) again, with its details.
             if (paging.PageStatus == AEDVStatus.Add)
             {
+                await PageChange([0, 0, currRow.ID]);
             }
             else if (paging.PageStatus == AEDVStatus.Edit)
             {
@@ -409,7 +410,7 @@ namespace belreTec.Pages.Masters
 
             // Every comma-separated entry must parse as a byte, because byte.Parse throws on
             // anything else.
-            string[] aType = bindRow.ACC_TYPE_IDs.Split(',');
+            string[] aType = (bindRow.ACC_TYPE_IDs ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries);
             aAccType = Array.ConvertAll(aType, s => byte.Parse(s)).ToList();
             procDet = await _db.GetDataAsync<M_ACC_PROC>($"SELECT AP.* FROM @YEAR.M_ACC_PROC AP WHERE AP.ACC_ID = {nId}");
             addrDet = await _db.GetDataAsync<M_ACC_ADDR>($"SELECT AA.* FROM @YEAR.M_ACC_ADDR AA WHERE AA.ACC_ID = {nId}");

@@ -124,17 +124,14 @@ namespace belreTec.Pages.Masters
         #region Data Action
         private async Task SaveData()
         {
-            // Writes the row first; in Add mode the new identity is read back from the table just
-            // after, so this call must come before that read.
+            // Writes the row; in Add mode UpdateAutoAsync hands this insert's own identity back to
+            // editRow, so the added grid row carries its key.
             await _db.UpdateAutoAsync<M_PROCESS>("@YEAR.[M_PROCESS]", EntryStatus, editRow, viewRow);
             // The grid's Parent column and the Parent list show what was saved.
             editRow.PARENT_PROCESS = processList.Find(x => x.ID == editRow.PARENT_ID)?.PROCESS;
 
             if (EntryStatus == AEDVStatus.Add)
             {
-                // The identity is read as a byte, so IDs above 255 cannot be held here. The value
-                // is the table's last identity, not one tied to this insert.
-                editRow.ID = _db.ExecScaler<byte>("SELECT IDENT_CURRENT('@YEAR.[M_PROCESS]')");
                 dataItems.Add(editRow);
             }
             else if (EntryStatus == AEDVStatus.Edit)
