@@ -1,4 +1,4 @@
--- Stands in for the SQL Server built-ins the given SQL calls (isnull, rtrim of numbers, getdate, object_id, ident_current, text + text, bit = 1).
+-- Stands in for the SQL Server built-ins the given SQL calls (isnull, rtrim of numbers, getdate, object_id, text + text, bit = 1).
 SET search_path = public;
 
 CREATE FUNCTION isnull(anycompatible, anycompatible) RETURNS anycompatible LANGUAGE sql IMMUTABLE AS 'SELECT COALESCE($1, $2)';
@@ -11,22 +11,6 @@ CREATE FUNCTION getdate() RETURNS timestamp LANGUAGE sql STABLE AS 'SELECT LOCAL
 -- OBJECT_ID('acc2026.[T_VOUCHER_BILL_ADJ]'): the table's oid, NULL when it does not exist.
 CREATE FUNCTION object_id(p_name text) RETURNS integer LANGUAGE sql STABLE AS
 $$ SELECT to_regclass(replace(replace(p_name, '[', ''), ']', ''))::oid::integer $$;
-
--- IDENT_CURRENT('acc2026.[M_DEPARTMENT]'): last value handed out by the table's ID identity, from any session.
-CREATE FUNCTION ident_current(p_name text) RETURNS bigint LANGUAGE plpgsql STABLE AS
-$$
-DECLARE
-    cSeq text;
-    nVal bigint;
-BEGIN
-    cSeq := pg_get_serial_sequence(replace(replace(p_name, '[', ''), ']', ''), 'id');
-    IF cSeq IS NULL THEN
-        RETURN NULL;
-    END IF;
-    EXECUTE 'SELECT CASE WHEN is_called THEN last_value END FROM ' || cSeq INTO nVal;
-    RETURN nVal;
-END
-$$;
 
 -- 'a' + 'b' string concatenation (NULL in, NULL out, as SQL Server does).
 CREATE FUNCTION text_plus(text, text) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT $1 || $2';

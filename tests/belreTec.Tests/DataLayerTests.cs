@@ -96,8 +96,7 @@ public class DataLayerTests : IAsyncLifetime
         var dept = new M_DEPARTMENT { CODE = "ZDL", DEPARTMENT = "Zdl Dept", DEPT_TYPE_ID = 1 };
         const string cSql = "SELECT * FROM @YEAR.M_DEPARTMENT WHERE CODE = 'ZDL'";
         await db.UpdateAutoAsync("@YEAR.[M_DEPARTMENT]", AEDVStatus.Add, dept, null);
-        // The identity key is read back as DepartmentMst does (@YEAR and brackets inside a literal).
-        dept.ID = await db.ExecScalerAsync<short>("SELECT IDENT_CURRENT('@YEAR.[M_DEPARTMENT]')", null, CommandType.Text);
+        // The insert's identity key is handed back to the row, as DepartmentMst and ProcessMst use it.
         Assert.Equal(dept.ID, Assert.Single(await db.GetDataAsync<M_DEPARTMENT>(cSql)).ID);
 
         M_DEPARTMENT old = db.CopyClass(dept);
