@@ -292,7 +292,7 @@ namespace belreTec.Model
         {
             List<string> lSql = new List<string> { "DELETE @YEAR.[T_JOURNAL] WHERE LINK_ID = @VOU_ID;" };
             string cSql;
-            if (vouType.Equals("JRN") || vouType.Equals("REC") || vouType.Equals("PAY"))
+            if (vouType.Equals("JRN") || vouType.StartsWith("REC") || vouType.StartsWith("PAY"))
             {
                 cSql = "INSERT INTO T_JOURNAL (ID, VOU_TYPE, VOU_CHR, VOU_NO, VOU_DATE, VOU_REF_NO, SR_NO, CR_ID, DR_ID, AMOUNT, " +
                         " AMOUNT_FOREX, CURRENCY, REMARKS, NARRATION, CHQ_NO, CHQ_DATE, CHQ_BANK, LINK_ID, REF_ACC_ID, REF_BILL_ID) " +
