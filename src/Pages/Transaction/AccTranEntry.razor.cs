@@ -1196,6 +1196,7 @@ public class AccTranEntry : ComponentBase, IDisposable
             await _db.UpdateSqlAsync("INSERT INTO @YEAR.Z_ERROR_INFO(PAGE_INFO, ERR_INFO, USER_ID) " +
                 "VALUES('AccTranEntry', " + ex.Message.toSql("C", true) + ", 0)");
             loading = false;
+            StateHasChanged();
         }
     }
     private void CancelClick()
