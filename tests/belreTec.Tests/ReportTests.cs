@@ -7,6 +7,7 @@ using belreTec.Shared;
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.JSInterop;
 using valbemexBlazor;
 using valbemexBlazor.Controls;
 using Xunit;
@@ -140,15 +141,21 @@ public class ReportTests(ReportData data) : IDisposable
         Assert.DoesNotContain(Rows(cut), x => x.Contains("Zrp Capital"));
         TestDb.Fire(() => cut.Find("#radVIEW_2").Change(true));
         cut.WaitForAssertion(() => Assert.Contains("Cash-in-Hand", cut.FindAll(".rpt-area tr.dg-group").Select(x => x.TextContent)));
+        // A load that fails says so and ends.
+        ctx.JSInterop.Setup<string>("getSessionValue", "CMP_NAME").SetException(new JSException("No session"));
+        TestDb.Fire(() => cut.Find(".rpt-load").Click());
+        cut.WaitForAssertion(() => Assert.Contains("No session", cut.Markup));
+        Assert.Empty(cut.FindAll(".rpt-loading"));
     }
 
     [Fact]
-    public void LedgerRunsTheBalanceAndOpensTheVoucher()
+    public async Task LedgerRunsTheBalanceAndOpensTheVoucher()
     {
         var cut = ctx.RenderPage<RptLedger>();
         cut.WaitForElement("#cmbACC input");
         Pick(cut, "#cmbACC", "Zrp Cash");
-        TestDb.Fire(() => cut.Find(".rpt-load").Click());
+        // The load ends before the next pick, so no render of it replaces the pick's handler.
+        await cut.Find(".rpt-load").ClickAsync(new());
         // Credits 800 less debits 2650 (the opening 1000 with them): 1850 Dr.
         cut.WaitForAssertion(() => Assert.Equal("||||||800.00|2,650.00|1,850.00|Dr.", Rows(cut, "tr.dg-foot")[0]));
         Assert.Equal("10-05-26|Zrp Party|Cash Receipt|ZRP|1||0.00|700.00|1,700.00|Dr.", Rows(cut)[1]);
@@ -161,7 +168,7 @@ public class ReportTests(ReportData data) : IDisposable
     }
 
     [Fact]
-    public void CashDayBookClosesEachDayAndOpensTheNext()
+    public async Task CashDayBookClosesEachDayAndOpensTheNext()
     {
         var cut = ctx.RenderPage<RptCashDayBook>();
         // The first render loads today's book of the default cash account; ending after a Load, it would replace its rows.
@@ -169,7 +176,9 @@ public class ReportTests(ReportData data) : IDisposable
         TestDb.Fire(() => cut.Find("#cmbCOMPANY").Change(data.Acc["Cash"].ToString()));
         TestDb.Fire(() => cut.Find("#txtInftDate").Change("2026-05-10"));
         TestDb.Fire(() => cut.Find("#txtInftDate_to").Change("2026-05-11"));
-        TestDb.Fire(() => cut.Find(".rpt-load").Click());
+        // A second Load while the first one runs.
+        Task tLoad = cut.Find(".rpt-load").ClickAsync(new());
+        await cut.Find(".rpt-load").ClickAsync(new()); await tLoad;
         // Summary: receipts beside payments, the day's totals (with the opening), its closing and the next day's opening.
         cut.WaitForAssertion(() => Assert.Equal(["Opening Amount|1,000.00||1,000.00||||", "Zrp Party|700.00||700.00|Zrp Purchase|600.00||600.00",
             "Zrp Sales|900.00||900.00|Zrp Rent|200.00||200.00", "|2,600.00||2,600.00||800.00||800.00", "||||Closing Amount|1,800.00||",

@@ -1,3 +1,4 @@
+using Blazored.Toast.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;
@@ -23,6 +24,7 @@ namespace belreTec.Pages.Reports
         [Inject] private IAccount_Services _dbAccLst { get; set; } = null;
         [Inject] private ICommon_Service _dbCmn { get; set; } = null;
         [Inject] private ISqlDB _db { get; set; } = null;
+        [Inject] private IToastService tSrv { get; set; } = null;
 
         /// <summary>
         /// The grid receives this list instance itself, so columns are added to it rather than
@@ -126,39 +128,44 @@ namespace belreTec.Pages.Reports
                                  new DGColumn{Name="TOT_AMT_R",Width="150px",Caption=localizer["Total"] + ".",CellAlignment=CellAlignment.Right,InputType=inputType.Decimal,Format="N2",FooterText="Sum"},
                              ]);
 
-                // LoadData is async void and is not awaited, so loading is cleared here before the
-                // data arrives; LoadData sets loading again and refreshes on its own.
-                LoadData();
+                await LoadData();
 
                 loading = false;
                 StateHasChanged();
             }
         }
-        async void LoadData()
+        async Task LoadData()
         {
-            loading = true;
-            pnlData.Clear();
-
-            // The company name and the period title are joined with "|" for the report header.
-            pageTitle = await Common.GetValue("CMP_NAME", js, "") + "|";
-            pageTitle += $"{reportTitle} - ( {fromDate.toStrDate()}  {localizer["To"]}  {toDate.toStrDate()} )";
-
-            StateHasChanged();
-            detailRows.Clear();
-            // Dates are sent as yyyy-MM-dd strings so the format does not depend on the current
-            // culture.
-            pnlData = await _db.GetDataAsync<M_PNLModel>("@YEAR.GET_BS", new
+            try
             {
-                SDATE = fromDate.ToString("yyyy-MM-dd"),
-                EDATE = toDate.ToString("yyyy-MM-dd"),
-                CMPID = nCompanyID,
-                MODE = 1
-            }, CommandType.StoredProcedure);
+                loading = true;
+                pnlData.Clear();
 
-            UpdateData();
-            loading = false;
+                // The company name and the period title are joined with "|" for the report header.
+                pageTitle = await Common.GetValue("CMP_NAME", js, "") + "|";
+                pageTitle += $"{reportTitle} - ( {fromDate.toStrDate()}  {localizer["To"]}  {toDate.toStrDate()} )";
+
+                StateHasChanged();
+                detailRows.Clear();
+                // Dates are sent as yyyy-MM-dd strings so the format does not depend on the current
+                // culture.
+                pnlData = await _db.GetDataAsync<M_PNLModel>("@YEAR.GET_BS", new
+                {
+                    SDATE = fromDate.ToString("yyyy-MM-dd"),
+                    EDATE = toDate.ToString("yyyy-MM-dd"),
+                    CMPID = nCompanyID,
+                    MODE = 1
+                }, CommandType.StoredProcedure);
+
+                UpdateData();
+                loading = false;
+            }
+            catch (Exception ex)
+            {
+                loading = false;
+                tSrv.ShowError(ex.Message);
+            }
             StateHasChanged();
-
         }
         /// <summary>
         /// Rebuilds detailRows from pnlData, filling left cells from BL rows first and then right
@@ -237,7 +244,7 @@ namespace belreTec.Pages.Reports
                     // Past the liability rows, new rows are appended for the rest of the assets.
                     if (datRows[R].H_A == 'H' && datRows[R].LVL_SPACE == 0 && datRows[R].EXPANDED)
                     {
-                        if (detailRows.Count > dr)
+                        if (detailRows.Count < dr)
                             detailRows.Add(new M_PNLView { ACC_NAME_R = "\u00A0" });
                     }
                     detailRows.Add(new M_PNLView

@@ -1,5 +1,6 @@
 #pragma warning disable CS1998, CS8618
 using Google.Protobuf.WellKnownTypes;
+using Blazored.Toast.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -41,6 +42,7 @@ public class RptCashDayBook : ComponentBase, IDisposable
     [Inject] private IAccount_Services _dbAccLst { get; set; } = null!;
     [Inject] private ICommon_Service _dbCmn { get; set; } = null!;
     [Inject] private ISqlDB _db { get; set; } = null!;
+    [Inject] private IToastService tSrv { get; set; } = null!;
 
     DateTime fromDate, toDate;
     private short nAccID { get; set; }
@@ -176,190 +178,198 @@ public class RptCashDayBook : ComponentBase, IDisposable
             // The grid groups rows by VOU_DATE, so each day's rows, total, closing and opening
             // lines appear together.
             aGroup.Add("VOU_DATE", "VOU_DATE");
-            LoadData();
+            await LoadData();
             loading = false;
             StateHasChanged();
         }
     }
 
-    private void rptTypeChanged() { LoadData(); }
+    private async Task rptTypeChanged() { await LoadData(); }
     /// <summary>
     /// This rebuilds detailRows from the stored procedure by walking the left and right lists in
     /// parallel. Each grid row pairs one receipt line with one payment line for the same date.
     /// </summary>
-    private async void LoadData()
+    private async Task LoadData()
     {
-        pageTitle = await Common.GetValue("CMP_NAME", js) + "|";
-        pageTitle += $"{reportTitle} - ( {fromDate.toStrDate()}  {localizer["To"]}  {toDate.toStrDate()} )";	
-        // The page title is built before this check, so it is set even when no account is chosen.
-        if (nAccID < 1) return;
-        loading = true;
-        StateHasChanged();
-        // SUMMARY is true only for the first view option. Dates go to the stored procedure as
-        // yyyy-MM-dd text, so the time part is dropped.
-        List<V_DAY_BOOK> dayBook = await _db.GetDataAsync<V_DAY_BOOK>("@YEAR.GET_DAY_BOOK", new{ ACC_ID=nAccID, FROM_DATE=fromDate.ToString("yyyy-MM-dd"),TO_DATE=toDate.ToString("yyyy-MM-dd"),SUMMARY=(rptType==1),LEDGER_TYPE=1}, CommandType.StoredProcedure);
-        detailRows.Clear();
-        var cLeftAcc = "";
-        var cRightAcc = "";
-        // Left entries are receipts and right entries are payments. Each side is sorted by date,
-        // parent and voucher number, so the two cursors walk through both sides in step, day by
-        // day.
-        List<V_DAY_BOOK> aL = dayBook.FindAll(x => x.SIDE == 'L');
-        List<V_DAY_BOOK> aR = dayBook.FindAll(x=>x.SIDE=='R');
-        // This row counter starts at the longer side's count plus three and grows by one for each
-        // group header. The loop itself is left through the break once all entries are consumed.
-        var nTotRows = Math.Max(aL.Count, aR.Count) + 3;
-        var nL = 0;	
-        var nR = 0;
-        var lastDate = DateTime.Now.Date;
-        var newDate = DateTime.MinValue;
-        if (dayBook.Count > 0) lastDate = dayBook[0].VOU_DATE;
-        aL = aL.OrderBy(x => x.VOU_DATE).ThenBy(x => x.P_ACC_NAME).ThenBy(x => x.VOU_NO).ToList();	
-        aR = aR.OrderBy(x => x.VOU_DATE).ThenBy(x => x.P_ACC_NAME).ThenBy(x => x.VOU_NO).ToList();
-        while (nTotRows < 10000000)
+        try
         {
-            var row = new M_ROJMEL();
-            newDate = DateTime.MinValue;
-            bool rightGrp, leftGrp, lOpening = leftGrp = rightGrp = false;
-			// The left side sets the current date to the earliest date still pending on the left.
-			// A year before 2000 marks the date as unset, since the starting values are
-			// DateTime.MinValue or a date taken from the data.
-			if (aL.Count > nL && (lastDate.Year < 2000 || lastDate > aL[nL].VOU_DATE)) lastDate = aL[nL].VOU_DATE; 			// Left
-			if (aL.Count > nL && lastDate == aL[nL].VOU_DATE)
+            pageTitle = await Common.GetValue("CMP_NAME", js) + "|";
+            pageTitle += $"{reportTitle} - ( {fromDate.toStrDate()}  {localizer["To"]}  {toDate.toStrDate()} )";	
+            // The page title is built before this check, so it is set even when no account is chosen.
+            if (nAccID < 1) return;
+            loading = true;
+            StateHasChanged();
+            // SUMMARY is true only for the first view option. Dates go to the stored procedure as
+            // yyyy-MM-dd text, so the time part is dropped.
+            List<V_DAY_BOOK> dayBook = await _db.GetDataAsync<V_DAY_BOOK>("@YEAR.GET_DAY_BOOK", new{ ACC_ID=nAccID, FROM_DATE=fromDate.ToString("yyyy-MM-dd"),TO_DATE=toDate.ToString("yyyy-MM-dd"),SUMMARY=(rptType==1),LEDGER_TYPE=1}, CommandType.StoredProcedure);
+            detailRows.Clear();
+            var cLeftAcc = "";
+            var cRightAcc = "";
+            // Left entries are receipts and right entries are payments. Each side is sorted by date,
+            // parent and voucher number, so the two cursors walk through both sides in step, day by
+            // day.
+            List<V_DAY_BOOK> aL = dayBook.FindAll(x => x.SIDE == 'L');
+            List<V_DAY_BOOK> aR = dayBook.FindAll(x=>x.SIDE=='R');
+            // This row counter starts at the longer side's count plus three and grows by one for each
+            // group header. The loop itself is left through the break once all entries are consumed.
+            var nTotRows = Math.Max(aL.Count, aR.Count) + 3;
+            var nL = 0;	
+            var nR = 0;
+            var lastDate = DateTime.Now.Date;
+            var newDate = DateTime.MinValue;
+            if (dayBook.Count > 0) lastDate = dayBook[0].VOU_DATE;
+            aL = aL.OrderBy(x => x.VOU_DATE).ThenBy(x => x.P_ACC_NAME).ThenBy(x => x.VOU_NO).ToList();	
+            aR = aR.OrderBy(x => x.VOU_DATE).ThenBy(x => x.P_ACC_NAME).ThenBy(x => x.VOU_NO).ToList();
+            while (nTotRows < 10000000)
             {
-                row.VOU_DATE = aL[nL].VOU_DATE;
-                // This starts a group header when the parent account changes, the entry is not its
-                // own parent and a parent name exists. The header carries the parent's TOT_AMT.
-                // The cursor is not advanced (see below), so the same entry prints as a detail row
-                // on the next pass.
-                if (cLeftAcc != aL[nL].P_ACC_NAME && aL[nL].ACC_NAME != aL[nL].P_ACC_NAME && !aL[nL].P_ACC_NAME.isEmpty())
+                var row = new M_ROJMEL();
+                newDate = DateTime.MinValue;
+                bool rightGrp, leftGrp, lOpening = leftGrp = rightGrp = false;
+    			// The left side sets the current date to the earliest date still pending on the left.
+    			// A year before 2000 marks the date as unset, since the starting values are
+    			// DateTime.MinValue or a date taken from the data.
+    			if (aL.Count > nL && (lastDate.Year < 2000 || lastDate > aL[nL].VOU_DATE)) lastDate = aL[nL].VOU_DATE; 			// Left
+    			if (aL.Count > nL && lastDate == aL[nL].VOU_DATE)
                 {
-                    cLeftAcc = aL[nL].P_ACC_NAME;
-                    row.DR_ACC = aL[nL].P_ACC_NAME;
-                    row.DR_TOT_AMT = aL[nL].TOT_AMT;
-                    row.CELL_STYLE += "DR_ACC@font-weight:bold;|DR_TOT_AMT@font-weight:bold;text-decoration: underline overline;|";
-                    leftGrp = true; nTotRows++;
-                }
-                else
-                {
-                    // Any account name containing "OPENING" is treated as the day's opening line.
-                    // It is relabelled, styled bold and right-aligned, and the right side is held
-                    // back for this row.
-                    lOpening = aL[nL].ACC_NAME.ToUpper().Contains("OPENING");
-                    row.DR_VOU_NO = aL[nL].VOU_NO;
-                    row.DR_NARRATION = aL[nL].NARRATION;
-                    row.DR_ACC = lOpening ? localizer["Opening Amount"] : aL[nL].ACC_NAME;
-                    if (row.DR_ACC != aL[nL].P_ACC_NAME)
+                    row.VOU_DATE = aL[nL].VOU_DATE;
+                    // This starts a group header when the parent account changes, the entry is not its
+                    // own parent and a parent name exists. The header carries the parent's TOT_AMT.
+                    // The cursor is not advanced (see below), so the same entry prints as a detail row
+                    // on the next pass.
+                    if (cLeftAcc != aL[nL].P_ACC_NAME && aL[nL].ACC_NAME != aL[nL].P_ACC_NAME && !aL[nL].P_ACC_NAME.isEmpty())
                     {
-                        // Detail rows under a parent are indented. An opening line is also made
-                        // bold and right-aligned, with its total underlined and overlined.
-                        row.CELL_STYLE += "DR_ACC@padding-left:30px;" + (lOpening ? "font-weight:bold;text-align:right;|DR_TOT_AMT@font-weight:bold;text-decoration: underline overline;" : "") + "|"; 
+                        cLeftAcc = aL[nL].P_ACC_NAME;
+                        row.DR_ACC = aL[nL].P_ACC_NAME;
+                        row.DR_TOT_AMT = aL[nL].TOT_AMT;
+                        row.CELL_STYLE += "DR_ACC@font-weight:bold;|DR_TOT_AMT@font-weight:bold;text-decoration: underline overline;|";
+                        leftGrp = true; nTotRows++;
                     }
-                    row.DR_AMT = aL[nL].CASH_AMT;
-                    row.DR_DBT_AMT = aL[nL].OTHER_AMT;
-                    // A detail row gets its own total only when it has no parent. Otherwise the
-                    // parent's header row already holds the total, and the daily sums below would
-                    // count it twice.
-                    if(aL[nL].P_ACC_NAME.isEmpty()) row.DR_TOT_AMT=aL[nL].TOT_AMT;
-                    row.DR_VOU_LINK = aL[nL].VOU_LINK;
+                    else
+                    {
+                        // Any account name containing "OPENING" is treated as the day's opening line.
+                        // It is relabelled, styled bold and right-aligned, and the right side is held
+                        // back for this row.
+                        lOpening = aL[nL].ACC_NAME.ToUpper().Contains("OPENING");
+                        row.DR_VOU_NO = aL[nL].VOU_NO;
+                        row.DR_NARRATION = aL[nL].NARRATION;
+                        row.DR_ACC = lOpening ? localizer["Opening Amount"] : aL[nL].ACC_NAME;
+                        if (row.DR_ACC != aL[nL].P_ACC_NAME)
+                        {
+                            // Detail rows under a parent are indented. An opening line is also made
+                            // bold and right-aligned, with its total underlined and overlined.
+                            row.CELL_STYLE += "DR_ACC@padding-left:30px;" + (lOpening ? "font-weight:bold;text-align:right;|DR_TOT_AMT@font-weight:bold;text-decoration: underline overline;" : "") + "|"; 
+                        }
+                        row.DR_AMT = aL[nL].CASH_AMT;
+                        row.DR_DBT_AMT = aL[nL].OTHER_AMT;
+                        // A detail row gets its own total only when it has no parent. Otherwise the
+                        // parent's header row already holds the total, and the daily sums below would
+                        // count it twice.
+                        if(aL[nL].P_ACC_NAME.isEmpty()) row.DR_TOT_AMT=aL[nL].TOT_AMT;
+                        row.DR_VOU_LINK = aL[nL].VOU_LINK;
+                    }
+                    // The left cursor moves only after a detail row. A header row leaves it in place
+                    // so the entry itself still appears under its header.
+                    if (!leftGrp)  nL++;
+                    if (aL.Count > nL && newDate.Year < 2000) newDate = aL[nL].VOU_DATE;
                 }
-                // The left cursor moves only after a detail row. A header row leaves it in place
-                // so the entry itself still appears under its header.
-                if (!leftGrp)  nL++;
-                if (aL.Count > nL && newDate.Year < 2000) newDate = aL[nL].VOU_DATE;
-            }
-			// The right side fills this row only when its next entry falls on the current date and
-			// the left did not print an opening line. This keeps the opening line alone in its
-			// row.
-			if (aR.Count > nR &&!lOpening && lastDate == aR[nR].VOU_DATE)			
-            {
-                row.VOU_DATE = aR[nR].VOU_DATE;
-                if (cRightAcc != aR[nR].P_ACC_NAME && aR[nR].ACC_NAME != aR[nR].P_ACC_NAME && !aR[nR].P_ACC_NAME.isEmpty())
+    			// The right side fills this row only when its next entry falls on the current date and
+    			// the left did not print an opening line. This keeps the opening line alone in its
+    			// row.
+    			if (aR.Count > nR &&!lOpening && lastDate == aR[nR].VOU_DATE)			
                 {
-                    cRightAcc = aR[nR].P_ACC_NAME;
                     row.VOU_DATE = aR[nR].VOU_DATE;
-                    row.CR_ACC = aR[nR].P_ACC_NAME;
-                    row.CR_TOT_AMT = aR[nR].TOT_AMT;
-                    row.CELL_STYLE += "CR_ACC@font-weight:bold;|CR_TOT_AMT@font-weight:bold;text-decoration: underline overline;|";
-                    rightGrp = true;nTotRows++;
-                }
-                else
-                {
-                    lOpening = aR[nR].ACC_NAME.ToUpper().Contains("OPENING");
-                    row.CR_VOU_NO = aR[nR].VOU_NO;
-                    row.CR_NARRATION = aR[nR].NARRATION;
-                    row.CR_ACC = lOpening ? localizer["Opening Amount"] : aR[nR].ACC_NAME;
-                    if (row.CR_ACC != aR[nR].P_ACC_NAME)
+                    if (cRightAcc != aR[nR].P_ACC_NAME && aR[nR].ACC_NAME != aR[nR].P_ACC_NAME && !aR[nR].P_ACC_NAME.isEmpty())
                     {
-                        row.CELL_STYLE += "CR_ACC@padding-left:30px;" + (lOpening ? "font-weight:bold;text-align:right;|CR_TOT_AMT@font-weight:bold;text-decoration: underline overline;" : "") + "|"; 
+                        cRightAcc = aR[nR].P_ACC_NAME;
+                        row.VOU_DATE = aR[nR].VOU_DATE;
+                        row.CR_ACC = aR[nR].P_ACC_NAME;
+                        row.CR_TOT_AMT = aR[nR].TOT_AMT;
+                        row.CELL_STYLE += "CR_ACC@font-weight:bold;|CR_TOT_AMT@font-weight:bold;text-decoration: underline overline;|";
+                        rightGrp = true;nTotRows++;
                     }
-                    row.CR_AMT = aR[nR].CASH_AMT;
-                    row.CR_DBT_AMT = aR[nR].OTHER_AMT;
-                    if(aR[nR].P_ACC_NAME.isEmpty()) row.CR_TOT_AMT=aR[nR].TOT_AMT;
-                    row.CR_VOU_LINK = aR[nR].VOU_LINK  ;
+                    else
+                    {
+                        lOpening = aR[nR].ACC_NAME.ToUpper().Contains("OPENING");
+                        row.CR_VOU_NO = aR[nR].VOU_NO;
+                        row.CR_NARRATION = aR[nR].NARRATION;
+                        row.CR_ACC = lOpening ? localizer["Opening Amount"] : aR[nR].ACC_NAME;
+                        if (row.CR_ACC != aR[nR].P_ACC_NAME)
+                        {
+                            row.CELL_STYLE += "CR_ACC@padding-left:30px;" + (lOpening ? "font-weight:bold;text-align:right;|CR_TOT_AMT@font-weight:bold;text-decoration: underline overline;" : "") + "|"; 
+                        }
+                        row.CR_AMT = aR[nR].CASH_AMT;
+                        row.CR_DBT_AMT = aR[nR].OTHER_AMT;
+                        if(aR[nR].P_ACC_NAME.isEmpty()) row.CR_TOT_AMT=aR[nR].TOT_AMT;
+                        row.CR_VOU_LINK = aR[nR].VOU_LINK  ;
+                    }
+                    if (!rightGrp) nR++;
                 }
-                if (!rightGrp) nR++;
-            }
-            // newDate tracks the earliest date still pending on either side once this row is
-            // filled. It tells whether the current day ends after this row and which day's opening
-            // line follows.
-            if (aL.Count > nL && (newDate.Year < 2000 || newDate > aL[nL].VOU_DATE)) newDate = aL[nL].VOU_DATE;
-            if (aR.Count > nR && (newDate.Year < 2000 || newDate > aR[nR].VOU_DATE)) newDate = aR[nR].VOU_DATE;
-            detailRows.Add(row);
-            // A day is closed when this row opened no group and the next pending date differs from
-            // the current one, or when every left and right entry has been consumed. A row that
-            // opened a group never closes the day, because the entry behind its header has not
-            // been printed yet.
-            if (!(leftGrp || rightGrp || lastDate == newDate)  || (dayBook.Count <= nL + nR))
-            { 
-                var _rolmel_Tot = new M_ROJMEL() { VOU_DATE = lastDate };
-                _rolmel_Tot.DR_AMT = detailRows.Where(Q=>Q.VOU_DATE==lastDate).Sum(R => R.DR_AMT);
-                _rolmel_Tot.CR_AMT = detailRows.Where(Q => Q.VOU_DATE == lastDate).Sum(R => R.CR_AMT);
-                _rolmel_Tot.DR_DBT_AMT = detailRows.Where(Q => Q.VOU_DATE == lastDate).Sum(R => R.DR_DBT_AMT);
-                _rolmel_Tot.CR_DBT_AMT = detailRows.Where(Q => Q.VOU_DATE == lastDate).Sum(R => R.CR_DBT_AMT);
-                _rolmel_Tot.DR_TOT_AMT = detailRows.Where(Q => Q.VOU_DATE == lastDate).Sum(R => R.DR_TOT_AMT); 
-                _rolmel_Tot.CR_TOT_AMT = detailRows.Where(Q => Q.VOU_DATE == lastDate).Sum(R => R.CR_TOT_AMT); 
-                _rolmel_Tot.CELL_STYLE = "DR_AMT@font-weight:bold;text-decoration:overline;|CR_AMT@font-weight:bold;text-decoration:overline;";
-                _rolmel_Tot.CELL_STYLE += "|DR_DBT_AMT@font-weight:bold;text-decoration:overline;|CR_DBT_AMT@font-weight:bold;text-decoration:overline;";
-                _rolmel_Tot.CELL_STYLE += "|DR_TOT_AMT@font-weight:bold;text-decoration:overline;|CR_TOT_AMT@font-weight:bold;text-decoration:overline;";
-                // The total row is added only when the day has more than one row. A single row
-                // would just repeat its own figures.
-                if (detailRows.Where(Q => Q.VOU_DATE == lastDate).Count() > 1) detailRows.Add(_rolmel_Tot);
-                // The closing balance is cash in minus cash out for the day, and the opening
-                // line's DR_AMT is part of cash in. Example: opening 500 plus 200 received gives
-                // DR 700. With 300 paid, CR is 300 and the closing balance is 400, which becomes
-                // the next day's opening.
-                var nBalTot=_rolmel_Tot.DR_AMT-_rolmel_Tot.CR_AMT;
-                var _rolmelClose = new M_ROJMEL() { VOU_DATE = lastDate, CR_ACC = localizer["Closing Amount"], CR_AMT = nBalTot };
-                _rolmelClose.CELL_STYLE += "CR_ACC@font-weight:bold;text-align:right;|CR_AMT@font-weight:bold;text-decoration: underline overline;|";
-                detailRows.Add(_rolmelClose);
-                // An opening line for the next day is added only when another date follows. The
-                // last day in the range ends with its closing line.
-                if (lastDate != newDate && newDate.Year >= 2000)
-                {
-                    _rolmelClose = new M_ROJMEL() { VOU_DATE = newDate, DR_ACC = localizer["Opening Amount"], DR_AMT = nBalTot,DR_TOT_AMT=nBalTot };
-                    _rolmelClose.CELL_STYLE += "DR_ACC@font-weight:bold;text-align:right;|DR_TOT_AMT@font-weight:bold;text-decoration: underline overline;|";
+                // newDate tracks the earliest date still pending on either side once this row is
+                // filled. It tells whether the current day ends after this row and which day's opening
+                // line follows.
+                if (aL.Count > nL && (newDate.Year < 2000 || newDate > aL[nL].VOU_DATE)) newDate = aL[nL].VOU_DATE;
+                if (aR.Count > nR && (newDate.Year < 2000 || newDate > aR[nR].VOU_DATE)) newDate = aR[nR].VOU_DATE;
+                detailRows.Add(row);
+                // A day is closed when this row opened no group and the next pending date differs from
+                // the current one, or when every left and right entry has been consumed. A row that
+                // opened a group never closes the day, because the entry behind its header has not
+                // been printed yet.
+                if (!(leftGrp || rightGrp || lastDate == newDate)  || (dayBook.Count <= nL + nR))
+                { 
+                    var _rolmel_Tot = new M_ROJMEL() { VOU_DATE = lastDate };
+                    _rolmel_Tot.DR_AMT = detailRows.Where(Q=>Q.VOU_DATE==lastDate).Sum(R => R.DR_AMT);
+                    _rolmel_Tot.CR_AMT = detailRows.Where(Q => Q.VOU_DATE == lastDate).Sum(R => R.CR_AMT);
+                    _rolmel_Tot.DR_DBT_AMT = detailRows.Where(Q => Q.VOU_DATE == lastDate).Sum(R => R.DR_DBT_AMT);
+                    _rolmel_Tot.CR_DBT_AMT = detailRows.Where(Q => Q.VOU_DATE == lastDate).Sum(R => R.CR_DBT_AMT);
+                    _rolmel_Tot.DR_TOT_AMT = detailRows.Where(Q => Q.VOU_DATE == lastDate).Sum(R => R.DR_TOT_AMT); 
+                    _rolmel_Tot.CR_TOT_AMT = detailRows.Where(Q => Q.VOU_DATE == lastDate).Sum(R => R.CR_TOT_AMT); 
+                    _rolmel_Tot.CELL_STYLE = "DR_AMT@font-weight:bold;text-decoration:overline;|CR_AMT@font-weight:bold;text-decoration:overline;";
+                    _rolmel_Tot.CELL_STYLE += "|DR_DBT_AMT@font-weight:bold;text-decoration:overline;|CR_DBT_AMT@font-weight:bold;text-decoration:overline;";
+                    _rolmel_Tot.CELL_STYLE += "|DR_TOT_AMT@font-weight:bold;text-decoration:overline;|CR_TOT_AMT@font-weight:bold;text-decoration:overline;";
+                    // The total row is added only when the day has more than one row. A single row
+                    // would just repeat its own figures.
+                    if (detailRows.Where(Q => Q.VOU_DATE == lastDate).Count() > 1) detailRows.Add(_rolmel_Tot);
+                    // The closing balance is cash in minus cash out for the day, and the opening
+                    // line's DR_AMT is part of cash in. Example: opening 500 plus 200 received gives
+                    // DR 700. With 300 paid, CR is 300 and the closing balance is 400, which becomes
+                    // the next day's opening.
+                    var nBalTot=_rolmel_Tot.DR_AMT-_rolmel_Tot.CR_AMT;
+                    var _rolmelClose = new M_ROJMEL() { VOU_DATE = lastDate, CR_ACC = localizer["Closing Amount"], CR_AMT = nBalTot };
+                    _rolmelClose.CELL_STYLE += "CR_ACC@font-weight:bold;text-align:right;|CR_AMT@font-weight:bold;text-decoration: underline overline;|";
                     detailRows.Add(_rolmelClose);
+                    // An opening line for the next day is added only when another date follows. The
+                    // last day in the range ends with its closing line.
+                    if (lastDate != newDate && newDate.Year >= 2000)
+                    {
+                        _rolmelClose = new M_ROJMEL() { VOU_DATE = newDate, DR_ACC = localizer["Opening Amount"], DR_AMT = nBalTot,DR_TOT_AMT=nBalTot };
+                        _rolmelClose.CELL_STYLE += "DR_ACC@font-weight:bold;text-align:right;|DR_TOT_AMT@font-weight:bold;text-decoration: underline overline;|";
+                        detailRows.Add(_rolmelClose);
+                    }
+                    // The remembered parent names are reset so group headers start again on the new
+                    // day, even when the parent matches the one before.
+                    lastDate = newDate;cRightAcc=cLeftAcc = "";
+                    // The loop ends here once all left and right entries are used. With no data,
+                    // dayBook.Count is 0, so the first pass ends at once.
+                    if ((dayBook.Count <= nL + nR)) { break; }
                 }
-                // The remembered parent names are reset so group headers start again on the new
-                // day, even when the parent matches the one before.
-                lastDate = newDate;cRightAcc=cLeftAcc = "";
-                // The loop ends here once all left and right entries are used. With no data,
-                // dayBook.Count is 0, so the first pass ends at once.
-                if ((dayBook.Count <= nL + nR)) { break; }
             }
-        }
-        // This drops rows whose date was never set, such as a row built after both sides ran out,
-        // so they do not reach the grid.
-        detailRows = detailRows.FindAll(x => x.VOU_DATE.Year > 2000);
-        if (detColumns.Count > 0)
-        {
-            // Voucher number columns are shown only in the details view.
-            detColumns.GetColumn("DR_VOU_NO").Visible=rptType==2; detColumns.GetColumn("CR_VOU_NO").Visible=rptType==2;
-        }
+            // This drops rows whose date was never set, such as a row built after both sides ran out,
+            // so they do not reach the grid.
+            detailRows = detailRows.FindAll(x => x.VOU_DATE.Year > 2000);
+            if (detColumns.Count > 0)
+            {
+                // Voucher number columns are shown only in the details view.
+                detColumns.GetColumn("DR_VOU_NO").Visible=rptType==2; detColumns.GetColumn("CR_VOU_NO").Visible=rptType==2;
+            }
 
-        loading = false;
-        StateHasChanged(); 
+            loading = false;
+        }
+        catch (Exception ex)
+        {
+            loading = false;
+            tSrv.ShowError(ex.Message);
+        }
+        StateHasChanged();
     }
     /// <summary>
     /// Clearing the lists releases grid data when the page is left.

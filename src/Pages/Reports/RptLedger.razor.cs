@@ -1,3 +1,4 @@
+using Blazored.Toast.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.CompilerServices;
 using Microsoft.Extensions.Localization;
@@ -181,84 +182,91 @@ namespace belreTec.Pages.Reports
         }
 
         /// <summary>
-        /// The load is async void, so any exception from the JS or database calls is not returned
-        /// to the caller. The loading flag is cleared only when the whole method finishes.
+        /// An exception from the JS or database calls is shown as an error. The loading flag is
+        /// cleared when the whole method finishes or fails.
         /// </summary>
-        private async void LoadData()
+        private async Task LoadData()
         {
-            // Rows are cleared before the header is rebuilt, so the StateHasChanged below shows an
-            // empty grid while the stored procedure runs.
-            loading = true; detailRows.Clear();
-            //* Set Report Header .. 
-            pageTitle = (await Common.GetValue("CMP_NAME", js, "")) + "|";
-            pageTitle += $"{reportTitle} - ( {fromDate.toStrDate()}  {localizer["To"]}  {toDate.toStrDate()} )";
+            try
+            {
+                // Rows are cleared before the header is rebuilt, so the StateHasChanged below shows an
+                // empty grid while the stored procedure runs.
+                loading = true; detailRows.Clear();
+                //* Set Report Header .. 
+                pageTitle = (await Common.GetValue("CMP_NAME", js, "")) + "|";
+                pageTitle += $"{reportTitle} - ( {fromDate.toStrDate()}  {localizer["To"]}  {toDate.toStrDate()} )";
+                StateHasChanged();
+
+                // Account and book ids are sent as comma-joined lists, and dates as yyyy-MM-dd
+                // strings. An empty selection is sent as an empty string.
+                var f = new
+                {
+                    COA_ID = string.Join<short>(',', aAccIds),
+                    PUR_ID = string.Join<short>(',', aBookIds),
+                    S_DATE = fromDate.ToString("yyyy-MM-dd"),
+                    E_DATE = toDate.ToString("yyyy-MM-dd")
+                };
+
+                // This replaces the cleared list with a new instance, so the grid receives the new
+                // rows on the next render.
+                detailRows = await _db.GetDataAsync<M_LEDGER>("@YEAR.GET_LEDGER", f, CommandType.StoredProcedure);
+
+                // nLastAccId starts at 0, so a first row whose MAIN_ID is 0 does not trigger the
+                // reset. That does no harm, because nBalTot is already zero then.
+                short nLastAccId = 0; //* This Sum Balance Based as Account Id..
+                decimal nBalTot;
+                nBalTot = 0;
+                for (int i = 0; i < detailRows.Count; i++)
+                {
+                    // The running balance starts again at zero whenever MAIN_ID changes. This only
+                    // matches a per-account balance when the procedure returns each account's rows
+                    // together, in date order.
+                    if (nLastAccId != detailRows[i].MAIN_ID)
+                    {
+                        nLastAccId = detailRows[i].MAIN_ID; nBalTot = 0;
+                    }
+
+                    nBalTot += detailRows[i].CR_AMT;
+                    nBalTot -= detailRows[i].DR_AMT;
+
+                    // Credits add to nBalTot and debits subtract, so the shown balance is the negated
+                    // total made positive. Example: CR 100 then DR 250 gives nBalTot -150, shown as
+                    // 150 "Dr.".
+                    detailRows[i].BAL_AMT = Math.Abs(nBalTot * -1);
+                    // A zero running total counts as "Cr.", because (0 * -1) <= 0 holds. Any time
+                    // credits equal or exceed debits, the row is marked "Cr.".
+                    detailRows[i].BAL_TYPE = (nBalTot * -1) <= 0 ? localizer["Cr."] : localizer["Dr."];
+                }
+
+
+                // The Rate and Weight columns are toggled only when exactly one account is picked.
+                // With zero or several accounts picked, both columns keep whatever visibility the last
+                // single-account load gave them.
+                if (aAccIds.Count == 1)
+                {
+                    AccList? acc = accList.Find(x => x.ID == aAccIds[0]);
+                    // The cost-head ids come from a comma-split default value and are compared as
+                    // strings. Any spaces around the commas would stop a match. When no default is
+                    // set, aCostHeadIds stays null and the columns stay hidden.
+                    if (acc != null && aCostHeadIds != null && Array.IndexOf(aCostHeadIds, acc.ACC_HEAD_ID.toString()) > -1)
+                    {
+                        detColumns.GetColumn("AVG_RATE").Visible = true;
+                        detColumns.GetColumn("TOT_QTY2").Visible = true;
+                    }
+                    else
+                    {
+                        detColumns.GetColumn("AVG_RATE").Visible = false;
+                        detColumns.GetColumn("TOT_QTY2").Visible = false;
+                    }
+                }
+                loading = false;
+            }
+            catch (Exception ex)
+            {
+                loading = false;
+                tSrv.ShowError(ex.Message);
+            }
             StateHasChanged();
-
-            // Account and book ids are sent as comma-joined lists, and dates as yyyy-MM-dd
-            // strings. An empty selection is sent as an empty string.
-            var f = new
-            {
-                COA_ID = string.Join<short>(',', aAccIds),
-                PUR_ID = string.Join<short>(',', aBookIds),
-                S_DATE = fromDate.ToString("yyyy-MM-dd"),
-                E_DATE = toDate.ToString("yyyy-MM-dd")
-            };
-
-            // This replaces the cleared list with a new instance, so the grid receives the new
-            // rows on the next render.
-            detailRows = await _db.GetDataAsync<M_LEDGER>("@YEAR.GET_LEDGER", f, CommandType.StoredProcedure);
-
-            // nLastAccId starts at 0, so a first row whose MAIN_ID is 0 does not trigger the
-            // reset. That does no harm, because nBalTot is already zero then.
-            short nLastAccId = 0; //* This Sum Balance Based as Account Id..
-            decimal nBalTot;
-            nBalTot = 0;
-            for (int i = 0; i < detailRows.Count; i++)
-            {
-                // The running balance starts again at zero whenever MAIN_ID changes. This only
-                // matches a per-account balance when the procedure returns each account's rows
-                // together, in date order.
-                if (nLastAccId != detailRows[i].MAIN_ID)
-                {
-                    nLastAccId = detailRows[i].MAIN_ID; nBalTot = 0;
-                }
-
-                nBalTot += detailRows[i].CR_AMT;
-                nBalTot -= detailRows[i].DR_AMT;
-
-                // Credits add to nBalTot and debits subtract, so the shown balance is the negated
-                // total made positive. Example: CR 100 then DR 250 gives nBalTot -150, shown as
-                // 150 "Dr.".
-                detailRows[i].BAL_AMT = Math.Abs(nBalTot * -1);
-                // A zero running total counts as "Cr.", because (0 * -1) <= 0 holds. Any time
-                // credits equal or exceed debits, the row is marked "Cr.".
-                detailRows[i].BAL_TYPE = (nBalTot * -1) <= 0 ? localizer["Cr."] : localizer["Dr."];
-            }
-
-
-            // The Rate and Weight columns are toggled only when exactly one account is picked.
-            // With zero or several accounts picked, both columns keep whatever visibility the last
-            // single-account load gave them.
-            if (aAccIds.Count == 1)
-            {
-                AccList? acc = accList.Find(x => x.ID == aAccIds[0]);
-                // The cost-head ids come from a comma-split default value and are compared as
-                // strings. Any spaces around the commas would stop a match. When no default is
-                // set, aCostHeadIds stays null and the columns stay hidden.
-                if (acc != null && aCostHeadIds != null && Array.IndexOf(aCostHeadIds, acc.ACC_HEAD_ID.toString()) > -1)
-                {
-                    detColumns.GetColumn("AVG_RATE").Visible = true;
-                    detColumns.GetColumn("TOT_QTY2").Visible = true;
-                }
-                else
-                {
-                    detColumns.GetColumn("AVG_RATE").Visible = false;
-                    detColumns.GetColumn("TOT_QTY2").Visible = false;
-                }
-            }
-
-
-            loading = false; StateHasChanged();
         }
 
         [Inject]
@@ -271,6 +279,8 @@ namespace belreTec.Pages.Reports
         private valbemexCommon.Model.ICommon_Service _dbCmn { get; set; }
         [Inject]
         private ISqlDB _db { get; set; }
+        [Inject]
+        private IToastService tSrv { get; set; }
         /// <summary>
         /// Clearing the lists releases the row and column data when the page is left. bookList and
         /// the id lists are not cleared here.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Blazored.Toast.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.JSInterop;
@@ -32,6 +33,9 @@ public class RptProfitNLoss : ComponentBase, IDisposable
 
     [Inject]
     private ISqlDB _db { get; set; } = null!;
+
+    [Inject]
+    private IToastService tSrv { get; set; } = null!;
 
     private bool loading = false;
     private int screenHeight = 450;
@@ -159,34 +163,42 @@ public class RptProfitNLoss : ComponentBase, IDisposable
                 new(){Name="TOT_AMT_L", Width="130px", Caption=localizer["Total"]+".", CellAlignment=CellAlignment.Right, InputType=inputType.Decimal, Format="N2", FooterText = "Sum"},
             ]);
 
-            LoadData();
+            await LoadData();
             loading = false;
             StateHasChanged();
         }
     }
 
-    private async void LoadData()
+    private async Task LoadData()
     {
-        loading = true;
-        detailRows.Clear();
-        // The page title holds the company name and the report heading, separated by '|'.
-        pageTitle = await Common.GetValue("CMP_NAME", js, "") + "|";
-        pageTitle += $"{reportTitle} - ( {fromDate.toStrDate()}  {localizer["To"]}  {toDate.toStrDate()} )";
-
-        // This render lets the loading state appear before the stored-procedure call.
-        StateHasChanged();
-        // Dates are sent as yyyy-MM-dd strings, so the time part and the current culture have no
-        // effect.
-        pnlData = await _db.GetDataAsync<M_PNLModel>("@YEAR.GET_PNL", new
+        try
         {
-            F_DATE = fromDate.ToString("yyyy-MM-dd"),
-            T_DATE = toDate.ToString("yyyy-MM-dd"),
-            nCompanyID = nCompanyID,
-            Flag = 1
-        }, CommandType.StoredProcedure);
+            loading = true;
+            detailRows.Clear();
+            // The page title holds the company name and the report heading, separated by '|'.
+            pageTitle = await Common.GetValue("CMP_NAME", js, "") + "|";
+            pageTitle += $"{reportTitle} - ( {fromDate.toStrDate()}  {localizer["To"]}  {toDate.toStrDate()} )";
 
-        UpdateData();
-        loading = false;
+            // This render lets the loading state appear before the stored-procedure call.
+            StateHasChanged();
+            // Dates are sent as yyyy-MM-dd strings, so the time part and the current culture have no
+            // effect.
+            pnlData = await _db.GetDataAsync<M_PNLModel>("@YEAR.GET_PNL", new
+            {
+                F_DATE = fromDate.ToString("yyyy-MM-dd"),
+                T_DATE = toDate.ToString("yyyy-MM-dd"),
+                nCompanyID = nCompanyID,
+                Flag = 1
+            }, CommandType.StoredProcedure);
+
+            UpdateData();
+            loading = false;
+        }
+        catch (Exception ex)
+        {
+            loading = false;
+            tSrv.ShowError(ex.Message);
+        }
         StateHasChanged();
     }
 
@@ -250,7 +262,7 @@ public class RptProfitNLoss : ComponentBase, IDisposable
             {
                 if (partist[i].H_A == 'H' && partist[i].LVL_SPACE == 0 && partist[i].EXPANDED)
                 {
-                    if (detailRows.Count > nDetRows) detailRows.Add(new() { ACC_NAME_R = "\u00A0" });
+                    if (detailRows.Count < nDetRows) detailRows.Add(new() { ACC_NAME_R = "\u00A0" });
                 }
                 detailRows.Add(new M_PNLView()
                 {

@@ -1,3 +1,4 @@
+using Blazored.Toast.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;
@@ -37,6 +38,7 @@ namespace belreTec.Pages.Reports
         [Inject] IAccount_Services _dbAccLst { get; set; } = null!;
         [Inject] ICommon_Service _dbCmn { get; set; } = null!;
         [Inject] ISqlDB _db { get; set; } = null!;
+        [Inject] IToastService tSrv { get; set; } = null!;
 
         private DateTime fromDate;
         private DateTime toDate;
@@ -217,7 +219,7 @@ namespace belreTec.Pages.Reports
 
                 // Runs after the dates, type code and columns above are set, since the query and
                 // title read them.
-                LoadData();
+                await LoadData();
 
                 loading = false;
                 StateHasChanged();
@@ -228,35 +230,43 @@ namespace belreTec.Pages.Reports
         /// This handles both the first load and the report's load button. Rows are cleared first so
         /// the grid never shows old results under a new title.
         /// </summary>
-        private async void LoadData()
+        private async Task LoadData()
         {
-            loading = true;
-            detailRows.Clear();
-
-            // The title is built as "company|book title - ( from To to )". For example, with
-            // company X, it reads "X|Cash Register - ( 01-04-2024 To 31-03-2025 )".
-            pageTitle = await Common.GetValue("CMP_NAME", js, "") + "|";
-            pageTitle += $"{sBook} {reportTitle}  - ( {fromDate.toStrDate()}  {localizer["To"]}  {toDate.toStrDate()} )";
-            // Re-renders now so the title and loading state appear before the query returns.
-            StateHasChanged();
-
-            byte? payType = rptPayType == 2 ? 1 :
-                            rptPayType == 3 ? 0 : null;
-
-            // The anonymous object's member names become the stored procedure's parameter names,
-            // so renaming a field renames the parameter. Dates are sent as yyyy-MM-dd text. The
-            // result replaces the list instead of refilling the cleared one.
-            detailRows = await _db.GetDataAsync<M_VOUCHER>("@YEAR.GET_VOUCHERS", new
+            try
             {
-                eTypeCode,
-                FDATE = fromDate.ToString("yyyy-MM-dd"),
-                TDATE = toDate.ToString("yyyy-MM-dd"),
-                cSrchChr,
-                nSrchFrom,
-                nSrchTo
-            }, CommandType.StoredProcedure);
+                loading = true;
+                detailRows.Clear();
 
-            loading = false;
+                // The title is built as "company|book title - ( from To to )". For example, with
+                // company X, it reads "X|Cash Register - ( 01-04-2024 To 31-03-2025 )".
+                pageTitle = await Common.GetValue("CMP_NAME", js, "") + "|";
+                pageTitle += $"{sBook} {reportTitle}  - ( {fromDate.toStrDate()}  {localizer["To"]}  {toDate.toStrDate()} )";
+                // Re-renders now so the title and loading state appear before the query returns.
+                StateHasChanged();
+
+                byte? payType = rptPayType == 2 ? 1 :
+                                rptPayType == 3 ? 0 : null;
+
+                // The anonymous object's member names become the stored procedure's parameter names,
+                // so renaming a field renames the parameter. Dates are sent as yyyy-MM-dd text. The
+                // result replaces the list instead of refilling the cleared one.
+                detailRows = await _db.GetDataAsync<M_VOUCHER>("@YEAR.GET_VOUCHERS", new
+                {
+                    eTypeCode,
+                    FDATE = fromDate.ToString("yyyy-MM-dd"),
+                    TDATE = toDate.ToString("yyyy-MM-dd"),
+                    cSrchChr,
+                    nSrchFrom,
+                    nSrchTo
+                }, CommandType.StoredProcedure);
+
+                loading = false;
+            }
+            catch (Exception ex)
+            {
+                loading = false;
+                tSrv.ShowError(ex.Message);
+            }
             StateHasChanged();
         }
 
@@ -272,9 +282,9 @@ namespace belreTec.Pages.Reports
             sBook = rTypes.STD_VALUE;
         }
 
-        private void PayTypeValueChanged()
+        private async Task PayTypeValueChanged()
         {
-            LoadData();
+            await LoadData();
         }
 
         #region private class.....

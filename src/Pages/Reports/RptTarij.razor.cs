@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Threading.Tasks;
+using Blazored.Toast.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;
@@ -32,6 +33,8 @@ public class RptTarij : ComponentBase, IDisposable
     ICommon_Service _dbCmn { get; set; } = null!;
     [Inject]
     ISqlDB _db { get; set; } = null!;
+    [Inject]
+    IToastService tSrv { get; set; } = null!;
 
     string reportTitle { get; set; } = "";
     bool loading = false;   
@@ -162,7 +165,7 @@ public class RptTarij : ComponentBase, IDisposable
             StateHasChanged();
         }
     }
-    void viewValueChanged(byte selectedIndex)
+    async Task viewValueChanged(byte selectedIndex)
     {            
         aGroup.Clear();
         // This reads the field bound through ValueChanged rather than the passed index, so
@@ -174,46 +177,53 @@ public class RptTarij : ComponentBase, IDisposable
         }
         // Changing the view reloads the whole report rather than only regrouping the rows already
         // on screen.
-        LoadData();
+        await LoadData();
     }
     void accHeadChanged(object row) { }
     /// <summary>
-    /// async void is used so that the method fits the plain callback given to onLoadClick and can
-    /// also be called directly without awaiting. Any exception thrown after the first await is not
-    /// seen by the caller.
+    /// The callers await the load. A failed query or session lookup is shown as an error and ends
+    /// the loading state.
     /// </summary>
-    private async void LoadData()
-    {            
-        loading = true;
-        // Rows are cleared and the title is rendered before the query runs, so the grid shows
-        // empty while loading is true.
-        detailRows.Clear();
-        // The page title holds the company name and the report caption, split by a "|". The report
-        // component is expected to divide the text at that character.
-        pageTitle = await Common.GetValue("CMP_NAME", js, "") + "|";
-        pageTitle += $"{reportTitle} - ( {fromDate.toStrDate()}  {localizer["To"]}  {toDate.toStrDate()} )";
-        StateHasChanged();
-        // Dates are sent as yyyy-MM-dd strings, so any time part of the picked dates is dropped.
-        // The selected head id is passed as it stands.
-        detailRows = await _db.GetDataAsync<M_TARIJ>("@YEAR.GET_TARIJ",new{ FROM_DATE = fromDate.ToString("yyyy-MM-dd"),TO_DATE=toDate.ToString("yyyy-MM-dd"),ACC_HEAD_ID=nAccHeadId } , CommandType.StoredProcedure);
-        for(int i = 0; i<detailRows.Count; i++)
+    private async Task LoadData()
+    {
+        try
         {
-            // Net balance is debit minus credit over opening plus in-year figures. Example:
-            // opening debit 500, in-year debit 200, opening credit 100, in-year credit 900 gives
-            // 700 - 1000 = -300, so closing credit is 300 and closing debit is 0.
-            decimal nAmt = detailRows[i].OP_DR_AMT + detailRows[i].DR_AMT - (detailRows[i].OP_CR_AMT + detailRows[i].CR_AMT);  
-            // A zero net balance falls into this branch, so an account that nets to nothing shows
-            // 0 on both closing sides rather than a negative figure.
-            if(nAmt<=0)    
+            loading = true;
+            // Rows are cleared and the title is rendered before the query runs, so the grid shows
+            // empty while loading is true.
+            detailRows.Clear();
+            // The page title holds the company name and the report caption, split by a "|". The report
+            // component is expected to divide the text at that character.
+            pageTitle = await Common.GetValue("CMP_NAME", js, "") + "|";
+            pageTitle += $"{reportTitle} - ( {fromDate.toStrDate()}  {localizer["To"]}  {toDate.toStrDate()} )";
+            StateHasChanged();
+            // Dates are sent as yyyy-MM-dd strings, so any time part of the picked dates is dropped.
+            // The selected head id is passed as it stands.
+            detailRows = await _db.GetDataAsync<M_TARIJ>("@YEAR.GET_TARIJ",new{ FROM_DATE = fromDate.ToString("yyyy-MM-dd"),TO_DATE=toDate.ToString("yyyy-MM-dd"),ACC_HEAD_ID=nAccHeadId } , CommandType.StoredProcedure);
+            for(int i = 0; i<detailRows.Count; i++)
             {
-                detailRows[i].CUR_CR_AMT = Math.Abs(nAmt);
-                detailRows[i].CUR_DR_AMT = 0;
-            }else{
-                detailRows[i].CUR_CR_AMT = 0;
-                detailRows[i].CUR_DR_AMT = nAmt;
+                // Net balance is debit minus credit over opening plus in-year figures. Example:
+                // opening debit 500, in-year debit 200, opening credit 100, in-year credit 900 gives
+                // 700 - 1000 = -300, so closing credit is 300 and closing debit is 0.
+                decimal nAmt = detailRows[i].OP_DR_AMT + detailRows[i].DR_AMT - (detailRows[i].OP_CR_AMT + detailRows[i].CR_AMT);  
+                // A zero net balance falls into this branch, so an account that nets to nothing shows
+                // 0 on both closing sides rather than a negative figure.
+                if(nAmt<=0)    
+                {
+                    detailRows[i].CUR_CR_AMT = Math.Abs(nAmt);
+                    detailRows[i].CUR_DR_AMT = 0;
+                }else{
+                    detailRows[i].CUR_CR_AMT = 0;
+                    detailRows[i].CUR_DR_AMT = nAmt;
+                }
             }
+            loading = false;
         }
-        loading = false;
+        catch (Exception ex)
+        {
+            loading = false;
+            tSrv.ShowError(ex.Message);
+        }
         StateHasChanged();
     }
     #endregion

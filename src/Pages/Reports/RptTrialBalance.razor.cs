@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
+using Blazored.Toast.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using Microsoft.Extensions.Localization;
@@ -28,6 +29,8 @@ public partial class RptTrialBalance : ComponentBase, IDisposable
     private ICommon_Service _dbCmn { get; set; } = null!;
     [Inject]
     private ISqlDB _db { get; set; } = null!;
+    [Inject]
+    private IToastService tSrv { get; set; } = null!;
 
     private short nCompanyID { get; set; }
     private short nYearID { get; set; }
@@ -104,29 +107,37 @@ public partial class RptTrialBalance : ComponentBase, IDisposable
                 new DGColumn{ Name ="CUR_DR_AMT", Width="150px" ,Caption = localizer["Debit"]+" "+ localizer["Pending"] ,CellAlignment=CellAlignment.right, SuppressZero=true, InputType = inputType.number_n,Format="N2"},
             });
 
-            // LoadData is async void and is not awaited, so loading is set to false here before
-            // its data arrives; LoadData calls UpdateData itself once the query completes.
-            LoadData();
+            // LoadData calls UpdateData itself once the query completes.
+            await LoadData();
             loading = false;
             StateHasChanged();
         }
     }
 
-    private async void LoadData()
+    private async Task LoadData()
     {
-        loading = true;
-        allDetRows.Clear();
+        try
+        {
+            loading = true;
+            allDetRows.Clear();
 
-        // The company name and the title are separated by "|", which ValbemexReport receives as
-        // PageTitle.
-        pageTitle = await Common.GetValue("CMP_NAME", js) + "|";
-        pageTitle += $"{reportTitle} - ( {fromDate.toStrDate()}  {localizer["To"]}  {toDate.toStrDate()} )";
+            // The company name and the title are separated by "|", which ValbemexReport receives as
+            // PageTitle.
+            pageTitle = await Common.GetValue("CMP_NAME", js) + "|";
+            pageTitle += $"{reportTitle} - ( {fromDate.toStrDate()}  {localizer["To"]}  {toDate.toStrDate()} )";
 
-        StateHasChanged();
-        // Dates are sent as yyyy-MM-dd strings so the query does not depend on the culture's date
-        // format.
-        allDetRows = await _db.GetDataAsync<M_TRL_BAL>("@YEAR.GET_TRIAL_BAL", new { fromDate = fromDate.ToString("yyyy-MM-dd"), toDate = toDate.ToString("yyyy-MM-dd"), nCompanyID = nCompanyID }, CommandType.StoredProcedure);
-        UpdateData();
+            StateHasChanged();
+            // Dates are sent as yyyy-MM-dd strings so the query does not depend on the culture's date
+            // format.
+            allDetRows = await _db.GetDataAsync<M_TRL_BAL>("@YEAR.GET_TRIAL_BAL", new { fromDate = fromDate.ToString("yyyy-MM-dd"), toDate = toDate.ToString("yyyy-MM-dd"), nCompanyID = nCompanyID }, CommandType.StoredProcedure);
+            UpdateData();
+        }
+        catch (Exception ex)
+        {
+            loading = false;
+            tSrv.ShowError(ex.Message);
+            StateHasChanged();
+        }
     }
     private void viewValueChanged(byte selectedIndex)
     {
@@ -151,6 +162,8 @@ public partial class RptTrialBalance : ComponentBase, IDisposable
         detailRows.AddRange(allDetRows);
         for (int j = 0; j < detailRows.Count; j++)
         {
+            // The grouped detail view below sets its styles again; other views show none.
+            detailRows[j].CELL_STYLE = "";
             // Opening plus period amounts are netted to one side. For example, with debit 500+200
             // and credit 300+100, bal = 700-400 = 300, so closing debit is 300 and closing credit
             // is 0.

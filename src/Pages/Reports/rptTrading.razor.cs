@@ -1,4 +1,5 @@
 using System.Data;
+using Blazored.Toast.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;
@@ -47,6 +48,8 @@ public class RptTrading: ComponentBase, IDisposable
         private ICommon_Service _dbCmn { get; set; } = null!;
         [Inject] 
         private ISqlDB _db { get; set; } = null!;
+        [Inject] 
+        private IToastService tSrv { get; set; } = null!;
     #endregion
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -151,40 +154,48 @@ public class RptTrading: ComponentBase, IDisposable
                 new DGColumn() { Name = "TOT_AMT_L", Width = "140px", Caption = localizer["Total"]+ ".", CellAlignment = CellAlignment.Center,
                     InputType = inputType.Float, Format = "N2", FooterText ="Sum"}
             ]);
-            LoadData();
+            await LoadData();
             loading = false;
             StateHasChanged();
         }
     }
-    private void checkChanged()
+    private async Task checkChanged()
     {
-        LoadData();
+        await LoadData();
     }
-    private async void LoadData()
+    private async Task LoadData()
     {
-        // Rows are cleared before the query, so the grid shows empty while loading rather than
-        // stale figures.
-        loading = true;
-        detailRows.Clear();
-        // Company name and the title are joined with "|" for the report header.
-        pageTitle = await Common.GetValue("CMP_NAME", js) + "|" ;
-        pageTitle+= $"{reportTitle} - ( {fromDate.toStrDate()}  {localizer["To"]}  {toDate.toStrDate()} )";
-        StateHasChanged();
+        try
+        {
+            // Rows are cleared before the query, so the grid shows empty while loading rather than
+            // stale figures.
+            loading = true;
+            detailRows.Clear();
+            // Company name and the title are joined with "|" for the report header.
+            pageTitle = await Common.GetValue("CMP_NAME", js) + "|" ;
+            pageTitle+= $"{reportTitle} - ( {fromDate.toStrDate()}  {localizer["To"]}  {toDate.toStrDate()} )";
+            StateHasChanged();
 
-        // Index 0 of aCheckedOn is the single "Opening" option. It starts as [1], so opening
-        // balances are included until the box is cleared.
-        var nWithOpen = Array.IndexOf(aCheckedOn, (byte)1)<0? 0 : 1;
-        pnlData = await _db.GetDataAsync<M_PNLModel>("@YEAR.[GET_TRADING]",
-            new 
-            {
-                FDATE = fromDate.ToString("yyyy-MM-dd"),
-                TDATE = toDate.ToString("yyyy-MM-dd"),
-                COMPANY_ID = nCompanyID,
-                VISIBLE = 1,
-                WITH_OPEN = nWithOpen,
-            }, CommandType.StoredProcedure);
-        UpdateData();
-        loading = false;
+            // Index 0 of aCheckedOn is the single "Opening" option. It starts as [1], so opening
+            // balances are included until the box is cleared.
+            var nWithOpen = Array.IndexOf(aCheckedOn, (byte)1)<0? 0 : 1;
+            pnlData = await _db.GetDataAsync<M_PNLModel>("@YEAR.[GET_TRADING]",
+                new 
+                {
+                    FDATE = fromDate.ToString("yyyy-MM-dd"),
+                    TDATE = toDate.ToString("yyyy-MM-dd"),
+                    COMPANY_ID = nCompanyID,
+                    VISIBLE = 1,
+                    WITH_OPEN = nWithOpen,
+                }, CommandType.StoredProcedure);
+            UpdateData();
+            loading = false;
+        }
+        catch (Exception ex)
+        {
+            loading = false;
+            tSrv.ShowError(ex.Message);
+        }
         StateHasChanged();
     }
     private void PrintClick()
