@@ -214,7 +214,7 @@ CREATE TABLE T_VOUCHER
     USER_ID smallint NOT NULL DEFAULT 0
 );
 
--- DR_ID / CR_ID as the save code fills them (design.md, Posting convention).
+-- DR_ID / CR_ID as the voucher save code fills them: DR_ID the screen's credit side, CR_ID its debit side.
 CREATE TABLE T_VOUCHER_DET
 (
     ID integer PRIMARY KEY,
@@ -374,7 +374,7 @@ $$;
 -- Report procedures: set-returning functions the report pages call by name with named arguments.
 SET search_path = acc2026, public;
 
--- Posting convention (design.md): a journal row credits its DR_ID account and debits its CR_ID account.
+-- Posting convention: a journal row credits its DR_ID account and debits its CR_ID account.
 -- Openings: M_ACC_TYPE.OPEN_AMT on its OPEN_TYPE_ID side (1 Cr., else Dr.) plus the journal before the period.
 
 -- Per account: the opening at p_from netted to one side, and the credits and debits from p_from to p_to.
@@ -524,7 +524,7 @@ $$
     ORDER BY N
 $$;
 
--- Issue 11 -------------------------------------------------------------------------------------------------------
+-- Trial balance and Tarij ----------------------------------------------------------------------------------------
 
 -- /trialbalance (M_TRL_BAL): one row per account with an opening or a movement, with its head and parent head
 -- (a root head is its own parent); no head or total rows, the page sums every row.
@@ -582,7 +582,7 @@ $$
     ORDER BY 1
 $$;
 
--- Issue 12 -------------------------------------------------------------------------------------------------------
+-- Ledger, cash day book and register -----------------------------------------------------------------------------
 
 -- /ledger (M_LEDGER): per account, the opening row first, then each journal line of the period in date order, with
 -- the other account, the voucher's type name, number, narration, cheque details and link. Accounts: COA_ID (comma
@@ -716,7 +716,7 @@ $$
     ORDER BY V.VOU_DATE, COALESCE(V.VOU_CHR, ''), V.VOU_NO, V.ID, VD.SR_NO, VD.ID
 $$;
 
--- Issue 13 -------------------------------------------------------------------------------------------------------
+-- Statements: balance sheet, profit and loss, trading ------------------------------------------------------------
 -- Statement amounts are the accounts' balances at the end date (opening included; on the trading page only when
 -- WITH_OPEN). Each statement closes with a bold SR 999 row on the side it balances.
 

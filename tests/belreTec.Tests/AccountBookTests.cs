@@ -1,4 +1,4 @@
-// Issue 7: /accmst and /bookmst through their markup, as a user would. Names start with "Zab" and a run stamp.
+// /accmst and /bookmst through their markup, as a user would. Names start with "Zab" and a run stamp.
 using belreTec.Pages.Masters;
 using belreTec.Shared;
 using Bunit;

@@ -1,4 +1,4 @@
-// The heads, department and process masters as a user works them. Rows made here are named or coded 'I5'/'I6'
+// The heads, department and process masters as a user works them. Rows made here are named or coded 'Zdp'/'Zhd'
 // (fixtures and the manager account have IDs -8501 .. -8525) and are removed after each test.
 using AngleSharp.Dom;
 using belreTec.Pages.Masters;
@@ -26,10 +26,10 @@ public class MasterHeadTests : IAsyncLifetime
     public async Task DisposeAsync()
     {
         foreach (string cSql in new[] {
-                     "DELETE FROM @YEAR.M_ACC_HEAD WHERE HEAD_NAME LIKE 'I6 %'",
-                     "DELETE FROM @YEAR.M_STD_LIST WHERE LIST_NAME = 'AC_HEAD_OF' AND STD_CODE = 'I6'",
-                     "DELETE FROM @YEAR.M_PROCESS WHERE CODE LIKE 'I5%'",
-                     "DELETE FROM @YEAR.M_DEPARTMENT WHERE CODE LIKE 'I5%'",
+                     "DELETE FROM @YEAR.M_ACC_HEAD WHERE HEAD_NAME LIKE 'Zhd %'",
+                     "DELETE FROM @YEAR.M_STD_LIST WHERE LIST_NAME = 'AC_HEAD_OF' AND STD_CODE = 'Zhd'",
+                     "DELETE FROM @YEAR.M_PROCESS WHERE CODE LIKE 'Zdp%'",
+                     "DELETE FROM @YEAR.M_DEPARTMENT WHERE CODE LIKE 'Zdp%'",
                      "DELETE FROM @YEAR.M_ACC_TYPE WHERE ID = -8501",
                      "DELETE FROM @YEAR.M_ACCOUNT WHERE ID = -8501" })
             await db.UpdateSqlAsync(cSql);
@@ -82,7 +82,7 @@ public class MasterHeadTests : IAsyncLifetime
     [Fact]
     public async Task ProcessAddsEditsDeletesAndPages()
     {
-        await db.UpdateSqlAsync("INSERT INTO @YEAR.M_PROCESS (ID, CODE, PROCESS) SELECT -8510 - G, 'I5F' || G, 'I5 Fixture ' || G FROM generate_series(1, 15) G");
+        await db.UpdateSqlAsync("INSERT INTO @YEAR.M_PROCESS (ID, CODE, PROCESS) SELECT -8510 - G, 'ZdpF' || G, 'Zdp Fixture ' || G FROM generate_series(1, 15) G");
         // The new process takes an ID above 255.
         await db.UpdateSqlAsync("ALTER TABLE @YEAR.M_PROCESS ALTER COLUMN ID RESTART WITH 300");
         var cut = Open<ProcessMst>();
@@ -92,63 +92,63 @@ public class MasterHeadTests : IAsyncLifetime
         Assert.NotEqual(first, cut.Find("tr.dg-row").TextContent);
 
         await Click(cut, ".dg-add");
-        await Type(cut, "#txtCode", "I5P");
-        await Type(cut, "#txtName", "I5 Polishing");
-        await Pick(cut, "#cmbParent", "I5 Fixture 1");
+        await Type(cut, "#txtCode", "ZdpP");
+        await Type(cut, "#txtName", "Zdp Polishing");
+        await Pick(cut, "#cmbParent", "Zdp Fixture 1");
         await cut.FindAll("input[name=numSortNo]")[0].ChangeAsync(new ChangeEventArgs { Value = "2.50" });
         await cut.FindAll("input[name=numSortNo]")[1].ChangeAsync(new ChangeEventArgs { Value = "3" });
         await Click(cut, "#btnSave");
-        Assert.Equal(("3", "I5 Fixture 1"), (Cell(await Row(cut, "I5 Polishing"), 3), Cell(await Row(cut, "I5 Polishing"), 4)));
+        Assert.Equal(("3", "Zdp Fixture 1"), (Cell(await Row(cut, "Zdp Polishing"), 3), Cell(await Row(cut, "Zdp Polishing"), 4)));
         // The new row carries its own ID, so an edit in the same session reaches it; the Parent list offers it.
-        await RowClick(cut, "I5 Polishing", ".dg-edit");
-        Assert.Contains(cut.FindAll("#cmbParent option"), o => o.TextContent == "I5 Polishing");
-        await Type(cut, "#txtName", "I5 Buffing");
+        await RowClick(cut, "Zdp Polishing", ".dg-edit");
+        Assert.Contains(cut.FindAll("#cmbParent option"), o => o.TextContent == "Zdp Polishing");
+        await Type(cut, "#txtName", "Zdp Buffing");
         await Click(cut, "#btnSave");
 
         cut = Open<ProcessMst>();
-        Assert.Equal("I5P", Cell(await Row(cut, "I5 Buffing"), 0));
-        await Delete(cut, "I5 Buffing");
-        Assert.Null(await Row(Open<ProcessMst>(), "I5 Buffing"));
+        Assert.Equal("ZdpP", Cell(await Row(cut, "Zdp Buffing"), 0));
+        await Delete(cut, "Zdp Buffing");
+        Assert.Null(await Row(Open<ProcessMst>(), "Zdp Buffing"));
     }
 
     [Fact]
     public async Task DepartmentRefusesEmptyNameAndDuplicateCodeAndKeepsItsRows()
     {
-        await db.UpdateSqlAsync("INSERT INTO @YEAR.M_DEPARTMENT (ID, CODE, DEPARTMENT) SELECT -8510 - G, 'I5F' || G, 'I5 Fixture ' || G FROM generate_series(1, 15) G");
-        await db.UpdateSqlAsync("INSERT INTO @YEAR.M_ACCOUNT (ID, ACC_CODE, ACC_NAME, ACC_HEAD_ID) VALUES (-8501, -8501, 'I5 Manager', 9)");
+        await db.UpdateSqlAsync("INSERT INTO @YEAR.M_DEPARTMENT (ID, CODE, DEPARTMENT) SELECT -8510 - G, 'ZdpF' || G, 'Zdp Fixture ' || G FROM generate_series(1, 15) G");
+        await db.UpdateSqlAsync("INSERT INTO @YEAR.M_ACCOUNT (ID, ACC_CODE, ACC_NAME, ACC_HEAD_ID) VALUES (-8501, -8501, 'Zdp Manager', 9)");
         await db.UpdateSqlAsync("INSERT INTO @YEAR.M_ACC_TYPE (ID, ACC_TYPE_IDs, DESIGNATION_ID) VALUES (-8501, '6', 1)");
         var cut = Open<DepartmentMst>();
         await Click(cut, ".pg-last");
         Assert.NotEqual("1", cut.Find("input.pg-no").GetAttribute("value"));
 
         await Click(cut, ".dg-add");
-        await Type(cut, "#txtCode", "I5D");
+        await Type(cut, "#txtCode", "ZdpD");
         await Click(cut, "#btnSave");
         Wait(cut, () => Assert.Contains("1. Department is required!!", cut.Markup));
-        await Type(cut, "#txtName", "I5 Cutting");
+        await Type(cut, "#txtName", "Zdp Cutting");
         await Pick(cut, "#cmbDEPT_TYPE_ID", "Production");
-        await Pick(cut, "#cmbMANAGER_ID", "I5 Manager");
+        await Pick(cut, "#cmbMANAGER_ID", "Zdp Manager");
         await Click(cut, "#btnSave");
         Wait(cut, () => Assert.Contains("Department Add Successfully...", cut.Markup));
-        Assert.Equal(("Production", "I5 Manager"), (Cell(await Row(cut, "I5 Cutting"), 2), Cell(await Row(cut, "I5 Cutting"), 3)));
+        Assert.Equal(("Production", "Zdp Manager"), (Cell(await Row(cut, "Zdp Cutting"), 2), Cell(await Row(cut, "Zdp Cutting"), 3)));
 
         await Click(cut, ".dg-add");
-        await Type(cut, "#txtCode", "I5D");
-        await Type(cut, "#txtName", "I5 Other");
+        await Type(cut, "#txtCode", "ZdpD");
+        await Type(cut, "#txtName", "Zdp Other");
         await Click(cut, "#btnSave");
-        Wait(cut, () => Assert.Contains("1. Code 'I5D' already exists!", cut.Markup));
+        Wait(cut, () => Assert.Contains("1. Code 'ZdpD' already exists!", cut.Markup));
         await Click(cut, "#btnCancel");
 
-        await RowClick(cut, "I5 Cutting", ".dg-edit");
-        await Type(cut, "#txtName", "I5 Sewing");
+        await RowClick(cut, "Zdp Cutting", ".dg-edit");
+        await Type(cut, "#txtName", "Zdp Sewing");
         await Click(cut, "#btnSave");
 
         cut = Open<DepartmentMst>();
-        IElement row = await Row(cut, "I5 Sewing");
+        IElement row = await Row(cut, "Zdp Sewing");
         // The Manager column shows the manager's name after a reload too.
-        Assert.Equal(("I5D", "Production", "I5 Manager"), (Cell(row, 0), Cell(row, 2), Cell(row, 3)));
-        await Delete(cut, "I5 Sewing");
-        Assert.Null(await Row(Open<DepartmentMst>(), "I5 Sewing"));
+        Assert.Equal(("ZdpD", "Production", "Zdp Manager"), (Cell(row, 0), Cell(row, 2), Cell(row, 3)));
+        await Delete(cut, "Zdp Sewing");
+        Assert.Null(await Row(Open<DepartmentMst>(), "Zdp Sewing"));
     }
 
     [Fact]
@@ -156,19 +156,19 @@ public class MasterHeadTests : IAsyncLifetime
     {
         var cut = Open<AccHeadMst>();
         await Click(cut, ".dg-add");
-        await Type(cut, "#txtAccHeadName", "I6 Petty Cash");
+        await Type(cut, "#txtAccHeadName", "Zhd Petty Cash");
         await Pick(cut, "#cmbPHeadID", "Current Assets");
         await Type(cut, "#ChkAccHeaSortNo", "5");
         await Click(cut, "#btnSave");
         Wait(cut, () => Assert.Contains("Account Head Add Successfully...", cut.Markup));
-        Assert.Equal("Current Assets", Cell(await Row(cut, "I6 Petty Cash", 0), 1));
-        await RowClick(cut, "I6 Petty Cash", ".dg-edit", 0);
-        Assert.Contains(cut.FindAll("#cmbPHeadID option"), o => o.TextContent == "I6 Petty Cash");
-        await Type(cut, "#txtAccHeadName", "I6 Cash Box");
+        Assert.Equal("Current Assets", Cell(await Row(cut, "Zhd Petty Cash", 0), 1));
+        await RowClick(cut, "Zhd Petty Cash", ".dg-edit", 0);
+        Assert.Contains(cut.FindAll("#cmbPHeadID option"), o => o.TextContent == "Zhd Petty Cash");
+        await Type(cut, "#txtAccHeadName", "Zhd Cash Box");
         await Click(cut, "#btnSave");
 
         cut = Open<AccHeadMst>();
-        Assert.Equal("Current Assets", Cell(await Row(cut, "I6 Cash Box", 0), 1));
+        Assert.Equal("Current Assets", Cell(await Row(cut, "Zhd Cash Box", 0), 1));
 
         var tree = ctx.RenderPage<AccHeadTree>();
         Wait(tree, () => Assert.NotEmpty(tree.FindAll("#cmbAC_HEAD_OF option[value='1']")));
@@ -178,23 +178,23 @@ public class MasterHeadTests : IAsyncLifetime
         IElement Node(string text) => tree.FindAll("li.tree-node").First(li => li.QuerySelector(".tree-text").TextContent == text);
         await Node("Assets").QuerySelector(".tree-toggle").ClickAsync(new MouseEventArgs());
         await Node("Current Assets").QuerySelector(".tree-toggle").ClickAsync(new MouseEventArgs());
-        Assert.Contains("I6 Cash Box", Node("Current Assets").QuerySelectorAll("li .tree-text").Select(x => x.TextContent));
+        Assert.Contains("Zhd Cash Box", Node("Current Assets").QuerySelectorAll("li .tree-text").Select(x => x.TextContent));
 
-        await Delete(cut, "I6 Cash Box", 0);
-        Assert.Null(await Row(Open<AccHeadMst>(), "I6 Cash Box", 0));
+        await Delete(cut, "Zhd Cash Box", 0);
+        Assert.Null(await Row(Open<AccHeadMst>(), "Zhd Cash Box", 0));
     }
 
     [Fact]
     public async Task TreeSelectsTheClickedNodeAndShowsAGroupWithNoActiveHeadEmpty()
     {
-        await db.UpdateSqlAsync("INSERT INTO @YEAR.M_STD_LIST (LIST_NAME, STD_ID, STD_CODE, STD_VALUE, COMMON_USE) VALUES ('AC_HEAD_OF', 99, 'I6', 'I6 Empty', 'I6')");
+        await db.UpdateSqlAsync("INSERT INTO @YEAR.M_STD_LIST (LIST_NAME, STD_ID, STD_CODE, STD_VALUE, COMMON_USE) VALUES ('AC_HEAD_OF', 99, 'Zhd', 'Zhd Empty', 'Zhd')");
         var tree = ctx.RenderPage<AccHeadTree>();
         Wait(tree, () => Assert.NotEmpty(tree.FindAll("#cmbAC_HEAD_OF option[value='1']")));
         await Pick(tree, "#cmbAC_HEAD_OF", "Balance Sheet");
         Wait(tree, () => Assert.Equal("Liabilities", tree.Find(".tree-sel").TextContent));
         await tree.FindAll(".tree-text").First(x => x.TextContent == "Assets").ClickAsync(new MouseEventArgs());
         Assert.Equal("Assets", tree.Find(".tree-sel").TextContent);
-        await Pick(tree, "#cmbAC_HEAD_OF", "I6 Empty");
+        await Pick(tree, "#cmbAC_HEAD_OF", "Zhd Empty");
         Assert.Empty(tree.FindAll(".tree-text"));
     }
 
@@ -202,7 +202,7 @@ public class MasterHeadTests : IAsyncLifetime
     public async Task HeadTakingItsChildOrItselfAsParentIsSavedWithoutOne()
     {
         IRenderedComponent<MainLayout> cut;
-        foreach ((string name, string parent) in new[] { ("I6 Parent", "Assets"), ("I6 Child", "I6 Parent") })
+        foreach ((string name, string parent) in new[] { ("Zhd Parent", "Assets"), ("Zhd Child", "Zhd Parent") })
         {
             cut = Open<AccHeadMst>();
             await Click(cut, ".dg-add");
@@ -212,16 +212,16 @@ public class MasterHeadTests : IAsyncLifetime
         }
 
         cut = Open<AccHeadMst>();
-        await RowClick(cut, "I6 Parent", ".dg-edit", 0);
-        await Pick(cut, "#cmbPHeadID", "I6 Child");
+        await RowClick(cut, "Zhd Parent", ".dg-edit", 0);
+        await Pick(cut, "#cmbPHeadID", "Zhd Child");
         await Click(cut, "#btnSave");
-        Wait(cut, () => Assert.Contains("Check : I6 Child &lt;- I6 Parent!", cut.Markup));
+        Wait(cut, () => Assert.Contains("Check : Zhd Child &lt;- Zhd Parent!", cut.Markup));
         Wait(cut, () => Assert.Contains("Account Head Edit Successfully...", cut.Markup));
-        await RowClick(cut, "I6 Child", ".dg-edit", 0);
-        await Pick(cut, "#cmbPHeadID", "I6 Child");
+        await RowClick(cut, "Zhd Child", ".dg-edit", 0);
+        await Pick(cut, "#cmbPHeadID", "Zhd Child");
         await Click(cut, "#btnSave");
 
         cut = Open<AccHeadMst>();
-        Assert.Equal(("", ""), (Cell(await Row(cut, "I6 Parent", 0), 1), Cell(await Row(cut, "I6 Child", 0), 1)));
+        Assert.Equal(("", ""), (Cell(await Row(cut, "Zhd Parent", 0), 1), Cell(await Row(cut, "Zhd Child", 0), 1)));
     }
 }

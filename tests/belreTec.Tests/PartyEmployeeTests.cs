@@ -1,4 +1,4 @@
-// /partymst and /employeemst through bunit as a user would. Accounts made here are named 'I8-...' (department CODE 'I8')
+// /partymst and /employeemst through bunit as a user would. Accounts made here are named 'Zpe-...' (department CODE 'Zpe')
 // and are removed after each test.
 using AngleSharp.Dom;
 using belreTec.Model;
@@ -14,7 +14,7 @@ namespace belreTec.Tests;
 public class PartyEmployeeTests : IAsyncLifetime
 {
     private readonly BunitContext ctx = TestDb.NewContext();
-    private readonly string cRun = "I8-" + Guid.NewGuid().ToString("N")[..6];
+    private readonly string cRun = "Zpe-" + Guid.NewGuid().ToString("N")[..6];
     private static readonly TimeSpan wait = TimeSpan.FromSeconds(10);
     private ISqlDB db;
 
@@ -26,12 +26,12 @@ public class PartyEmployeeTests : IAsyncLifetime
 
     public async Task DisposeAsync()
     {
-        const string cIds = "(SELECT ID FROM @YEAR.M_ACCOUNT WHERE ACC_NAME LIKE 'I8-%')";
+        const string cIds = "(SELECT ID FROM @YEAR.M_ACCOUNT WHERE ACC_NAME LIKE 'Zpe-%')";
         foreach (string cTbl in new[] { "M_ACC_ADDR", "M_ACC_PROC", "M_ACC_RELATIVE" })
             await db.UpdateSqlAsync($"DELETE FROM @YEAR.{cTbl} WHERE ACC_ID IN {cIds}");
         await db.UpdateSqlAsync($"DELETE FROM @YEAR.M_ACC_TYPE WHERE ID IN {cIds}");
-        await db.UpdateSqlAsync("DELETE FROM @YEAR.M_ACCOUNT WHERE ACC_NAME LIKE 'I8-%'");
-        await db.UpdateSqlAsync("DELETE FROM @YEAR.M_DEPARTMENT WHERE CODE = 'I8'");
+        await db.UpdateSqlAsync("DELETE FROM @YEAR.M_ACCOUNT WHERE ACC_NAME LIKE 'Zpe-%'");
+        await db.UpdateSqlAsync("DELETE FROM @YEAR.M_DEPARTMENT WHERE CODE = 'Zpe'");
         ctx.Dispose();
     }
 
@@ -132,7 +132,7 @@ public class PartyEmployeeTests : IAsyncLifetime
         foreach ((string cName, string cMobile) in new[] { (" Beta", "1"), (" Alpha", "9") })
             await db.UpdateSqlAsync("INSERT INTO @YEAR.M_ACCOUNT (ID, ACC_CODE, ACC_NAME, ACC_HEAD_ID, MOBILE_1) SELECT MAX(ID) + 1, MAX(ID) + 1, @cName, 0, @cMobile FROM @YEAR.M_ACCOUNT",
                 new { cName = cRun + cName, cMobile }, System.Data.CommandType.Text);
-        await db.UpdateSqlAsync("INSERT INTO @YEAR.M_ACC_TYPE (ID, ACC_TYPE_IDs) SELECT ID, '1' FROM @YEAR.M_ACCOUNT WHERE ACC_NAME LIKE 'I8-%'");
+        await db.UpdateSqlAsync("INSERT INTO @YEAR.M_ACC_TYPE (ID, ACC_TYPE_IDs) SELECT ID, '1' FROM @YEAR.M_ACCOUNT WHERE ACC_NAME LIKE 'Zpe-%'");
         var cut = Open<PartyMst>();
         TestDb.Fire(() => cut.Find(".pg-search").Click());
         IEnumerable<string> Mine() => cut.FindAll(".vb-form-search tr.dg-row td:nth-child(2)").Select(x => x.TextContent.Trim()).Where(x => x.StartsWith(cRun)).Select(x => x[cRun.Length..]);
@@ -148,8 +148,8 @@ public class PartyEmployeeTests : IAsyncLifetime
     public async Task EmployeeWithFamilySavedThenNewOneStartsWithEmptyGrids()
     {
         string cName = cRun + " Ramesh Patel";
-        await db.UpdateSqlAsync("INSERT INTO @YEAR.M_DEPARTMENT (CODE, DEPARTMENT) VALUES ('I8', @cDept)", new { cDept = cRun + " Cutting" }, System.Data.CommandType.Text);
-        short nDept = await db.ExecScalerAsync<short>("SELECT ID FROM @YEAR.M_DEPARTMENT WHERE CODE = 'I8'");
+        await db.UpdateSqlAsync("INSERT INTO @YEAR.M_DEPARTMENT (CODE, DEPARTMENT) VALUES ('Zpe', @cDept)", new { cDept = cRun + " Cutting" }, System.Data.CommandType.Text);
+        short nDept = await db.ExecScalerAsync<short>("SELECT ID FROM @YEAR.M_DEPARTMENT WHERE CODE = 'Zpe'");
 
         var cut = Open<EmployeeMst>();
         Assert.Contains("India", cut.Find("#cmbCOUNTRY_ID").TextContent);
@@ -188,6 +188,6 @@ public class PartyEmployeeTests : IAsyncLifetime
         TestDb.Fire(() => cut.Find("#cmbDEPT_ID").Change(nDept.ToString()));
         TestDb.Fire(() => cut.Find("#cmbDESIGNATION_ID").Change("4"));
         Save(cut, "Employee Entry Add Successfully...");
-        Assert.Equal(1, await db.ExecScalerAsync<int>("SELECT COUNT(1) FROM @YEAR.M_ACC_RELATIVE R JOIN @YEAR.M_ACCOUNT A ON R.ACC_ID = A.ID WHERE A.ACC_NAME LIKE 'I8-%'"));
+        Assert.Equal(1, await db.ExecScalerAsync<int>("SELECT COUNT(1) FROM @YEAR.M_ACC_RELATIVE R JOIN @YEAR.M_ACCOUNT A ON R.ACC_ID = A.ID WHERE A.ACC_NAME LIKE 'Zpe-%'"));
     }
 }

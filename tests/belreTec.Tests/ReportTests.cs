@@ -1,4 +1,4 @@
-// Issues 11-13: the report pages on accounts and vouchers saved through the program (accounts 'Zrp ...', VOU_CHR 'ZRP').
+// The report pages on accounts and vouchers saved through the program (accounts 'Zrp ...', VOU_CHR 'ZRP').
 using AngleSharp.Dom;
 using belreTec.Model;
 using belreTec.Pages.Reports;

@@ -1,4 +1,4 @@
-// Issue 9: the voucher pages (AccTranEntry) as a user works them: save, find, duplicate number, journal side, bill adjustment.
+// The voucher pages (AccTranEntry) as a user works them: save, find, duplicate number, journal side, bill adjustment.
 // Rows made here have IDs -8101..-8109 (accounts, bills) or VOU_CHR 'ZVT' and are removed after each test.
 using System.Data;
 using belreTec.Model;
@@ -101,7 +101,7 @@ public class VoucherTests : IAsyncLifetime
         Save(cut, "Entry Add Successfully.");
         await AddVoucher(cut, "RECC", "250");
         Save(cut, "Entry Add Successfully.");
-        // Both receipts are posted: cash in CR_ID, the party in DR_ID (design.md).
+        // Both receipts are posted: cash in CR_ID, the party in DR_ID (the posting convention of db/schema.sql).
         Assert.Equal([(1000m, 1, -8101), (250m, 1, -8101)], (await Journal()).Select(j => (j.AMOUNT, (int)j.CR_ID, (int)j.DR_ID)));
 
         Do(cut, ".pg-search", e => e.Click());
@@ -156,7 +156,7 @@ public class VoucherTests : IAsyncLifetime
         Assert.Equal(("Credit A/c.", "Debit A/c."), (cut.Find("label[for=cmbMAIN_ACC_ID]").TextContent, cut.Find("#detGrid th").NextElementSibling.TextContent.Trim()));
         Do(cut, "#cmbMAIN_ACC_ID", e => e.Change("-8102"));
         Save(cut, "Entry Add Successfully.");
-        // The screen's credit side is kept in DR_ID (design.md).
+        // The screen's credit side is kept in DR_ID.
         var jrn = Assert.Single(await Journal());
         Assert.Equal((-8102, -8101), (jrn.DR_ID, jrn.CR_ID));
 
