@@ -356,7 +356,7 @@ namespace belreTec.Pages.Masters
                 else {   // When ID is different then The ID value should not be same as P_HEAD_ID value
                     // Only the edited head's direct children are checked. If the chosen parent is
                     // one of them, the two heads would point at each other. For example, head 5
-                    // has child 7 (P_HEAD_ID = 7's parent 5), and head 5 is edited to take parent
+                    // has child 7 (7's P_HEAD_ID is 5), and head 5 is edited to take parent
                     // 7. The child is reported by name and the parent is reset to 0, and the save
                     // still goes ahead.
                     List<M_ACC_HEAD> aFind = dataItems.FindAll(x => x.P_HEAD_ID == editRow.ID);

@@ -181,7 +181,6 @@ namespace belreTec.Pages.Masters
         }
         private void AfterNodeSelect(object node)
         {
-            string ID = ((TreeNode)node).Value;
             // Selecting a node drops any pending add, edit or delete state.
             EntryStatus = AEDVStatus.None;
             StateHasChanged();
@@ -235,7 +234,7 @@ namespace belreTec.Pages.Masters
                     if (accHeadRow != null)
                     {
                         // Replacing the row in place keeps its position in the list.
-                        int inx = dataItems.IndexOf((M_ACC_HEAD)accHeadRow);
+                        int inx = dataItems.IndexOf(accHeadRow);
                         dataItems[inx] = editRow;
                     }
                 }
@@ -243,7 +242,7 @@ namespace belreTec.Pages.Masters
                 {
                     accHeadRow = dataItems.FirstOrDefault(u => u.ID == editRow.ID);
                     if (accHeadRow != null)
-                        dataItems.Remove((M_ACC_HEAD)accHeadRow);
+                        dataItems.Remove(accHeadRow);
                 }
                 // The notice wording is assembled from localized parts, including the paging
                 // component's last status.

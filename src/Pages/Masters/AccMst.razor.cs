@@ -593,8 +593,7 @@ public class AccMst : ComponentBase, IDisposable
             // of 25 selects dataItems[24]. The second element is not read by PageChange.
             if (dataItems.Count > 0)
             {
-                int[] aC = [dataItems.Count, dataItems[^1]];
-                PageChange(aC);
+                PageChange([dataItems.Count, dataItems[^1]]);
             }
             loading = false;
             StateHasChanged();
@@ -630,8 +629,6 @@ public class AccMst : ComponentBase, IDisposable
     private void accHeadChanged(object e)
     {
         if (e == null) return;
-        AccHeadList row = (AccHeadList)e;
-        short headID = row.ID, pHeadId = row.P_HEAD_ID;
         StateHasChanged();
     }
     /// <summary>
@@ -710,8 +707,7 @@ public class AccMst : ComponentBase, IDisposable
                 // cast to short assumes the ID stays inside the short range.
                 if (bindRow.ID < 1)
                 {
-                    int n = await _db.GetNewIDAsync("@YEAR.M_ACCOUNT", "ID", 1);
-                    bindRow.ID = (short)n;
+                    bindRow.ID = (short)await _db.GetNewIDAsync("@YEAR.M_ACCOUNT", "ID", 1);
                 }
                 if (bindRow.ACC_TYPE_IDs.isEmpty()) bindRow.ACC_TYPE_IDs = "0";
                 _db.Beging();

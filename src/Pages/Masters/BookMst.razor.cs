@@ -88,8 +88,7 @@ public partial class BookMst : ComponentBase, IDisposable
       {
         // Opens on the last account: the first element is the count, used as a 1-based page
         // position, so PageChange reads dataItems[Count - 1], the same ID as the second element.
-        int[] aC = { dataItems.Count, dataItems[dataItems.Count-1] };
-        PageChange(aC);
+        PageChange(new int[] { dataItems.Count, dataItems[dataItems.Count-1] });
       }
 
       loading = false;
@@ -120,9 +119,6 @@ public partial class BookMst : ComponentBase, IDisposable
   private void accHeadChanged(object row)
   {
     if (row == null) return;
-    var aHead = (AccHeadList)row;
-    var nId = aHead.ID;
-    var nPId = aHead.P_HEAD_ID;
     StateHasChanged();
   }
   private async void SaveClick()
@@ -179,7 +175,6 @@ public partial class BookMst : ComponentBase, IDisposable
       await _db.UpdateSqlAsync($"INSERT INTO @YEAR.Z_ERROR_INFO (PAGE_INFO, ERR_INFO, USER_ID) VALUES('BookMst', {ex.Message.toSql("C", true)}, 0);");
       loading = false;
       StateHasChanged();
-      return;
     }
   }
   private void CancelClick()
@@ -193,16 +188,14 @@ public partial class BookMst : ComponentBase, IDisposable
   }
   private async void SearchClick()
   {
-    var aTypes = accTypes.Select(x => (AccTypes)x.STD_ID).ToArray();
-    AccTypes[] accType = new AccTypes[aTypes.Length];
-    for (int n = 0; n < aTypes.Length; n++) accType[n] = aTypes[n];
+    AccTypes[] bookTypes = accTypes.Select(x => (AccTypes)x.STD_ID).ToArray();
 
     // Search letters and the account list are fetched once, on the first search, and reused after
     // that.
-    if (nameChars.Count < 1) nameChars = await _dbAcc.GetNameChars(accType);
+    if (nameChars.Count < 1) nameChars = await _dbAcc.GetNameChars(bookTypes);
     if (accViewRows.Count < 1)
     {
-      accViewRows = allAccViewRows = await _dbAcc.GetAccList(accType);
+      accViewRows = allAccViewRows = await _dbAcc.GetAccList(bookTypes);
       StateHasChanged();
     }
   }
@@ -220,7 +213,7 @@ public partial class BookMst : ComponentBase, IDisposable
   private void onSearchRowClick(sRowEventArg e)
   {
     if (e.Row == null) return;
-    PageChange(new int[] { 0, 0, ((AccList)e.Row!).ID});
+    PageChange(new int[] { 0, 0, ((AccList)e.Row).ID});
   }
 
   private async void PageChange(int[] aPage)

@@ -584,8 +584,7 @@ namespace belreTec.Pages.Masters
                     // opens the last ID in the list; for example, with 5 IDs it opens
                     // dataItems[4]. The second element is not read when the array has only two
                     // items.
-                    int[] aC = [dataItems.Count, dataItems[dataItems.Count - 1]];
-                    await PageChange(aC);
+                    await PageChange([dataItems.Count, dataItems[dataItems.Count - 1]]);
                 }
                 loading = false;
                 StateHasChanged();

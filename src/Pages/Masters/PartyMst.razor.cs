@@ -65,7 +65,6 @@ namespace belreTec.Pages.Masters
         private List<M_STD_LIST> occupList = new List<M_STD_LIST>();
 
         private DGPaging paging = new DGPaging() { Enabled = true, PageSize = 1, PageStatus = AEDVStatus.View };
-        private List<int> aAccTypeOnly = new List<int>();
 
         protected override void OnInitialized()
         {
@@ -117,7 +116,7 @@ namespace belreTec.Pages.Masters
                 deptList = await _dbAcc.GetDepartmentList(0, "");
                 // OBJECT_ID gives 0 through ISNULL when M_PROCESS does not exist. In that case the
                 // Process column is left out of the grid.
-                int isProc = await _db.ExecScalerAsync<int>("SELECT ISNULL(OBJECT_ID('@YEAR.M_PROCESS'),0) as ID");
+                int nProcObjId = await _db.ExecScalerAsync<int>("SELECT ISNULL(OBJECT_ID('@YEAR.M_PROCESS'),0) as ID");
                 processColumns.Add(new DGColumn
                 {
                     Name = "DEPT_ID",
@@ -129,7 +128,7 @@ namespace belreTec.Pages.Masters
                     ValueMember = "ID",
                     DisplayMember = "DEPARTMENT",
                 });
-                if (isProc > 0)
+                if (nProcObjId > 0)
                 {
                     procList = await _dbAcc.GetProcesseList();
                     processColumns.Add(new DGColumn
@@ -172,8 +171,7 @@ namespace belreTec.Pages.Masters
                 {
                     // The count is passed as the page number, so the last ID in dataItems is the
                     // record shown first.
-                    int[] aC = { dataItems.Count, dataItems[dataItems.Count - 1] };
-                    await PageChange(aC);
+                    await PageChange(new int[] { dataItems.Count, dataItems[dataItems.Count - 1] });
                 }
                 loading = false;
                 StateHasChanged();
@@ -215,8 +213,8 @@ namespace belreTec.Pages.Masters
                 if (bindRow.AREA_ID > 0)
                 {
                     // The area's city is applied only when the area exists in the loaded list.
-                    M_AREA? aF = areas.Find(x => x.ID == bindRow.AREA_ID);
-                    if(aF != null) bindRow.CITY_ID = aF.CITY_ID;
+                    M_AREA? area = areas.Find(x => x.ID == bindRow.AREA_ID);
+                    if(area != null) bindRow.CITY_ID = area.CITY_ID;
                     // The pincode is taken from an existing account in the same area. When none
                     // has one, the pincode typed stays.
                     bindRow.PINCODE = _db.ExecScaler<string?>($"SELECT TOP 1 PINCODE FROM @YEAR.M_ACCOUNT WHERE AREA_ID = {bindRow.AREA_ID} AND PINCODE IS NOT NULL ORDER BY 1 DESC") ?? bindRow.PINCODE;
@@ -232,8 +230,8 @@ namespace belreTec.Pages.Masters
                 {
                     // The city's state is copied only when the city exists in the loaded list. The
                     // state is not changed otherwise.
-                    M_CITY? aF = cities.Find(x => x.ID == bindRow.CITY_ID);
-                    if (aF != null) bindRow.STATE_ID = aF.STATE_ID;
+                    M_CITY? city = cities.Find(x => x.ID == bindRow.CITY_ID);
+                    if (city != null) bindRow.STATE_ID = city.STATE_ID;
                     StateHasChanged();
                 }
             }
@@ -245,8 +243,8 @@ namespace belreTec.Pages.Masters
                 if (bindRow.STATE_ID > 0)
                 {
                     // The state's country is copied only when the state exists in the loaded list.
-                    M_STATE? aF = states.Find(x => x.ID == bindRow.STATE_ID);
-                    if (aF != null) bindRow.COUNTRY_ID= aF.COUNTRY_ID;
+                    M_STATE? state = states.Find(x => x.ID == bindRow.STATE_ID);
+                    if (state != null) bindRow.COUNTRY_ID= state.COUNTRY_ID;
                     StateHasChanged();
                 }
             }
@@ -359,14 +357,14 @@ namespace belreTec.Pages.Masters
         }
         private async void SearchClick()
         {
-            AccTypes[] accType = { AccTypes.CreditorDebtor };
+            AccTypes[] partyTypes = { AccTypes.CreditorDebtor };
             // Letters and rows are fetched only on the first search. Later searches reuse them.
-            if (nameChars.Count < 1) nameChars = await _dbAcc.GetNameChars(accType, "");
+            if (nameChars.Count < 1) nameChars = await _dbAcc.GetNameChars(partyTypes, "");
             if (accViewRows.Count < 1)
             {
                 // Both fields hold the same list instance, and filtering always starts from
                 // allAccViewRows.
-                accViewRows = allAccViewRows = await _dbAcc.GetAccList(accType, "", false);
+                accViewRows = allAccViewRows = await _dbAcc.GetAccList(partyTypes, "", false);
                 StateHasChanged();
             }
         }
@@ -385,8 +383,7 @@ namespace belreTec.Pages.Masters
         {
             // A click with no row does nothing.
             if (e.Row == null) return;
-            int[] aP = { 0, 0, (e.Row as AccList).ID };
-            await PageChange(aP);
+            await PageChange(new int[] { 0, 0, (e.Row as AccList).ID });
         }
         private async Task PageChange(int[] aPage)
         {
@@ -425,7 +422,6 @@ namespace belreTec.Pages.Masters
             last_addrDet.Clear();
             addrColumns.Clear();
             familyColumns.Clear();
-            dataItems.Clear();
             accViewRows.Clear();
             columns.Clear();
             deptList.Clear();

@@ -99,7 +99,7 @@ namespace belreTec.Pages.Masters
         private void EditClick(sRowEventArg e)
         {
             EntryStatus = AEDVStatus.Edit;
-            viewRow = (M_PROCESS)e.Row!;
+            viewRow = (M_PROCESS)e.Row;
             // Edit works on a copy, so changes typed into the form do not show in the grid before
             // Save.
             if (viewRow != null) editRow = _db.CopyClass<M_PROCESS>(viewRow);
@@ -110,7 +110,7 @@ namespace belreTec.Pages.Masters
             EntryStatus = AEDVStatus.Delete;
             // Delete works on the grid row itself rather than a copy, so Remove below can find it
             // by ID.
-            editRow = (M_PROCESS)e.Row!;
+            editRow = (M_PROCESS)e.Row;
         }
 
         private void PageChange(int[] aPage)
