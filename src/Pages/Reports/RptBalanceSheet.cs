@@ -185,7 +185,7 @@ namespace belreTec.Pages.Reports
             {
                 // Header rows and rows with SR 999 are shown in bold.
                 bool lblBold = datRows[R].H_A == 'H' || datRows[R].SR.Equals((short)999);
-                bool txtForeColor = !(datRows[R].P_HEAD_ID != 0 && datRows[R].EXPANDED) || datRows[R].SR.Equals((short)999);
+                bool lShowBoth = !(datRows[R].P_HEAD_ID != 0 && datRows[R].EXPANDED) || datRows[R].SR.Equals((short)999);
 
                 // Each top-level expanded header after the first is preceded by a blank row; the
                 // non-breaking space keeps that row at full height.
@@ -201,8 +201,8 @@ namespace belreTec.Pages.Reports
                 {
                     SR_NO = (short)R,
                     ACC_NAME_L = datRows[R].ACC_NAME,
-                    AMOUNT_L = (!lblBold | txtForeColor) && datRows[R].AMOUNT != 0 ? (decimal?)datRows[R].AMOUNT : null,
-                    TOT_AMT_L = (lblBold | txtForeColor) && datRows[R].AMOUNT != 0 ? (decimal?)datRows[R].AMOUNT : null
+                    AMOUNT_L = (!lblBold | lShowBoth) && datRows[R].AMOUNT != 0 ? (decimal?)datRows[R].AMOUNT : null,
+                    TOT_AMT_L = (lblBold | lShowBoth) && datRows[R].AMOUNT != 0 ? (decimal?)datRows[R].AMOUNT : null
                 }); if(lblBold)
                     detailRows[detailRows.Count-1].CELL_STYLE = $"ACC_NAME_L@font-weight:bold;padding-left:{nPaddingLeft}px;|TOT_AMT_L@font-weight:bold;";
                 else
@@ -217,7 +217,7 @@ namespace belreTec.Pages.Reports
             for (int R = 0; R < datRows.Count; R++)
             {
                 bool lblBold = datRows[R].H_A == 'H' || datRows[R].SR.Equals((short)999);
-                bool txtForeColor = !(datRows[R].P_HEAD_ID != 0 && datRows[R].EXPANDED) || datRows[R].SR.Equals((short)999);
+                bool lShowBoth = !(datRows[R].P_HEAD_ID != 0 && datRows[R].EXPANDED) || datRows[R].SR.Equals((short)999);
 
                 // Skipping a row here leaves the asset side with the same gap between top-level
                 // sections as the liability side.
@@ -231,8 +231,8 @@ namespace belreTec.Pages.Reports
                 if (detailRows.Count > dr)
                 {
                     detailRows[dr].ACC_NAME_R = datRows[R].ACC_NAME;
-                    detailRows[dr].AMOUNT_R = (!lblBold | txtForeColor) && datRows[R].AMOUNT != 0 ? (decimal?)datRows[R].AMOUNT : null;
-                    detailRows[dr].TOT_AMT_R = (lblBold | txtForeColor) && datRows[R].AMOUNT != 0 ? (decimal?)datRows[R].AMOUNT : null;
+                    detailRows[dr].AMOUNT_R = (!lblBold | lShowBoth) && datRows[R].AMOUNT != 0 ? (decimal?)datRows[R].AMOUNT : null;
+                    detailRows[dr].TOT_AMT_R = (lblBold | lShowBoth) && datRows[R].AMOUNT != 0 ? (decimal?)datRows[R].AMOUNT : null;
 
                     if(lblBold)
                         detailRows[dr].CELL_STYLE += (detailRows[dr].CELL_STYLE.Length > 0 ? "|" : "") + $"ACC_NAME_R@font-weight:bold;padding-left:{nPaddingLeft}px;|TOT_AMT_R@font-weight:bold;";
@@ -251,8 +251,8 @@ namespace belreTec.Pages.Reports
                     {
                         SR_NO = (short)R,
                         ACC_NAME_R = datRows[R].ACC_NAME,
-                        AMOUNT_R = (!lblBold | txtForeColor) && datRows[R].AMOUNT != 0 ? (decimal?)datRows[R].AMOUNT : null,
-                        TOT_AMT_R = (lblBold | txtForeColor) && datRows[R].AMOUNT != 0 ? (decimal?)datRows[R].AMOUNT : null
+                        AMOUNT_R = (!lblBold | lShowBoth) && datRows[R].AMOUNT != 0 ? (decimal?)datRows[R].AMOUNT : null,
+                        TOT_AMT_R = (lblBold | lShowBoth) && datRows[R].AMOUNT != 0 ? (decimal?)datRows[R].AMOUNT : null
                     });
                     if (lblBold)
                         detailRows[detailRows.Count - 1].CELL_STYLE += $"ACC_NAME_R@font-weight:bold;padding-left:{nPaddingLeft}px;|TOT_AMT_R@font-weight:bold;";

@@ -1,5 +1,4 @@
 #pragma warning disable CS1998, CS8618
-using Google.Protobuf.WellKnownTypes;
 using Blazored.Toast.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
@@ -12,7 +11,6 @@ using valbemexBlazor.Controls;
 using valbemexCommon.Model;
 using valbemexCommon.Resources;
 using System.Data;
-using System.Security.Cryptography.X509Certificates;
 
 namespace belreTec.Pages.Reports;
 /// <summary>
@@ -116,7 +114,7 @@ public class RptCashDayBook : ComponentBase, IDisposable
             report.AddComponentParameter(47, "Searching", false);
             report.AddComponentParameter(48, "FooterVisible", false);
             report.AddComponentParameter(49, "GroupColumns", aGroup);
-            report.AddComponentParameter(50, "GVStatus", default(GridViewStatus));
+            report.AddComponentParameter(50, "GVStatus", GridViewStatus.None);
             report.CloseComponent();
         }));
         builder.CloseComponent();
@@ -224,7 +222,7 @@ public class RptCashDayBook : ComponentBase, IDisposable
             {
                 var row = new M_ROJMEL();
                 newDate = DateTime.MinValue;
-                bool rightGrp, leftGrp, lOpening = leftGrp = rightGrp = false;
+                bool lOpening = false, leftGrp = false, rightGrp = false;
     			// The left side sets the current date to the earliest date still pending on the left.
     			// A year before 2000 marks the date as unset, since the starting values are
     			// DateTime.MinValue or a date taken from the data.
@@ -316,41 +314,41 @@ public class RptCashDayBook : ComponentBase, IDisposable
                 // been printed yet.
                 if (!(leftGrp || rightGrp || lastDate == newDate)  || (dayBook.Count <= nL + nR))
                 { 
-                    var _rolmel_Tot = new M_ROJMEL() { VOU_DATE = lastDate };
-                    _rolmel_Tot.DR_AMT = detailRows.Where(Q=>Q.VOU_DATE==lastDate).Sum(R => R.DR_AMT);
-                    _rolmel_Tot.CR_AMT = detailRows.Where(Q => Q.VOU_DATE == lastDate).Sum(R => R.CR_AMT);
-                    _rolmel_Tot.DR_DBT_AMT = detailRows.Where(Q => Q.VOU_DATE == lastDate).Sum(R => R.DR_DBT_AMT);
-                    _rolmel_Tot.CR_DBT_AMT = detailRows.Where(Q => Q.VOU_DATE == lastDate).Sum(R => R.CR_DBT_AMT);
-                    _rolmel_Tot.DR_TOT_AMT = detailRows.Where(Q => Q.VOU_DATE == lastDate).Sum(R => R.DR_TOT_AMT); 
-                    _rolmel_Tot.CR_TOT_AMT = detailRows.Where(Q => Q.VOU_DATE == lastDate).Sum(R => R.CR_TOT_AMT); 
-                    _rolmel_Tot.CELL_STYLE = "DR_AMT@font-weight:bold;text-decoration:overline;|CR_AMT@font-weight:bold;text-decoration:overline;";
-                    _rolmel_Tot.CELL_STYLE += "|DR_DBT_AMT@font-weight:bold;text-decoration:overline;|CR_DBT_AMT@font-weight:bold;text-decoration:overline;";
-                    _rolmel_Tot.CELL_STYLE += "|DR_TOT_AMT@font-weight:bold;text-decoration:overline;|CR_TOT_AMT@font-weight:bold;text-decoration:overline;";
+                    var totRow = new M_ROJMEL() { VOU_DATE = lastDate };
+                    totRow.DR_AMT = detailRows.Where(Q=>Q.VOU_DATE==lastDate).Sum(R => R.DR_AMT);
+                    totRow.CR_AMT = detailRows.Where(Q => Q.VOU_DATE == lastDate).Sum(R => R.CR_AMT);
+                    totRow.DR_DBT_AMT = detailRows.Where(Q => Q.VOU_DATE == lastDate).Sum(R => R.DR_DBT_AMT);
+                    totRow.CR_DBT_AMT = detailRows.Where(Q => Q.VOU_DATE == lastDate).Sum(R => R.CR_DBT_AMT);
+                    totRow.DR_TOT_AMT = detailRows.Where(Q => Q.VOU_DATE == lastDate).Sum(R => R.DR_TOT_AMT); 
+                    totRow.CR_TOT_AMT = detailRows.Where(Q => Q.VOU_DATE == lastDate).Sum(R => R.CR_TOT_AMT); 
+                    totRow.CELL_STYLE = "DR_AMT@font-weight:bold;text-decoration:overline;|CR_AMT@font-weight:bold;text-decoration:overline;";
+                    totRow.CELL_STYLE += "|DR_DBT_AMT@font-weight:bold;text-decoration:overline;|CR_DBT_AMT@font-weight:bold;text-decoration:overline;";
+                    totRow.CELL_STYLE += "|DR_TOT_AMT@font-weight:bold;text-decoration:overline;|CR_TOT_AMT@font-weight:bold;text-decoration:overline;";
                     // The total row is added only when the day has more than one row. A single row
                     // would just repeat its own figures.
-                    if (detailRows.Where(Q => Q.VOU_DATE == lastDate).Count() > 1) detailRows.Add(_rolmel_Tot);
+                    if (detailRows.Where(Q => Q.VOU_DATE == lastDate).Count() > 1) detailRows.Add(totRow);
                     // The closing balance is cash in minus cash out for the day, and the opening
                     // line's DR_AMT is part of cash in. Example: opening 500 plus 200 received gives
                     // DR 700. With 300 paid, CR is 300 and the closing balance is 400, which becomes
                     // the next day's opening.
-                    var nBalTot=_rolmel_Tot.DR_AMT-_rolmel_Tot.CR_AMT;
-                    var _rolmelClose = new M_ROJMEL() { VOU_DATE = lastDate, CR_ACC = localizer["Closing Amount"], CR_AMT = nBalTot };
-                    _rolmelClose.CELL_STYLE += "CR_ACC@font-weight:bold;text-align:right;|CR_AMT@font-weight:bold;text-decoration: underline overline;|";
-                    detailRows.Add(_rolmelClose);
+                    var nBalTot=totRow.DR_AMT-totRow.CR_AMT;
+                    var closeRow = new M_ROJMEL() { VOU_DATE = lastDate, CR_ACC = localizer["Closing Amount"], CR_AMT = nBalTot };
+                    closeRow.CELL_STYLE += "CR_ACC@font-weight:bold;text-align:right;|CR_AMT@font-weight:bold;text-decoration: underline overline;|";
+                    detailRows.Add(closeRow);
                     // An opening line for the next day is added only when another date follows. The
                     // last day in the range ends with its closing line.
                     if (lastDate != newDate && newDate.Year >= 2000)
                     {
-                        _rolmelClose = new M_ROJMEL() { VOU_DATE = newDate, DR_ACC = localizer["Opening Amount"], DR_AMT = nBalTot,DR_TOT_AMT=nBalTot };
-                        _rolmelClose.CELL_STYLE += "DR_ACC@font-weight:bold;text-align:right;|DR_TOT_AMT@font-weight:bold;text-decoration: underline overline;|";
-                        detailRows.Add(_rolmelClose);
+                        var openRow = new M_ROJMEL() { VOU_DATE = newDate, DR_ACC = localizer["Opening Amount"], DR_AMT = nBalTot,DR_TOT_AMT=nBalTot };
+                        openRow.CELL_STYLE += "DR_ACC@font-weight:bold;text-align:right;|DR_TOT_AMT@font-weight:bold;text-decoration: underline overline;|";
+                        detailRows.Add(openRow);
                     }
                     // The remembered parent names are reset so group headers start again on the new
                     // day, even when the parent matches the one before.
                     lastDate = newDate;cRightAcc=cLeftAcc = "";
                     // The loop ends here once all left and right entries are used. With no data,
                     // dayBook.Count is 0, so the first pass ends at once.
-                    if ((dayBook.Count <= nL + nR)) { break; }
+                    if (dayBook.Count <= nL + nR) { break; }
                 }
             }
             // This drops rows whose date was never set, such as a row built after both sides ran out,

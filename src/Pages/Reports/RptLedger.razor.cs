@@ -5,7 +5,6 @@ using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
 using static valbemexCommon.Model.Common_Connect;
 using valbemexBlazor;
-using static belreTec.Model.Account_LINQ;
 using System.Linq.Expressions;
 using System.Data;
 using belreTec.Model;
@@ -199,7 +198,7 @@ namespace belreTec.Pages.Reports
 
                 // Account and book ids are sent as comma-joined lists, and dates as yyyy-MM-dd
                 // strings. An empty selection is sent as an empty string.
-                var f = new
+                var param = new
                 {
                     COA_ID = string.Join<short>(',', aAccIds),
                     PUR_ID = string.Join<short>(',', aBookIds),
@@ -209,13 +208,12 @@ namespace belreTec.Pages.Reports
 
                 // This replaces the cleared list with a new instance, so the grid receives the new
                 // rows on the next render.
-                detailRows = await _db.GetDataAsync<M_LEDGER>("@YEAR.GET_LEDGER", f, CommandType.StoredProcedure);
+                detailRows = await _db.GetDataAsync<M_LEDGER>("@YEAR.GET_LEDGER", param, CommandType.StoredProcedure);
 
                 // nLastAccId starts at 0, so a first row whose MAIN_ID is 0 does not trigger the
                 // reset. That does no harm, because nBalTot is already zero then.
                 short nLastAccId = 0; //* This Sum Balance Based as Account Id..
-                decimal nBalTot;
-                nBalTot = 0;
+                decimal nBalTot = 0;
                 for (int i = 0; i < detailRows.Count; i++)
                 {
                     // The running balance starts again at zero whenever MAIN_ID changes. This only

@@ -112,7 +112,7 @@ public class RptProfitNLoss : ComponentBase, IDisposable
             report.AddComponentParameter(38, "Width", "100%");
             report.AddComponentParameter(39, "Searching", false);
             report.AddComponentParameter(40, "FooterVisible", true);
-            report.AddComponentParameter(41, "GVStatus", default(GridViewStatus));
+            report.AddComponentParameter(41, "GVStatus", GridViewStatus.None);
             report.CloseComponent();
         }));
         builder.CloseComponent();
@@ -206,36 +206,36 @@ public class RptProfitNLoss : ComponentBase, IDisposable
     {
         loading = true;
         // Pixels of left padding per indent level.
-        Int16 cgap = 20;
+        Int16 nIndent = 20;
         // Rows are rebuilt from pnlData on each call, so repeated calls do not stack rows.
         detailRows.Clear();
 
         Int16 nSpace;
         // Expenses are laid out first and decide the row count. Incomes are then merged into those
         // rows.
-        List<M_PNLModel> partist = pnlData.FindAll(x => x.HEAD_TYPE == "PE");
-        for (int i = 0; i < partist.Count; i++)
+        List<M_PNLModel> datRows = pnlData.FindAll(x => x.HEAD_TYPE == "PE");
+        for (int i = 0; i < datRows.Count; i++)
         {
             // Group heads and total rows (SR 999) are bold. Their amount goes in TOT_AMT_L rather
             // than AMOUNT_L, so group totals stay in the right-hand column of each side.
-            bool blnBoldHead = partist[i].H_A == 'H' || partist[i].SR.Equals(999);
-            // blnSkip is true for every row except expanded children of a parent head. A skipped
+            bool blnBoldHead = datRows[i].H_A == 'H' || datRows[i].SR.Equals(999);
+            // blnShowBoth is true for every row except expanded children of a parent head. Such a
             // row shows its amount in both AMOUNT and TOT_AMT. Zero amounts are always left blank.
-            bool blnSkip = !(partist[i].P_HEAD_ID != 0 && partist[i].EXPANDED) || partist[i].SR.Equals(999);
+            bool blnShowBoth = !(datRows[i].P_HEAD_ID != 0 && datRows[i].EXPANDED) || datRows[i].SR.Equals(999);
             // Before each expanded top-level head except the first, a spacer row with a
             // non-breaking space is added, so groups stand apart. The income pass counts the same
             // spacers through nDetRows.
-            if (i > 0 && partist[i].H_A == 'H' && partist[i].LVL_SPACE == 0 & partist[i].EXPANDED) detailRows.Add(new() { ACC_NAME_R = "\u00A0" });
+            if (i > 0 && datRows[i].H_A == 'H' && datRows[i].LVL_SPACE == 0 & datRows[i].EXPANDED) detailRows.Add(new() { ACC_NAME_R = "\u00A0" });
             // Indent is the level times 20px, with a floor of 5px for level 0. For example,
             // LVL_SPACE 2 gives 40px.
-            nSpace = (Int16)(partist[i].LVL_SPACE * cgap);
+            nSpace = (Int16)(datRows[i].LVL_SPACE * nIndent);
             if (nSpace < 1) nSpace = 5;
             detailRows.Add(new M_PNLView()
             {
                 SR_NO = (short)i,
-                ACC_NAME_L = partist[i].ACC_NAME,
-                AMOUNT_L = ((!blnBoldHead || blnSkip) && partist[i].AMOUNT != 0 ? partist[i].AMOUNT : null),
-                TOT_AMT_L = ((blnBoldHead || blnSkip) && partist[i].AMOUNT != 0 ? partist[i].AMOUNT : null)
+                ACC_NAME_L = datRows[i].ACC_NAME,
+                AMOUNT_L = ((!blnBoldHead || blnShowBoth) && datRows[i].AMOUNT != 0 ? datRows[i].AMOUNT : null),
+                TOT_AMT_L = ((blnBoldHead || blnShowBoth) && datRows[i].AMOUNT != 0 ? datRows[i].AMOUNT : null)
             });
             // CELL_STYLE holds "column@css" entries separated by '|'. Expense rows are created
             // fresh here, so their style starts with the expense entries.
@@ -245,31 +245,31 @@ public class RptProfitNLoss : ComponentBase, IDisposable
 
         // Second pass: incomes are laid into the right-hand columns of the rows already built for
         // expenses, matched by position in detailRows. This lets both sides share one grid row.
-        partist = pnlData.FindAll(x => x.HEAD_TYPE == "PI");
+        datRows = pnlData.FindAll(x => x.HEAD_TYPE == "PI");
         // nDetRows is the target row index for the next income entry. It moves on by one per
         // income and by one more before each expanded top-level income head.
         int nDetRows = 0;
-        for (int i = 0; i < partist.Count; i++)
+        for (int i = 0; i < datRows.Count; i++)
         {
-            bool blnBoldHead = partist[i].H_A == 'H' || partist[i].SR.Equals(999);
-            bool blnSkip = !(partist[i].P_HEAD_ID != 0 && partist[i].EXPANDED) || partist[i].SR.Equals(999);
-            if (i > 0 && partist[i].H_A == 'H' && partist[i].LVL_SPACE == 0 & partist[i].EXPANDED) nDetRows++;
-            nSpace = (Int16)(partist[i].LVL_SPACE * cgap);
+            bool blnBoldHead = datRows[i].H_A == 'H' || datRows[i].SR.Equals(999);
+            bool blnShowBoth = !(datRows[i].P_HEAD_ID != 0 && datRows[i].EXPANDED) || datRows[i].SR.Equals(999);
+            if (i > 0 && datRows[i].H_A == 'H' && datRows[i].LVL_SPACE == 0 & datRows[i].EXPANDED) nDetRows++;
+            nSpace = (Int16)(datRows[i].LVL_SPACE * nIndent);
             if (nSpace < 1) nSpace = 5;
             // When incomes outnumber the expense rows, new rows are appended with only the income
             // side filled.
             if (detailRows.Count <= nDetRows)
             {
-                if (partist[i].H_A == 'H' && partist[i].LVL_SPACE == 0 && partist[i].EXPANDED)
+                if (datRows[i].H_A == 'H' && datRows[i].LVL_SPACE == 0 && datRows[i].EXPANDED)
                 {
                     if (detailRows.Count < nDetRows) detailRows.Add(new() { ACC_NAME_R = "\u00A0" });
                 }
                 detailRows.Add(new M_PNLView()
                 {
                     SR_NO = (short)i,
-                    ACC_NAME_R = partist[i].ACC_NAME,
-                    AMOUNT_R = ((!blnBoldHead || blnSkip) && partist[i].AMOUNT != 0 ? partist[i].AMOUNT : null),
-                    TOT_AMT_R = ((blnBoldHead || blnSkip) && partist[i].AMOUNT != 0 ? partist[i].AMOUNT : null)
+                    ACC_NAME_R = datRows[i].ACC_NAME,
+                    AMOUNT_R = ((!blnBoldHead || blnShowBoth) && datRows[i].AMOUNT != 0 ? datRows[i].AMOUNT : null),
+                    TOT_AMT_R = ((blnBoldHead || blnShowBoth) && datRows[i].AMOUNT != 0 ? datRows[i].AMOUNT : null)
                 });
                 if (blnBoldHead) detailRows[^1].CELL_STYLE += $"ACC_NAME_R@font-weight:bold;padding-left:{nSpace}px;|TOT_AMT_R@font-weight:bold;";
                 else detailRows[^1].CELL_STYLE += $"ACC_NAME_R@padding-left:{nSpace}px;|TOT_AMT_R@font-weight:bold;";
@@ -278,9 +278,9 @@ public class RptProfitNLoss : ComponentBase, IDisposable
             {
                 // Here the row already holds an expense entry, so only the income fields are
                 // written. The style is appended after a '|' separator.
-                detailRows[nDetRows].ACC_NAME_R = partist[i].ACC_NAME;
-                detailRows[nDetRows].AMOUNT_R = ((!blnBoldHead || blnSkip) && partist[i].AMOUNT != 0 ? partist[i].AMOUNT : null);
-                detailRows[nDetRows].TOT_AMT_R = ((blnBoldHead || blnSkip) && partist[i].AMOUNT != 0 ? partist[i].AMOUNT : null);
+                detailRows[nDetRows].ACC_NAME_R = datRows[i].ACC_NAME;
+                detailRows[nDetRows].AMOUNT_R = ((!blnBoldHead || blnShowBoth) && datRows[i].AMOUNT != 0 ? datRows[i].AMOUNT : null);
+                detailRows[nDetRows].TOT_AMT_R = ((blnBoldHead || blnShowBoth) && datRows[i].AMOUNT != 0 ? datRows[i].AMOUNT : null);
                 if (blnBoldHead)
                     detailRows[nDetRows].CELL_STYLE += $"{(detailRows[nDetRows].CELL_STYLE.Length>0? "|":"")}ACC_NAME_R@font-weight:bold;padding-left:{nSpace}px;|TOT_AMT_R@font-weight:bold;";
                 else

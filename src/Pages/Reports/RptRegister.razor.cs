@@ -159,7 +159,7 @@ namespace belreTec.Pages.Reports
             builder.AddComponentParameter(5, "Width", "100%");
             builder.AddComponentParameter(6, "Searching", false);
             builder.AddComponentParameter(7, "FooterVisible", true);
-            builder.AddComponentParameter(8, "GVStatus", default(GridViewStatus));
+            builder.AddComponentParameter(8, "GVStatus", GridViewStatus.None);
             builder.CloseComponent();
         }
 
@@ -274,12 +274,11 @@ namespace belreTec.Pages.Reports
         /// Changing the type only updates the book name used in the titles. Rows change on the next
         /// load, not here.
         /// </summary>
-        private void TypeChanged(object rowItems)
+        private void TypeChanged(object item)
         {
             // The combo can report no selection, and then the previous book name is kept.
-            if (rowItems == null) return;
-            var rTypes = (M_STD_LIST)rowItems;
-            sBook = rTypes.STD_VALUE;
+            if (item == null) return;
+            sBook = ((M_STD_LIST)item).STD_VALUE;
         }
 
         private async Task PayTypeValueChanged()

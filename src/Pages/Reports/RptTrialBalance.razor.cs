@@ -220,7 +220,7 @@ public partial class RptTrialBalance : ComponentBase, IDisposable
                     {
                         CR_NAME = aCr[j].HEAD,
                         CUR_CR_AMT = aCr.FindAll(x => x.HEAD == head).Sum(x => x.CUR_CR_AMT),
-                        CELL_STYLE = $"CR_NAME@font-weight:bold;|CUR_CR_AMT@font-weight:bold;text-decoration: {@"underline double"};",
+                        CELL_STYLE = "CR_NAME@font-weight:bold;|CUR_CR_AMT@font-weight:bold;text-decoration: underline double;",
                         LEFT = true
                     });
                 }
@@ -258,7 +258,7 @@ public partial class RptTrialBalance : ComponentBase, IDisposable
                     row.CUR_DR_AMT = aDr.FindAll(x => x.HEAD == head).Sum(x => x.CUR_DR_AMT);
                     // += keeps the credit-side style already on a reused row; the leading "|"
                     // separates the entries.
-                    row.CELL_STYLE += $"|DR_NAME@font-weight:bold;|CUR_DR_AMT@font-weight:bold;text-decoration: {@"underline double"};";
+                    row.CELL_STYLE += "|DR_NAME@font-weight:bold;|CUR_DR_AMT@font-weight:bold;text-decoration: underline double;";
                     row.RIGHT = true;
                     if (detailRows.Count > k)
                     {
@@ -283,8 +283,8 @@ public partial class RptTrialBalance : ComponentBase, IDisposable
             }
             // The footers sum only the rows flagged LEFT or RIGHT, the head total rows, so the
             // account lines below them are not counted twice.
-            detColumns2.GetColumn("CUR_CR_AMT").FooterText = detailRows.FindAll(x => x.LEFT == true).Sum(x => x.CUR_CR_AMT).ToString("N2");
-            detColumns2.GetColumn("CUR_DR_AMT").FooterText = detailRows.FindAll(x => x.RIGHT == true).Sum(x => x.CUR_DR_AMT).ToString("N2");
+            detColumns2.GetColumn("CUR_CR_AMT").FooterText = detailRows.FindAll(x => x.LEFT).Sum(x => x.CUR_CR_AMT).ToString("N2");
+            detColumns2.GetColumn("CUR_DR_AMT").FooterText = detailRows.FindAll(x => x.RIGHT).Sum(x => x.CUR_DR_AMT).ToString("N2");
         }
         loading = false;
         StateHasChanged();

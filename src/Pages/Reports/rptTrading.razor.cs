@@ -215,36 +215,36 @@ public class RptTrading: ComponentBase, IDisposable
         for (int i = 0; i < rows.Count; i++)
         {
             // Headings and the SR 999 row are shown in bold.
-            bool IsAC=rows[i].H_A=='H' || rows[i].SR.Equals((short)999);
-            // Rows get no breakdown amount when they are top-level, collapsed, or the SR 999 row.
-            // They then show only a total. Rows under an expanded parent fill the amount column.
-            bool IsZero = !(rows[i].P_HEAD_ID != 0 && rows[i].EXPANDED)||rows[i].SR.Equals((short)999);
+            bool IsBold=rows[i].H_A=='H' || rows[i].SR.Equals((short)999);
+            // Rows that are top-level, collapsed, or the SR 999 row show their amount in both columns.
+            // Under an expanded parent, an account fills the amount column and a heading the total.
+            bool ShowBoth = !(rows[i].P_HEAD_ID != 0 && rows[i].EXPANDED)||rows[i].SR.Equals((short)999);
             if (i > 0 && rows[i].H_A == 'H' && rows[i].LVL_SPACE == 0 && rows[i].EXPANDED)
                 detailRows.Add(new M_PNLView {ACC_NAME_R="\u00A0"});
             
             // Indent is 20px per level, so level 2 gives 40px. Level 0 falls back to 5px so
             // top-level names do not touch the cell edge.
-            short nLevel = (short)(rows[i].LVL_SPACE * nPad);
-            if (nLevel < 1) nLevel = 5;
+            short nPaddingLeft = (short)(rows[i].LVL_SPACE * nPad);
+            if (nPaddingLeft < 1) nPaddingLeft = 5;
             detailRows.Add(new M_PNLView
             {
                 SR_NO = (short)i,
                 ACC_NAME_L = rows[i].ACC_NAME,
-                AMOUNT_L = !(!IsAC || IsZero) || rows[i].AMOUNT == 0 ? null : rows[i].AMOUNT,
-                TOT_AMT_L = !(IsAC || IsZero) || rows[i].AMOUNT == 0 ? null : rows[i].AMOUNT
+                AMOUNT_L = !(!IsBold || ShowBoth) || rows[i].AMOUNT == 0 ? null : rows[i].AMOUNT,
+                TOT_AMT_L = !(IsBold || ShowBoth) || rows[i].AMOUNT == 0 ? null : rows[i].AMOUNT
             });
             // The purchase side always starts a fresh row, so it can assign the style outright.
             // The sales side must append to it.
-            if (IsAC) detailRows[^1].CELL_STYLE = $"ACC_NAME_L@font-weight:bold;padding-left:{nLevel}px;|TOT_AMT_L@font-weight:bold;";
-            else detailRows[^1].CELL_STYLE += $"ACC_NAME_L@padding-left:{nLevel}px;|TOT_AMT_L@font-weight:bold;";
+            if (IsBold) detailRows[^1].CELL_STYLE = $"ACC_NAME_L@font-weight:bold;padding-left:{nPaddingLeft}px;|TOT_AMT_L@font-weight:bold;";
+            else detailRows[^1].CELL_STYLE += $"ACC_NAME_L@padding-left:{nPaddingLeft}px;|TOT_AMT_L@font-weight:bold;";
         }
         //RIGHT ROWS
         rows = pnlData.FindAll(x => x.HEAD_TYPE == "TS");
         int n = 0;
         for (int i = 0; i < rows.Count; i++)
         {
-            bool IsAC = rows[i].H_A == 'H' || rows[i].SR.Equals((short)999);
-            bool IsZero = !(rows[i].P_HEAD_ID != 0 && rows[i].EXPANDED) || rows[i].SR.Equals((short)999);
+            bool IsBold = rows[i].H_A == 'H' || rows[i].SR.Equals((short)999);
+            bool ShowBoth = !(rows[i].P_HEAD_ID != 0 && rows[i].EXPANDED) || rows[i].SR.Equals((short)999);
             // Keeps sales rows level with purchase rows. The purchase loop inserts a blank row
             // before every top-level expanded heading after the first, so skipping one index here
             // gives the same gap on this side. For example, if purchase rows 0 to 3 are followed
@@ -252,8 +252,8 @@ public class RptTrading: ComponentBase, IDisposable
             // at row 5.
             if (i > 0 && rows[i].H_A == 'H' && rows[i].LVL_SPACE == 0 && rows[i].EXPANDED) n++;
             
-            short nLevel = (short)(rows[i].LVL_SPACE * nPad);
-            if (nLevel < 1) nLevel = 5;
+            short nPaddingLeft = (short)(rows[i].LVL_SPACE * nPad);
+            if (nPaddingLeft < 1) nPaddingLeft = 5;
             
             // This runs when the sales side has more rows than the purchase side. Extra sales rows
             // are appended with an empty purchase half. Otherwise the sales half of an existing
@@ -264,25 +264,25 @@ public class RptTrading: ComponentBase, IDisposable
                 {
                     SR_NO = (short)i,
                     ACC_NAME_R = rows[i].ACC_NAME,
-                    AMOUNT_R = !(!IsAC || IsZero) || rows[i].AMOUNT == 0 ? null : rows[i].AMOUNT,
-                    TOT_AMT_R = !(IsAC || IsZero) || rows[i].AMOUNT == 0 ? null : rows[i].AMOUNT
+                    AMOUNT_R = !(!IsBold || ShowBoth) || rows[i].AMOUNT == 0 ? null : rows[i].AMOUNT,
+                    TOT_AMT_R = !(IsBold || ShowBoth) || rows[i].AMOUNT == 0 ? null : rows[i].AMOUNT
                 });
-                if (IsAC) detailRows[^1].CELL_STYLE += $"ACC_NAME_R@font-weight:bold;padding-left:{nLevel}px;|TOT_AMT_R@font-weight:bold;";
-                else detailRows[^1].CELL_STYLE += $"ACC_NAME_R@padding-left:{nLevel}px;|TOT_AMT_R@font-weight:bold;";
+                if (IsBold) detailRows[^1].CELL_STYLE += $"ACC_NAME_R@font-weight:bold;padding-left:{nPaddingLeft}px;|TOT_AMT_R@font-weight:bold;";
+                else detailRows[^1].CELL_STYLE += $"ACC_NAME_R@padding-left:{nPaddingLeft}px;|TOT_AMT_R@font-weight:bold;";
             }
             else
             {
                 detailRows[n].ACC_NAME_R = rows[i].ACC_NAME;
-                detailRows[n].AMOUNT_R = !(!IsAC || IsZero) || rows[i].AMOUNT == 0 ? null : rows[i].AMOUNT;
-                detailRows[n].TOT_AMT_R = !(IsAC || IsZero) || rows[i].AMOUNT == 0 ? null : rows[i].AMOUNT;
+                detailRows[n].AMOUNT_R = !(!IsBold || ShowBoth) || rows[i].AMOUNT == 0 ? null : rows[i].AMOUNT;
+                detailRows[n].TOT_AMT_R = !(IsBold || ShowBoth) || rows[i].AMOUNT == 0 ? null : rows[i].AMOUNT;
 
                 // CELL_STYLE is a list of "COLUMN@css" entries joined by "|". The separator is
                 // added only when the purchase half already wrote styles, so the list never starts
                 // with "|".
-                if (IsAC) detailRows[n].CELL_STYLE += (detailRows[n].CELL_STYLE.Length > 0 ? "|" : "")
-                    + $"ACC_NAME_R@font-weight:bold;padding-left:{nLevel}px;|TOT_AMT_R@font-weight:bold;";
+                if (IsBold) detailRows[n].CELL_STYLE += (detailRows[n].CELL_STYLE.Length > 0 ? "|" : "")
+                    + $"ACC_NAME_R@font-weight:bold;padding-left:{nPaddingLeft}px;|TOT_AMT_R@font-weight:bold;";
                 else detailRows[n].CELL_STYLE += (detailRows[n].CELL_STYLE.Length > 0 ? "|" : "")
-                    + $"ACC_NAME_R@padding-left:{nLevel}px;|TOT_AMT_R@font-weight:bold;";
+                    + $"ACC_NAME_R@padding-left:{nPaddingLeft}px;|TOT_AMT_R@font-weight:bold;";
             }
             n++;
         }
