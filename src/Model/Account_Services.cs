@@ -285,7 +285,7 @@ namespace belreTec.Model
                         $" WHERE B.PAY_TYPE = 3 AND (B.CUSTOMER_ID = {nPartyId} AND ({nDeliveryId} = 0 OR B.DELIVERY_ID = {nDeliveryId}))" +
                         " AND (B.TOT_NET_AMT - ISNULL(B.RCVD_AMOUNT,0)) > 0 " +
                         " ORDER BY B.TRANS_DATE, B.TRANS_NO";
-            };
+            }
             return _db.LoadDataAsync<V_BILL_VIEW>(cSql, new { }, CommandType.Text, yearDB, companyDB);
         }
         public List<string> UpdateJournal(string vouType, int vouID)
@@ -314,7 +314,7 @@ namespace belreTec.Model
                         " FROM @YEAR.T_PUR V " +
                         " WHERE V.ID = @VOU_ID;";
                 lSql.Add(cSql);
-            };
+            }
             return lSql;
         }
     }

@@ -566,7 +566,7 @@ public class AccTranEntry : ComponentBase, IDisposable
             // Bill adjustment is offered only when the adjustment table exists in the current
             // year's schema.
             int? nAdjFound = await _db.ExecScalerAsync<int?>("SELECT OBJECT_ID('@YEAR.T_VOUCHER_BILL_ADJ')");
-            if (nAdjFound != null) this.allowBillAdj = (nAdjFound ?? 0) > 0;
+            if (nAdjFound != null) this.allowBillAdj = nAdjFound > 0;
             allAccountList = await _dbAccLst.GetAccList(AccTypes.Account);
             accountList = allAccountList;
             members = await _dbAccLst.GetAccList(AccTypes.Members);
@@ -787,25 +787,18 @@ public class AccTranEntry : ComponentBase, IDisposable
             }
             titleForAcc = localizer[titleForAcc] + " " + localizer["A/c."];
             detColumns.GetColumn("DET_ACC_ID").Caption = localizer[(curTransType.Equals("JRN") ? bindRow.PAY_TYPE : curTransType.StartsWith("PAY")) ? "Debit" : "Credit"] + " " + localizer["A/c."];
-            if (curTransType.Equals("RECC") || curTransType.Equals("PAYC"))
-            {
-            }
-            else if (curTransType.Equals("RECB") || curTransType.Equals("PAYB"))
+            if (curTransType.Equals("RECB") || curTransType.Equals("PAYB"))
             {
                 // Cheque columns are shown only for the bank option.
-                bool db = selectedIndex == 2;
-                detColumns.GetColumn("CHQ_BANK").Visible = db;
-                detColumns.GetColumn("CHQ_BRANCH").Visible = db;
-                detColumns.GetColumn("CHQ_NO").Visible = db;
-                detColumns.GetColumn("CHQ_DATE").Visible = db;
-            }
-            else
-            {
+                bool lIsBank = selectedIndex == 2;
+                detColumns.GetColumn("CHQ_BANK").Visible = lIsBank;
+                detColumns.GetColumn("CHQ_BRANCH").Visible = lIsBank;
+                detColumns.GetColumn("CHQ_NO").Visible = lIsBank;
+                detColumns.GetColumn("CHQ_DATE").Visible = lIsBank;
             }
             // The grid is told about caption and visibility changes only once it has rendered and
             // its reference exists.
-            DataGridComponent<T_VOUCHER_DET>? cg = this.refDetGrid;
-            if (cg != null) cg.ColumnsChanges();
+            refDetGrid?.ColumnsChanges();
             loading = false;
         }
         catch (Exception ex)
@@ -827,7 +820,7 @@ public class AccTranEntry : ComponentBase, IDisposable
         detailRows.Clear(); adjBillDet.Clear();
         bindRow.TRANS_TYPE = curTransType;
         bindRow.PAY_TYPE = true;
-        txt_VOU_NO_Change((ChangeEventArgs)null);
+        txt_VOU_NO_Change(null);
         // New vouchers default to today, capped at the end of the allowed date range.
         bindRow.VOU_DATE = maxDate < DateTime.Now.Date ? maxDate : DateTime.Now.Date;
         loading = false;
@@ -981,10 +974,7 @@ public class AccTranEntry : ComponentBase, IDisposable
     private void onRowOkClick(sRowEventArg? e)
     {
         T_VOUCHER_BILL_ADJ d = e.Row as T_VOUCHER_BILL_ADJ;
-        if (e.IsEdit)
-        {
-        }
-        else
+        if (!e.IsEdit)
         {
             T_VOUCHER_BILL_ADJ z = allAdjBillDet.Find(x => x.ID == d.ID);
             if (z != null) allAdjBillDet.Remove(z);
@@ -1025,13 +1015,11 @@ public class AccTranEntry : ComponentBase, IDisposable
             {
                 // Receipt printing passes a flag for bill adjustment taken from the voucher on
                 // screen, not from the vouchers in the range being printed.
-                var ret = await sp.RecVouPrint(cIds, paging.PageName, 0, (short)(bindRow.IS_BILL_ADJ ? 1 : 0), nPrintType, noOfCopy);
-                done = ret.toBoolean();
+                done = await sp.RecVouPrint(cIds, paging.PageName, 0, (short)(bindRow.IS_BILL_ADJ ? 1 : 0), nPrintType, noOfCopy);
             }
             else if (cPrintTransType.StartsWith("PAY"))
             {
-                var ret = await sp.RecVouPrint(cIds, paging.PageName, 0, 0, nPrintType, noOfCopy);
-                done = ret.toBoolean();
+                done = await sp.RecVouPrint(cIds, paging.PageName, 0, 0, nPrintType, noOfCopy);
             }
             if (done)
                 tSrv.ShowSuccess(this.title + " " + localizer["No."] + " \n" + bindRow.VOU_NO + " " + localizer["Entry Print Successfully."]);
@@ -1143,7 +1131,6 @@ public class AccTranEntry : ComponentBase, IDisposable
                 bindRow.TOT_ADD = allAdjBillDet.Where(x => x.VOUCHER_ID == bindRow.ID).Sum(X => X.ADD_AMT);
                 bindRow.TOT_LESS = allAdjBillDet.Where(x => x.VOUCHER_ID == bindRow.ID).Sum(X => X.LESS_AMT);
 
-                bool lAdjDet = bindRow.IS_BILL_ADJ;
                 //save to database start
                 _db.Beging();
                 _db.AddSql(_db.GetUpdateSql<T_VOUCHER>("@YEAR.[T_VOUCHER]", paging.PageLastStatus, bindRow, currRow));
@@ -1201,9 +1188,7 @@ public class AccTranEntry : ComponentBase, IDisposable
     }
     private void CancelClick()
     {
-        if (paging.PageStatus == AEDVStatus.Add)
-        { }
-        else if (paging.PageStatus == AEDVStatus.Edit)
+        if (paging.PageStatus == AEDVStatus.Edit)
         {
             _db.CopyClassValue<T_VOUCHER>(bindRow, currRow);
         }
@@ -1260,8 +1245,8 @@ public class AccTranEntry : ComponentBase, IDisposable
     {
         VoucherList row = e.Row as VoucherList;
         if (row == null) return;
-        int curId = dataItems.IndexOf(row.ID);
-        if (curId > -1) refAcntPage.CurrentPageNo = curId + 1;
+        int curIdx = dataItems.IndexOf(row.ID);
+        if (curIdx > -1) refAcntPage.CurrentPageNo = curIdx + 1;
         PageChange(new int[] { 0, 0, row.ID });
     }
     private async void PageChange(int[] aPage)

@@ -1,4 +1,4 @@
-// Browser functions the program and the stub library call.
+// Browser functions the program and its control library call.
 window.getBrowserDimension = () => [window.innerHeight, window.innerWidth];
 window.getSessionValue = key => sessionStorage.getItem(key);
 window.setSessionValue = (key, value) => sessionStorage.setItem(key, value);

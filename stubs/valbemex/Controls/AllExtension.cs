@@ -38,8 +38,6 @@ namespace valbemexBlazor.Controls
         public static decimal toDecimal(this string value) =>
             decimal.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out decimal nValue) ? nValue : 0;
 
-        public static bool toBoolean(this bool value) => value;
-
         /// <summary>Parses a stored date; an empty or unreadable text gives DateTime.MinValue.</summary>
         public static DateTime toDateTime(this string value)
         {
