@@ -25,7 +25,7 @@ namespace valbemexBlazor.Controls
             {
                 "N" => Convert.ToDecimal(value ?? 0, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture),
                 "D" => "'" + Convert.ToDateTime(value).ToString("yyyy-MM-dd") + "'",
-                _ => value.toString().toSql()
+                _ => value.toSql()
             };
         }
 
@@ -78,15 +78,15 @@ namespace valbemexBlazor.Controls
             amount = Math.Round(Math.Abs(amount), 2);
             long nRupees = (long)Math.Truncate(amount);
             int nPaise = (int)((amount - nRupees) * 100);
-            string cWords = "રૂપિયા " + (nRupees == 0 ? guWords[0] : GuWords(nRupees));
+            string cWords = "રૂપિયા " + (nRupees == 0 ? guWords[0] : GuNumberWords(nRupees));
             return nPaise > 0 ? cWords + " અને " + guWords[nPaise] + " પૈસા" : cWords;
         }
 
         // Crore, lakh, thousand, hundred, then the last two digits; the crore part may itself be large.
-        private static string GuWords(long n)
+        private static string GuNumberWords(long n)
         {
             var parts = new List<string>();
-            if (n >= 10000000) { parts.Add(GuWords(n / 10000000) + " કરોડ"); n %= 10000000; }
+            if (n >= 10000000) { parts.Add(GuNumberWords(n / 10000000) + " કરોડ"); n %= 10000000; }
             if (n >= 100000) { parts.Add(guWords[n / 100000] + " લાખ"); n %= 100000; }
             if (n >= 1000) { parts.Add(guWords[n / 1000] + " હજાર"); n %= 1000; }
             if (n >= 100) { parts.Add(guWords[n / 100] + " સો"); n %= 100; }

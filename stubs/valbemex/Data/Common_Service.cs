@@ -45,7 +45,7 @@ namespace valbemexBlazor
         /// <summary>The years of the session's company (CMP_ID), oldest first.</summary>
         public async Task<List<M_YEAR>> GetYearList(IJSRuntime js)
         {
-            int nCmpId = int.TryParse(await Common.GetValue("CMP_ID", js), out int n) ? n : 0;
+            int.TryParse(await Common.GetValue("CMP_ID", js), out int nCmpId);
             return await Load<M_YEAR>($"SELECT ID, YEAR_NAME FROM {SqlRewrite.Name(companyDB)}.M_YEAR WHERE CMP_ID = @nCmpId ORDER BY S_DATE", new { nCmpId });
         }
 

@@ -6,7 +6,7 @@ namespace valbemexBlazor
 {
     /// <summary>
     /// A list of small regex rules from T-SQL to PostgreSQL. Functions such as ISNULL, RTRIM of numbers,
-    /// GETDATE, OBJECT_ID, text + text and boolean = integer are objects of compat.sql.
+    /// GETDATE, OBJECT_ID, text + text and boolean = integer are defined in compat.sql.
     /// </summary>
     public static class SqlRewrite
     {
