@@ -95,8 +95,8 @@ public class MasterHeadTests : IAsyncLifetime
         await Type(cut, "#txtCode", "ZdpP");
         await Type(cut, "#txtName", "Zdp Polishing");
         await Pick(cut, "#cmbParent", "Zdp Fixture 1");
-        await cut.FindAll("input[name=numSortNo]")[0].ChangeAsync(new ChangeEventArgs { Value = "2.50" });
-        await cut.FindAll("input[name=numSortNo]")[1].ChangeAsync(new ChangeEventArgs { Value = "3" });
+        await cut.Find("input[name=numChargeIn]").ChangeAsync(new ChangeEventArgs { Value = "2.50" });
+        await cut.Find("input[name=numChargeOut]").ChangeAsync(new ChangeEventArgs { Value = "3" });
         await Click(cut, "#btnSave");
         Assert.Equal(("3", "Zdp Fixture 1"), (Cell(await Row(cut, "Zdp Polishing"), 3), Cell(await Row(cut, "Zdp Polishing"), 4)));
         // The new row carries its own ID, so an edit in the same session reaches it; the Parent list offers it.

@@ -204,7 +204,7 @@ namespace belreTec.Pages.Masters
                     __builder2.OpenElement(101, "div");
                     __builder2.AddAttribute(102, "class", "modal-footer");
                     __builder2.AddAttribute(103, "style", "margin:0px; height:45px; background-image:linear-gradient(to top, #66a3ff 20%, #e6f0ff 85%);"
- + ((EntryStatus == AEDVStatus.Delete) ? "color:red" : "color:yello"));
+ + ((EntryStatus == AEDVStatus.Delete) ? "color:red" : "color:yellow"));
                     // In Delete mode a confirmation prompt sits in the footer, so pressing the
                     // save button confirms the deletion.
                     if (EntryStatus == AEDVStatus.Delete) {
